@@ -1,0 +1,518 @@
+using ElmeDor.Additional;
+using ElmeDor.Classes;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SQLite;
+using System.Windows.Forms;
+
+namespace ElmeDor.SQLite
+{
+    public static class SQLiteMethods
+    {
+        /// <summary>
+        /// Executes one statement on its own connection and discards any result rows. The
+        /// connection string is passed whole, unlike the methods that build "Data Source=" paths.
+        /// </summary>
+        public static void RunQuery(string connection, string command)
+        {
+            using (SQLiteConnection con = new SQLiteConnection(connection))
+            {
+                con.Open();
+                using (SQLiteCommand cmd = con.CreateCommand())
+                {
+                    cmd.CommandText = command;
+                    cmd.CommandType = CommandType.Text;
+                    cmd.ExecuteNonQuery();
+                }
+                con.Close();
+            }
+        }
+
+        /// <summary>
+        ///Returns Additional.Device that is entered
+        /// </summary>
+        public static Additional.Device GetDeviceInfo(string database, string table, string manufacturer, string model, string connection)
+        {
+            Additional.Device result = new Additional.Device();
+            using (SQLiteConnection con = new SQLiteConnection(connection))
+            {
+                con.Open();
+                using (SQLiteCommand cmd = con.CreateCommand())
+                {
+                    // All fourteen columns are joined into one string with '?' between them and
+                    // split back below, so a stored value containing '?' shifts every later field.
+                    // A NULL column makes the whole concatenation NULL in SQLite.
+                    string command = "SELECT Manuf || '?' || Mod || '?' || Sysname || '?' || INs || '?' || OUTs || '?' || Power || '?' || Options || '?' || Type || '?' || Options_Hard || '?' || User || '?' || Comment || '?' || Width || '?' || Height || '?' || Depth " +
+                        "FROM '" + table + "' " +
+                        "WHERE upper(Model) = @Model";
+                    cmd.CommandText = command;
+                    cmd.CommandType = CommandType.Text;
+                    cmd.Parameters.AddWithValue("@Model", model.ToUpper());
+                    // ExecuteScalar returns only the first column of the first row, so when
+                    // several rows match, only one device is read. With no match it returns null,
+                    // and the ToString call below throws.
+                    var MoN = cmd.ExecuteScalar();
+                    var stringForBreak = MoN.ToString();
+                    // This runs the same SELECT a second time and its result is not used.
+                    cmd.ExecuteNonQuery();
+                    char[] spearator = { '?' };
+                    // The indexes below rely on the column order in the SELECT above. For example,
+                    // index 5 is Power and index 13 is Depth.
+                    var GetValuesFromDataBase = stringForBreak.Split(spearator);
+
+                    result.Manufacturer = GetValuesFromDataBase[0];
+                    result.Model = GetValuesFromDataBase[1];
+                    result.Sysname = GetValuesFromDataBase[2];
+                    result.INs = GetValuesFromDataBase[3];
+                    result.OUTs = GetValuesFromDataBase[4];
+                    // Power is the only field parsed to a number, and text that does not parse
+                    // gives 0.
+                    result.Power = GetDouble(GetValuesFromDataBase[5], 0);
+                    result.SoftOptions = GetValuesFromDataBase[6];
+                    result.BlockForm = GetValuesFromDataBase[7];
+                    result.HardOptions = GetValuesFromDataBase[8];
+                    // FullName uses the caller's manufacturer and model arguments, while BlockName
+                    // uses the values read from the row, so the two can differ in case or
+                    // spelling.
+                    result.FullName = manufacturer + model + "_1";
+                    result.BlockName = result.Manufacturer + result.Model + "_1";
+                    result.User = GetValuesFromDataBase[9];
+                    result.Comment = GetValuesFromDataBase[10];
+                    result.Width = GetValuesFromDataBase[11];
+                    result.Height = GetValuesFromDataBase[12];
+                    result.Depth = GetValuesFromDataBase[13];
+                }
+                con.Close();
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The model argument is matched against OptName, not Model, and the manufacturer argument
+        /// is not used. When several rows match, the last one read wins. With no match, a blank
+        /// HardOption comes back.
+        /// </summary>
+        public static Additional.HardOption GetHardOption(string connection, string manufacturer, string model)
+        {
+            Additional.HardOption result = new HardOption();
+            using (SQLiteConnection con = new SQLiteConnection(connection))
+            {
+                con.Open();
+                using (SQLiteCommand cmd = con.CreateCommand())
+                {
+                    cmd.CommandText = "select * from Options_Hard WHERE upper(OptName) = @OptName";
+                    cmd.CommandType = CommandType.Text;
+                    cmd.Parameters.AddWithValue("@OptName", model.ToUpper());
+                    var NdC = cmd.ExecuteReader();
+                    while (NdC.Read())
+                    {
+                        result.Manufacturer = NdC["Manufacturer"].ToString();
+                        result.Model = NdC["Model"].ToString();
+                        result.INs = NdC["INs"].ToString();
+                        result.OUTs = NdC["OUTs"].ToString();
+                        result.Comment = NdC["Comment"].ToString();
+                        result.Power = NdC["Power"].ToString();
+                        result.OptName = NdC["OptName"].ToString();
+                    }
+                }
+                con.Close();
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Accepts either ',' or '.' as the decimal mark by turning commas into dots before parsing
+        /// with a '.' separator. For example, "1,5" becomes 1.5.
+        /// </summary>
+        public static double GetDouble(string value, double defaultValue)
+        {   
+            value = value.Replace(",", ".");
+            double result;
+            // The TryParse result is ignored, so a failed parse returns 0 rather than
+            // defaultValue.
+            double.TryParse(value, System.Globalization.NumberStyles.Any, new System.Globalization.NumberFormatInfo() { NumberDecimalSeparator = "." }, out result);
+            return result;
+        }
+
+        /// <summary>
+        /// The database file is addressOfBases\database.xml, opened as SQLite version 3 despite the
+        /// .xml extension.
+        /// </summary>
+        public static void RemoveDeviceFromTable(string addressOfBases, string database, string table, string model)
+        {
+            using (SQLiteConnection con = new SQLiteConnection("Data Source=" + addressOfBases + @"\" + database + ".xml;Version=3"))
+            {
+                con.Open();
+                using (SQLiteCommand cmd = con.CreateCommand())
+                {
+                    // The table name is pasted into the SQL inside quotes, while the model is
+                    // bound as a parameter. Unlike the lookups, this match is exact and
+                    // case-sensitive, so every row with that exact Model is deleted.
+                    cmd.CommandText = string.Format("DELETE FROM '{0}' WHERE Model=@Model", table);
+                    cmd.CommandType = CommandType.Text;
+                    cmd.Parameters.AddWithValue("@Model", model);
+                    cmd.ExecuteNonQuery();
+                }
+                con.Close();
+            }
+        }
+
+        //залить весь девайс, только без новых полей :(
+        public static void InsertDeviceToTable(string addressOfBases, string database, string table, Additional.Device dv)
+        {
+            using (SQLiteConnection con = new SQLiteConnection("Data Source=" + addressOfBases + @"\" + database + ".xml;Version=3"))
+            {
+                con.Open();
+                // Manufacturer and Model are each written twice, into Manufacturer/Manuf and
+                // Model/Mod, because the lookups read Manuf and Mod while filters use Model.
+                using (SQLiteCommand cmd = new SQLiteCommand("INSERT INTO '" + table + "' (Manufacturer, Model, Comment, Manuf, Mod, Sysname, INs, OUTs, Width, Height, Depth, Power, Options, Options_Hard) " +
+                    "VALUES " +
+                    "(@Manufacturer, @Model, @Comment, @Manuf, @Mod, @Sysname, @INs, @OUTs, @Width, @Height, @Depth, @Power, @Options, @Options_Hard)", con))
+                {
+                    cmd.Parameters.AddWithValue("@Manufacturer", dv.Manufacturer);
+                    cmd.Parameters.AddWithValue("@Model", dv.Model);
+                    cmd.Parameters.AddWithValue("@Comment", dv.Comment);
+                    cmd.Parameters.AddWithValue("@Manuf", dv.Manufacturer);
+                    cmd.Parameters.AddWithValue("@Mod", dv.Model);
+                    cmd.Parameters.AddWithValue("@Sysname", dv.Sysname);
+                    cmd.Parameters.AddWithValue("@INs", dv.INs);
+                    cmd.Parameters.AddWithValue("@OUTs", dv.OUTs);
+                    cmd.Parameters.AddWithValue("@Width", dv.Width);
+                    cmd.Parameters.AddWithValue("@Height", dv.Height);
+                    cmd.Parameters.AddWithValue("@Depth", dv.Depth);                        
+                    cmd.Parameters.AddWithValue("@Power", dv.Power);
+                    // Null option strings are stored as "No" instead of NULL. A NULL here would
+                    // make the concatenated SELECT in GetDeviceInfo return NULL.
+                    cmd.Parameters.AddWithValue("@Options", dv.SoftOptions ?? "No");
+                    cmd.Parameters.AddWithValue("@Options_Hard", dv.HardOptions ?? "No");                 
+                    cmd.ExecuteNonQuery();
+                }
+                con.Close();
+            }
+        }
+
+        /// <summary>
+        /// This overload never uses options and optionsHard, and it leaves Options and Options_Hard
+        /// unset in the new row.
+        /// </summary>
+        public static void InsertDeviceToTable(string addressOfBases, string database, string table, Additional.Device dv, string options, string optionsHard)
+        {
+            using (SQLiteConnection con = new SQLiteConnection("Data Source=" + addressOfBases + @"\" + database + ".xml;Version=3")) //Очень странный способ обращения к базе
+            {
+                con.Open();
+                using (SQLiteCommand cmd = con.CreateCommand())
+                {
+
+                    cmd.CommandText = string.Format("INSERT INTO '{0}' (Manufacturer,Model,Comment,Manuf,Mod,Sysname,INs,OUTs,Width,Height,Depth,Power) VALUES (@Manufacturer,@Model,@Comment,@Manuf,@Mod,@Sysname,@INs,@OUTs,@Width,@Height,@Depth,@Power)", table);
+                    cmd.CommandType = CommandType.Text;
+                    cmd.Parameters.AddWithValue("@Manufacturer", dv.Manufacturer);
+                    cmd.Parameters.AddWithValue("@Model", dv.Model);
+                    cmd.Parameters.AddWithValue("@Comment", dv.Comment);
+                    cmd.Parameters.AddWithValue("@Manuf", dv.Manufacturer);
+                    cmd.Parameters.AddWithValue("@Mod", dv.Model);
+                    cmd.Parameters.AddWithValue("@Sysname", dv.Sysname);
+                    cmd.Parameters.AddWithValue("@INs", dv.INs);
+                    cmd.Parameters.AddWithValue("@OUTs", dv.OUTs);
+                    cmd.Parameters.AddWithValue("@Width", dv.Width);
+                    cmd.Parameters.AddWithValue("@Height", dv.Height);
+                    cmd.Parameters.AddWithValue("@Depth", dv.Depth);
+                    cmd.Parameters.AddWithValue("@Power", dv.Power);
+                    cmd.ExecuteNonQuery();
+                }
+                con.Close();
+            }
+
+        }
+
+        /// <summary>
+        /// Runs the caller's SQL text as given and collects the whatToParse column of every row as
+        /// strings. DBNull becomes an empty string.
+        /// </summary>
+        public static List<string> ReturnList(string addressOfBases, string database, string command, string whatToParse)
+        {
+            List<string> result = new List<string>();
+
+            using (SQLiteConnection con = new SQLiteConnection("Data Source=" + addressOfBases + @"\" + database + ".xml;Version=3"))
+            {
+                con.Open();
+                using (SQLiteCommand cmd = con.CreateCommand())
+                {
+                    cmd.CommandText = command;
+                    cmd.CommandType = CommandType.Text;
+                    var sqlReader = cmd.ExecuteReader();
+                    while (sqlReader.Read())
+                    {
+                        result.Add((Convert.ToString(sqlReader[whatToParse])));
+                    }
+                    // The connection is closed before the reader is disposed. Every row has
+                    // already been read by this point.
+                    con.Close();
+                }
+
+                return result;
+            }
+        }
+
+        /// <summary>
+        /// Same as above, but addressOfFile is a full path to the database file. The Check flag
+        /// only tells the overloads apart.
+        /// </summary>
+        public static List<string> ReturnList(string addressOfFile, string command, string whatToParse, bool Check)
+        {
+            List<string> result = new List<string>();
+
+            using (SQLiteConnection con = new SQLiteConnection("Data Source=" + addressOfFile + ";Version=3"))
+            {
+                con.Open();
+                using (SQLiteCommand cmd = con.CreateCommand())
+                {
+                    cmd.CommandText = command;
+                    cmd.CommandType = CommandType.Text;
+                    var sqlReader = cmd.ExecuteReader();
+                    while (sqlReader.Read())
+                    {
+                        result.Add((Convert.ToString(sqlReader[whatToParse])));
+                    }
+                    con.Close();
+                }
+
+                return result;
+            }
+        }
+
+        public static bool CheckIfDeviceExistsInTable(string addressOfBases, string database, string table, string Device)
+        {
+            int result;
+            using (SQLiteConnection con = new SQLiteConnection("Data Source=" + addressOfBases + @"\" + database + ".xml;Version=3"))
+            {
+                con.Open();
+                using (SQLiteCommand cmd = con.CreateCommand())
+                {
+                    // COLLATE NOCASE makes this count case-insensitive, matching the lookup in
+                    // GetDeviceInfo.
+                    cmd.CommandText = String.Format("SELECT count(*) FROM '{0}' WHERE Model = @Model COLLATE NOCASE", table);
+                    cmd.CommandType = CommandType.Text;
+                    cmd.Parameters.AddWithValue("@Model", Device);
+                    result = Convert.ToInt32(cmd.ExecuteScalar());
+                    // Repeats the count query, and its result is not used.
+                    cmd.ExecuteNonQuery();
+                }
+                con.Close();
+                if (result > 0) return true;
+                else return false;
+            }
+        }
+
+        /// <summary>
+        /// Same as above, taking a complete connection string.
+        /// </summary>
+        public static List<string> ReturnList(string connection, string command, string whatToParse)
+        {
+            List<string> result = new List<string>();
+
+            using (SQLiteConnection con = new SQLiteConnection(connection))
+            {
+                con.Open();
+                using (SQLiteCommand cmd = con.CreateCommand())
+                {
+                    cmd.CommandText = command;
+                    cmd.CommandType = CommandType.Text;
+                    var sqlReader = cmd.ExecuteReader();
+                    while (sqlReader.Read())
+                    {
+                        result.Add((Convert.ToString(sqlReader[whatToParse])));
+                    }
+                    con.Close();
+                }
+
+                return result;
+            }
+        }
+
+        /// <summary>
+        /// Same behaviour as the other GetHardOption, with parameters in a different order. The
+        /// flag t only tells the overloads apart.
+        /// </summary>
+        public static HardOption GetHardOption(string manufacturer, string model, string connection, bool t)
+        {
+            Additional.HardOption result = new HardOption();
+            using (SQLiteConnection con = new SQLiteConnection(connection))
+            {
+                con.Open();
+                using (SQLiteCommand cmd = con.CreateCommand())
+                {
+                    cmd.CommandText = "select * from Options_Hard WHERE upper(OptName) = @OptName";
+                    cmd.CommandType = CommandType.Text;
+                    cmd.Parameters.AddWithValue("@OptName", model.ToUpper());
+                    var NdC = cmd.ExecuteReader();
+                    while (NdC.Read())
+                    {
+                        result.Manufacturer = NdC["Manufacturer"].ToString();
+                        result.Model = NdC["Model"].ToString();
+                        result.INs = NdC["INs"].ToString();
+                        result.OUTs = NdC["OUTs"].ToString();
+                        result.Comment = NdC["Comment"].ToString();
+                        result.Power = NdC["Power"].ToString();
+                        result.OptName = NdC["OptName"].ToString();
+                    }
+                }
+                con.Close();
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Runs the caller's SQL text. Every row it returns must have the seven Options_Hard
+        /// columns read below, or the indexer throws.
+        /// </summary>
+        public static List<HardOption> GetHardOptions(string connection, string command)
+        {
+            List<Additional.HardOption> result = new List<HardOption>();
+            using (SQLiteConnection con = new SQLiteConnection(connection))
+            {
+                con.Open();
+                using (SQLiteCommand cmd = con.CreateCommand())
+                {
+                    cmd.CommandText = command;
+                    cmd.CommandType = CommandType.Text;
+                    var NdC = cmd.ExecuteReader();
+                    while (NdC.Read())
+                    {
+                        HardOption r = new HardOption();
+                        r.Manufacturer = NdC["Manufacturer"].ToString();
+                        r.Model = NdC["Model"].ToString();
+                        r.INs = NdC["INs"].ToString();
+                        r.OUTs = NdC["OUTs"].ToString();
+                        r.Comment = NdC["Comment"].ToString();
+                        r.Power = NdC["Power"].ToString();
+                        r.OptName = NdC["OptName"].ToString();
+                        result.Add(r);
+                    }
+                }
+                con.Close();
+            }
+
+            return result;
+        }
+
+        public static void CreateHardOption(string connection, HardOption ho)
+        {
+            using (SQLiteConnection con = new SQLiteConnection(connection))
+            {
+                con.Open();
+                using (SQLiteCommand cmd = con.CreateCommand())
+                {
+                    // Parameters are bound once, before the try, so the retry in the catch reuses
+                    // them.
+                    cmd.Parameters.AddWithValue("@Manufacturer", ho.Manufacturer);
+                    cmd.Parameters.AddWithValue("@Model", ho.Model);
+                    cmd.Parameters.AddWithValue("@Comment", ho.Comment);
+                    cmd.Parameters.AddWithValue("@Manuf", ho.Manufacturer);
+                    cmd.Parameters.AddWithValue("@Mod", ho.Model);
+                    cmd.Parameters.AddWithValue("@OptName", ho.OptName);
+                    cmd.Parameters.AddWithValue("@INs", ho.INs);
+                    cmd.Parameters.AddWithValue("@OUTs", ho.OUTs);
+                    cmd.Parameters.AddWithValue("@Power", ho.Power);
+                    try
+                    {
+
+                        // The first attempt names the column "Heigth". If that insert fails for
+                        // any reason, the catch repeats it with "Height", so it works against
+                        // tables spelled either way. A failure in the second attempt is not
+                        // caught.
+                        cmd.CommandText = "INSERT INTO Options_Hard (Manufacturer,Model,Comment,Manuf,Mod,OptName,INs,OUTs,Width,Heigth,Depth,Power,Counter_Options) VALUES (@Manufacturer,@Model,@Comment,@Manuf,@Mod,@OptName,@INs,@OUTs,'0','0','0',@Power,'No')";
+                        cmd.CommandType = CommandType.Text;
+                        cmd.ExecuteNonQuery();
+                    }
+                    catch
+                    {
+                        cmd.CommandText = "INSERT INTO Options_Hard (Manufacturer,Model,Comment,Manuf,Mod,OptName,INs,OUTs,Width,Height,Depth,Power,Counter_Options) VALUES (@Manufacturer,@Model,@Comment,@Manuf,@Mod,@OptName,@INs,@OUTs,'0','0','0',@Power,'No')";
+                        cmd.CommandType = CommandType.Text;
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+                con.Close();
+            }
+        }
+
+        /// <summary>
+        /// The model argument is matched against OptName, case-insensitively, and manufacturer is
+        /// not used. The last matching row wins, and with no match a blank SoftOption comes back.
+        /// </summary>
+        public static SoftOption GetSoftOption(string manufacturer, string model, string connection)
+        {
+            Classes.SoftOption result = new Classes.SoftOption();
+            using (SQLiteConnection con = new SQLiteConnection(connection))
+            {
+                con.Open();
+                using (SQLiteCommand cmd = con.CreateCommand())
+                {
+                    cmd.CommandText = "select * from Options WHERE upper(OptName) = @OptName";
+                    cmd.CommandType = CommandType.Text;
+                    cmd.Parameters.AddWithValue("@OptName", model.ToUpper());
+                    var NdC = cmd.ExecuteReader();
+                    while (NdC.Read())
+                    {
+                        result.Manufacturer = NdC["Manufacturer"].ToString();
+                        result.Model = NdC["Model"].ToString();
+                        result.Comment = NdC["Comment"].ToString();
+                        result.OptName = NdC["OptName"].ToString();
+                    }
+                }
+                con.Close();
+            }
+
+            return result;
+        }
+
+        public static List<SoftOption> GetSoftOptions(string connection, string command)
+        {
+            List<SoftOption> result = new List<SoftOption>();
+            using (SQLiteConnection con = new SQLiteConnection(connection))
+            {
+                con.Open();
+                using (SQLiteCommand cmd = con.CreateCommand())
+                {
+                    cmd.CommandText = command;
+                    cmd.CommandType = CommandType.Text;
+                    var NdC = cmd.ExecuteReader();
+                    while (NdC.Read())
+                    {
+                        SoftOption r = new SoftOption();
+                        r.Manufacturer = NdC["Manufacturer"].ToString();
+                        r.Model = NdC["Model"].ToString();
+                        r.Comment = NdC["Comment"].ToString();
+                        r.OptName = NdC["OptName"].ToString();
+                        result.Add(r);
+                    }
+                }
+                con.Close();
+            }
+
+            return result;
+        }
+
+        public static void CreateSoftOption(string connection, Classes.SoftOption ho)
+        {
+            using (SQLiteConnection con = new SQLiteConnection(connection))
+            {
+                con.Open();
+                using (SQLiteCommand cmd = con.CreateCommand())
+                {
+                    // The table name is fixed to Options. Counter_Options always starts as "No".
+                    cmd.CommandText = string.Format("INSERT INTO '{0}' (Manufacturer, Model, OptName, Comment, Counter_Options) VALUES (@Manufacturer,@Model,@OptName,@Comment,'No')", "Options");
+                    cmd.CommandType = CommandType.Text;
+                    cmd.Parameters.AddWithValue("@Manufacturer", ho.Manufacturer);
+                    cmd.Parameters.AddWithValue("@Model", ho.Model);
+                    cmd.Parameters.AddWithValue("@OptName", ho.OptName);
+                    cmd.Parameters.AddWithValue("@Comment", ho.Comment);
+                    cmd.ExecuteNonQuery();
+                }
+                con.Close();
+            }
+        }
+    }
+}

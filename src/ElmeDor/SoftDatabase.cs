@@ -1,0 +1,364 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SQLite;
+
+using ZenvaVan;
+using ElmeDor.Classes;
+
+namespace ElmeDor
+{
+    /// <summary>
+    /// Every method opens and closes its own connection per call, so no state is shared between
+    /// calls.
+    /// </summary>
+    public static class SoftDatabase
+    {
+        /// <summary>
+        /// Any failure, including a bad connection string or SQL error, is swallowed; the caller
+        /// cannot tell whether the statement ran.
+        /// </summary>
+        public static void RunQuery(string connection, string command)
+        {
+            try
+            {
+                using (SQLiteConnection CN = new SQLiteConnection(connection))
+                {
+                    CN.Open();
+
+                    using (SQLiteCommand CM = CN.CreateCommand())
+                    {
+                        CM.CommandText = command;
+                        CM.CommandType = CommandType.Text;
+
+                        CM.ExecuteNonQuery();
+                    }
+
+                    CN.Close();
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Returns the first column of the first row as text, or an empty string when the query
+        /// yields no row or fails during execution.
+        /// </summary>
+        public static string ReturnValue(string connection, string command)
+        {
+            string ret;
+            using (SQLiteConnection CN = new SQLiteConnection(connection))
+            {
+                // Opening the connection sits outside the try, so a connection failure propagates
+                // to the caller, unlike the query failure below.
+                CN.Open();
+
+                using (SQLiteCommand CM = CN.CreateCommand())
+                {
+                    CM.CommandText = command;
+                    CM.CommandType = CommandType.Text;
+
+                    try
+                    {
+                        // ExecuteScalar gives null when there is no row, and the ToString on it
+                        // throws, which the catch turns into an empty string.
+                        ret = CM.ExecuteScalar().ToString();
+                    }
+                    catch (Exception)
+                    {
+                        ret = "";
+                    }
+                }
+
+                CN.Close();
+            }
+
+            return ret;
+        }
+
+        private static string ReturnValue(string connection, string command, string id)
+        {
+            string ret;
+            using (SQLiteConnection CN = new SQLiteConnection(connection))
+            {
+                CN.Open();
+
+                using (SQLiteCommand CM = CN.CreateCommand())
+                {
+                    CM.CommandText = command;
+                    CM.CommandType = CommandType.Text;
+                    CM.Parameters.AddWithValue("@id", id);
+
+                    try
+                    {
+                        ret = CM.ExecuteScalar().ToString();
+                    }
+                    catch (Exception)
+                    {
+                        ret = "";
+                    }
+                }
+
+                CN.Close();
+            }
+
+            return ret;
+        }
+
+        /// <summary>
+        /// Returns one string per row, taken from the column named by whatToParse; on any failure
+        /// the rows read so far are returned, so a partial list looks like a complete one.
+        /// </summary>
+        public static List<string> ReturnList(string connection, string command, string whatToParse)
+        {
+            List<string> ret = new List<string>();
+
+            try
+            {
+                using (SQLiteConnection CN = new SQLiteConnection(connection))
+                {
+                    CN.Open();
+
+                    using (SQLiteCommand CM = CN.CreateCommand())
+                    {
+                        CM.CommandText = command;
+                        CM.CommandType = CommandType.Text;
+                        // The reader is not disposed here; it is released when the connection
+                        // closes.
+                        SQLiteDataReader RD = CM.ExecuteReader();
+
+                        while (RD.Read())
+                        {
+                            // Convert.ToString turns a DBNull value into an empty string rather
+                            // than throwing.
+                            ret.Add(Convert.ToString(RD[whatToParse]));
+                        }
+                    }
+
+                    CN.Close();
+                }
+
+                return ret;
+            }
+            catch (Exception)
+            {
+                return ret;
+            }
+        }
+
+        /// <summary>
+        /// Expects columns manufacturer, model, value and parameter; a missing column throws and
+        /// ends the loop, returning only the rows already added.
+        /// </summary>
+        public static List<Parameter> ReturnParameters(string connection, string command)
+        {
+            List<Parameter> ret = new List<Parameter>();
+
+            try
+            {
+                using (SQLiteConnection CN = new SQLiteConnection(connection))
+                {
+                    CN.Open();
+
+                    using (SQLiteCommand CM = CN.CreateCommand())
+                    {
+                        CM.CommandText = command;
+                        CM.CommandType = CommandType.Text;
+                        SQLiteDataReader RD = CM.ExecuteReader();
+
+                        while (RD.Read())
+                        {
+                            Parameter p = new Parameter();
+                            p.Manufacturer = RD["manufacturer"].ToString();
+                            p.Model = RD["model"].ToString();
+                            p.Value = RD["value"].ToString();
+                            // Each row opens a second connection to look up the parameter name by
+                            // id, so N rows cost N extra queries; an unknown id yields an empty
+                            // name.
+                            p.ParameterForeign = ReturnValue(connection, "SELECT parameter FROM Parameters WHERE id=@id", RD["parameter"].ToString());
+                            ret.Add(p);
+                        }
+                    }
+
+                    CN.Close();
+                }
+
+                return ret;
+            }
+            catch (Exception)
+            {
+                return ret;
+            }
+        }
+
+        /// <summary>
+        /// Expects columns manufacturer1, model1, manufacturer2 and model2; rows read before any
+        /// failure are still returned.
+        /// </summary>
+        public static List<Analog> ReturnAnalogs(string connection, string command)
+        {
+            List<Analog> ret = new List<Analog>();
+
+            try
+            {
+                using (SQLiteConnection CN = new SQLiteConnection(connection))
+                {
+                    CN.Open();
+
+                    using (SQLiteCommand CM = CN.CreateCommand())
+                    {
+                        CM.CommandText = command;
+                        CM.CommandType = CommandType.Text;
+                        SQLiteDataReader RD = CM.ExecuteReader();
+
+                        while (RD.Read())
+                        {
+                            Analog a = new Analog();
+                            a.Manufacturer1 = RD["manufacturer1"].ToString();
+                            a.Model1 = RD["model1"].ToString();
+                            a.Manufacturer2 = RD["manufacturer2"].ToString();
+                            a.Model2 = RD["model2"].ToString();
+                            ret.Add(a);
+                        }
+                    }
+
+                    CN.Close();
+                }
+
+                return ret;
+            }
+            catch (Exception)
+            {
+                return ret;
+            }
+        }
+
+        /// <summary>
+        /// Expects columns id, kit_title and kit_version; all values, including the id, are kept as
+        /// strings.
+        /// </summary>
+        public static List<Kit> ReturnKits(string connection, string command)
+        {
+            List<Kit> ret = new List<Kit>();
+
+            try
+            {
+                using (SQLiteConnection CN = new SQLiteConnection(connection))
+                {
+                    CN.Open();
+
+                    using (SQLiteCommand CM = CN.CreateCommand())
+                    {
+                        CM.CommandText = command;
+                        CM.CommandType = CommandType.Text;
+                        SQLiteDataReader RD = CM.ExecuteReader();
+
+                        while (RD.Read())
+                        {
+                            Kit k = new Kit();
+                            k.ID = RD["id"].ToString();
+                            k.KitTitle = RD["kit_title"].ToString();
+                            k.KitVersion = RD["kit_version"].ToString();
+                            ret.Add(k);
+                        }
+                    }
+
+                    CN.Close();
+                }
+
+                return ret;
+            }
+            catch (Exception)
+            {
+                return ret;
+            }
+        }
+
+        /// <summary>
+        /// Expects columns id, kit_id, manufacturer, model and quantity; quantity stays a string,
+        /// so no numeric check is made here.
+        /// </summary>
+        public static List<KitDevice> ReturnKitsDevices(string connection, string command)
+        {
+            List<KitDevice> ret = new List<KitDevice>();
+
+            try
+            {
+                using (SQLiteConnection CN = new SQLiteConnection(connection))
+                {
+                    CN.Open();
+
+                    using (SQLiteCommand CM = CN.CreateCommand())
+                    {
+                        CM.CommandText = command;
+                        CM.CommandType = CommandType.Text;
+                        SQLiteDataReader RD = CM.ExecuteReader();
+
+                        while (RD.Read())
+                        {
+                            KitDevice kd = new KitDevice();
+                            kd.ID = RD["id"].ToString();
+                            kd.KitID = RD["kit_id"].ToString();
+                            kd.Manufacturer = RD["manufacturer"].ToString();
+                            kd.Model = RD["model"].ToString();
+                            kd.Quantity = RD["quantity"].ToString();
+                            ret.Add(kd);
+                        }
+                    }
+
+                    CN.Close();
+                }
+
+                return ret;
+            }
+            catch (Exception)
+            {
+                return ret;
+            }
+        }
+
+        /// <summary>
+        /// Expects columns id, kit_id, description and quantity; on failure the partial list is
+        /// returned without any error signal.
+        /// </summary>
+        public static List<KitAdditional> ReturnKitsAdditional(string connection, string command)
+        {
+            List<KitAdditional> ret = new List<KitAdditional>();
+
+            try
+            {
+                using (SQLiteConnection CN = new SQLiteConnection(connection))
+                {
+                    CN.Open();
+
+                    using (SQLiteCommand CM = CN.CreateCommand())
+                    {
+                        CM.CommandText = command;
+                        CM.CommandType = CommandType.Text;
+                        SQLiteDataReader RD = CM.ExecuteReader();
+
+                        while (RD.Read())
+                        {
+                            KitAdditional ka = new KitAdditional();
+                            ka.ID = RD["id"].ToString();
+                            ka.KitID = RD["kit_id"].ToString();
+                            ka.Description = RD["description"].ToString();
+                            ka.Quantity = RD["quantity"].ToString();
+                            ret.Add(ka);
+                        }
+                    }
+
+                    CN.Close();
+                }
+
+                return ret;
+            }
+            catch (Exception)
+            {
+                return ret;
+            }
+        }
+    }
+}
