@@ -1,4 +1,4 @@
-using ElmeDor.Class;
+using ElmeDor.Additional;
 using ElmeDor.Layers;
 using ElmeDor.UserControls;
 using System;

@@ -13,6 +13,7 @@ using System.Windows.Controls;
 
 namespace ElmeDor.Analogs.GUI
 {
+    using Settings = ElmeDor.Properties.Settings;
     /// <summary>
     /// Логика взаимодействия для AddAnalog.xaml
     /// </summary>

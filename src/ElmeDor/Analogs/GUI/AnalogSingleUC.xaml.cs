@@ -10,6 +10,7 @@ using System.Windows.Controls;
 
 namespace ElmeDor.Analogs.GUI
 {
+    using Settings = ElmeDor.Properties.Settings;
     /// <summary>
     /// Логика взаимодействия для AnalogSingleUC.xaml
     /// </summary>

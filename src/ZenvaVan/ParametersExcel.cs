@@ -1,0 +1,124 @@
+using ElmeDor;
+using Microsoft.Win32;
+using SpreadsheetLight;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.Linq;
+using System.Windows;
+
+namespace ZenvaVan
+{
+    /// <summary>
+    /// The parameter table of Parameters.sqlite3 as a workbook: the columns Manufacturer, Model, then one a
+    /// parameter name; one row a manufacturer and model with values.
+    /// </summary>
+    public static class ParametersMethod
+    {
+        public static void ExportParameters(string addressOfBases)
+        {
+            SaveFileDialog sfd = new SaveFileDialog();
+            sfd.Filter = "Excel file (*.xlsx)|*.xlsx";
+            if (sfd.ShowDialog() == true)
+            {
+                ExportParameters(addressOfBases, sfd.FileName);
+                MessageBox.Show("File successfully saved to " + sfd.FileName);
+            }
+        }
+
+        public static void ExportParameters(string addressOfBases, string filePath)
+        {
+            string connection = "Data Source=" + addressOfBases + "\\Parameters.sqlite3";
+            List<string> parameters = SoftDatabase.ReturnList(connection, "SELECT * FROM Parameters", "parameter");
+            List<Parameter> values = SoftDatabase.ReturnParameters(connection, "SELECT * FROM Devices");
+            using (SLDocument sl = new SLDocument())
+            {
+                sl.SetCellValue(1, 1, "Manufacturer");
+                sl.SetCellValue(1, 2, "Model");
+                for (int i = 0; i < parameters.Count; i++)
+                {
+                    sl.SetCellValue(1, i + 3, parameters[i]);
+                }
+                int row = 2;
+                foreach (var device in values.GroupBy(x => new { x.Manufacturer, x.Model }))
+                {
+                    sl.SetCellValue(row, 1, device.Key.Manufacturer);
+                    sl.SetCellValue(row, 2, device.Key.Model);
+                    foreach (Parameter value in device.Where(x => parameters.Contains(x.ParameterForeign)))
+                    {
+                        sl.SetCellValue(row, parameters.IndexOf(value.ParameterForeign) + 3, value.Value);
+                    }
+                    row++;
+                }
+                sl.AutoFitColumn(1, parameters.Count + 2);
+                sl.SaveAs(filePath);
+            }
+        }
+    }
+
+    public static class ParametersExcel
+    {
+        public static void ImportExcelWithParameters(string addressOfBases)
+        {
+            OpenFileDialog ofd = new OpenFileDialog();
+            ofd.Filter = "Excel documents (.xlsx)|*.xlsx";
+            if (ofd.ShowDialog() == true)
+            {
+                ImportExcelWithParameters(addressOfBases, ofd.FileName);
+                MessageBox.Show("Parameters imported from " + ofd.FileName);
+            }
+        }
+
+        /// <summary>
+        /// Replaces the parameter names and values of Parameters.sqlite3 with those of the workbook's first sheet.
+        /// </summary>
+        public static void ImportExcelWithParameters(string addressOfBases, string filePath)
+        {
+            SLDocument sl = new SLDocument(filePath);
+            int endRow = sl.GetWorksheetStatistics().EndRowIndex;
+            List<string> parameters = new List<string>();
+            for (int column = 3; sl.GetCellValueAsString(1, column) != ""; column++)
+            {
+                parameters.Add(sl.GetCellValueAsString(1, column));
+            }
+            SoftDatabase.RunQuery("Data Source=" + addressOfBases + "\\Parameters.sqlite3", "CREATE TABLE IF NOT EXISTS Parameters ( id INTEGER PRIMARY KEY AUTOINCREMENT, parameter VARCHAR(200))");
+            SoftDatabase.RunQuery("Data Source=" + addressOfBases + "\\Parameters.sqlite3", "CREATE TABLE IF NOT EXISTS Devices ( id INTEGER PRIMARY KEY AUTOINCREMENT, manufacturer STRING, model STRING, value STRING, parameter INTEGER, FOREIGN KEY(parameter) REFERENCES Parameters(id))");
+            using (SQLiteConnection con = new SQLiteConnection("Data Source=" + addressOfBases + "\\Parameters.sqlite3"))
+            {
+                con.Open();
+                using (SQLiteTransaction transaction = con.BeginTransaction())
+                using (SQLiteCommand cmd = con.CreateCommand())
+                {
+                    cmd.CommandText = "DELETE FROM Devices; DELETE FROM Parameters;";
+                    cmd.ExecuteNonQuery();
+                    List<long> ids = new List<long>();
+                    cmd.CommandText = "INSERT INTO Parameters (parameter) VALUES (@parameter); SELECT last_insert_rowid();";
+                    foreach (string parameter in parameters)
+                    {
+                        cmd.Parameters.Clear();
+                        cmd.Parameters.AddWithValue("@parameter", parameter);
+                        ids.Add((long)cmd.ExecuteScalar());
+                    }
+                    cmd.CommandText = "INSERT INTO Devices (manufacturer, model, value, parameter) VALUES (@manufacturer, @model, @value, @parameter)";
+                    for (int row = 2; row <= endRow; row++)
+                    {
+                        for (int i = 0; i < parameters.Count; i++)
+                        {
+                            string value = sl.GetCellValueAsString(row, i + 3);
+                            if (value == "")
+                            {
+                                continue;
+                            }
+                            cmd.Parameters.Clear();
+                            cmd.Parameters.AddWithValue("@manufacturer", sl.GetCellValueAsString(row, 1));
+                            cmd.Parameters.AddWithValue("@model", sl.GetCellValueAsString(row, 2));
+                            cmd.Parameters.AddWithValue("@value", value);
+                            cmd.Parameters.AddWithValue("@parameter", ids[i]);
+                            cmd.ExecuteNonQuery();
+                        }
+                    }
+                    transaction.Commit();
+                }
+            }
+        }
+    }
+}
