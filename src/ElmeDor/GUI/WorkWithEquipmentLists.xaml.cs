@@ -703,7 +703,8 @@ namespace ElmeDor.GUI
 
         private void KitsBTN_Click(object sender, RoutedEventArgs e)
         {
-
+            ElmeDor.Kits.GUI.Kits kits = new ElmeDor.Kits.GUI.Kits();
+            kits.ShowDialog();
         }
 
         private void KitsDataGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
