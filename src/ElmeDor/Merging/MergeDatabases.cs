@@ -200,15 +200,6 @@ namespace ElmeDor.Merging
             string connectStringUpdate = string.Format($@"Data Source=" + Path.GetDirectoryName(fullPath) + $@"\{fileName}.xml;Version=3");
             string connectStringSave = string.Format($@"Data Source={addressOfBases}\{fileName}.xml;Version=3");
 
-            string qHard = string.Format($@"select * from Options_Hard");
-            // Options are read from both files before the missing-file check, so both fileName.xml
-            // files must already be readable at this point.
-            var savedHardOptions = SQLiteMethods.GetHardOptions(connectStringUpdate, qHard);
-            string qSoft = string.Format($@"select * from Options");
-            var savedSoftOptions = SQLiteMethods.GetSoftOptions(connectStringUpdate, qSoft);
-            var hardOptions = SQLiteMethods.GetHardOptions(connectStringSave, qHard);
-            var softOptions = SQLiteMethods.GetSoftOptions(connectStringSave, qSoft);
-
             //Если файла с таким имененем нет, добавляем полностью этот файл
             if (!names.Contains(fileName))
             {
@@ -216,6 +207,15 @@ namespace ElmeDor.Merging
                 MessageBox.Show($"There was not a database {fileName}, so the file was just imported");
                 return;
             }
+
+            string qHard = string.Format($@"select * from Options_Hard");
+            // Options are read from both files after the missing-file check, so both fileName.xml
+            // files exist at this point.
+            var savedHardOptions = SQLiteMethods.GetHardOptions(connectStringUpdate, qHard);
+            string qSoft = string.Format($@"select * from Options");
+            var savedSoftOptions = SQLiteMethods.GetSoftOptions(connectStringUpdate, qSoft);
+            var hardOptions = SQLiteMethods.GetHardOptions(connectStringSave, qHard);
+            var softOptions = SQLiteMethods.GetSoftOptions(connectStringSave, qSoft);
             string cutPath = Path.Combine(addressOfBases, fileName + ".xml");
             string fullPathModified = fullPath;
 
