@@ -9,7 +9,7 @@ namespace ElmeDor.Tests
     public class LicenceTests
     {
         [Fact]
-        public void StoredLicencesAreLoadedAndTheirKeysRefused()
+        public async System.Threading.Tasks.Task StoredLicencesAreLoadedAndTheirKeysRefused()
         {
             using (TestFolder folder = new TestFolder())
             {
@@ -20,12 +20,12 @@ namespace ElmeDor.Tests
                 StoredLicense licence = Assert.Single(LicenseCheck.LoadStoredLicenses());
 
                 Assert.Equal(new[] { "Premium", "AAAA-BBBB-CCCC", Path.Combine(folder.Path, "premium.lic") }, new[] { licence.Product, licence.Key, licence.FilePath });
-                Assert.False(LicenseCheck.CheckLicenseAsync(licence.Key).GetAwaiter().GetResult());
+                Assert.False(await LicenseCheck.CheckLicenseAsync(licence.Key));
             }
         }
 
         [Fact]
-        public void TheCacheKeepsALicencesLastCheck()
+        public void TheCacheKeepsALicencesLastCheckAndTrustsNoHandMadeFile()
         {
             using (TestFolder folder = new TestFolder())
             {
@@ -37,6 +37,8 @@ namespace ElmeDor.Tests
                 LicenseCache.Save(new CachedLicenseInfo { LastCheck = lastCheck }, name);
 
                 Assert.Equal(lastCheck, LicenseCache.Load(name).LastCheck);
+                File.WriteAllText(Path.Combine(folder.Path, name), DateTime.Now.ToString("o"));
+                Assert.ThrowsAny<Exception>(() => LicenseCache.Load(name));
             }
         }
     }

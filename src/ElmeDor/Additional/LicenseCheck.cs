@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using System.Threading.Tasks;
 
 namespace ElmeDor.Additional
@@ -41,7 +43,10 @@ namespace ElmeDor.Additional
         public DateTime LastCheck { get; set; }
     }
 
-    /// <summary>The time of a licence's last good check, a small file a licence in the cache folder.</summary>
+    /// <summary>
+    /// The time of a licence's last good check, a small file a licence in the cache folder, readable only by the
+    /// user that wrote it, so that no file made by hand passes for a good check.
+    /// </summary>
     public static class LicenseCache
     {
         public static string _cacheFolderPath = Path.Combine(Path.GetTempPath(), "LicenseCache");
@@ -63,13 +68,15 @@ namespace ElmeDor.Additional
             {
                 return null;
             }
-            return new CachedLicenseInfo { LastCheck = DateTime.Parse(File.ReadAllText(file).Trim(), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind) };
+            string lastCheck = Encoding.UTF8.GetString(ProtectedData.Unprotect(File.ReadAllBytes(file), null, DataProtectionScope.CurrentUser));
+            return new CachedLicenseInfo { LastCheck = DateTime.Parse(lastCheck, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind) };
         }
 
         public static void Save(CachedLicenseInfo info, string fileName)
         {
             Directory.CreateDirectory(_cacheFolderPath);
-            File.WriteAllText(Path.Combine(_cacheFolderPath, fileName), info.LastCheck.ToString("o", CultureInfo.InvariantCulture));
+            byte[] lastCheck = Encoding.UTF8.GetBytes(info.LastCheck.ToString("o", CultureInfo.InvariantCulture));
+            File.WriteAllBytes(Path.Combine(_cacheFolderPath, fileName), ProtectedData.Protect(lastCheck, null, DataProtectionScope.CurrentUser));
         }
     }
 }
