@@ -1,4 +1,4 @@
-// Replacement for DotNetKit.Wpf.AutoCompleteComboBox (not served here): an editable WPF ComboBox.
+// Replacement for DotNetKit.Wpf.AutoCompleteComboBox (not served here): an editable WPF ComboBox, whose text search completes what is typed.
 using System.Windows.Controls;
 
 namespace DotNetKit.Windows.Controls
@@ -8,7 +8,6 @@ namespace DotNetKit.Windows.Controls
         public AutoCompleteComboBox()
         {
             IsEditable = true;
-            IsTextSearchEnabled = true;
         }
     }
 }
