@@ -43,9 +43,13 @@ namespace ZenvaVan
                 {
                     sl.SetCellValue(row, 1, device.Key.Manufacturer);
                     sl.SetCellValue(row, 2, device.Key.Model);
-                    foreach (Parameter value in device.Where(x => parameters.Contains(x.ParameterForeign)))
+                    foreach (Parameter value in device)
                     {
-                        sl.SetCellValue(row, parameters.IndexOf(value.ParameterForeign) + 3, value.Value);
+                        int index = parameters.IndexOf(value.ParameterForeign);
+                        if (index >= 0)
+                        {
+                            sl.SetCellValue(row, index + 3, value.Value);
+                        }
                     }
                     row++;
                 }
@@ -80,9 +84,10 @@ namespace ZenvaVan
             {
                 parameters.Add(sl.GetCellValueAsString(1, column));
             }
-            SoftDatabase.RunQuery("Data Source=" + addressOfBases + "\\Parameters.sqlite3", "CREATE TABLE IF NOT EXISTS Parameters ( id INTEGER PRIMARY KEY AUTOINCREMENT, parameter VARCHAR(200))");
-            SoftDatabase.RunQuery("Data Source=" + addressOfBases + "\\Parameters.sqlite3", "CREATE TABLE IF NOT EXISTS Devices ( id INTEGER PRIMARY KEY AUTOINCREMENT, manufacturer STRING, model STRING, value STRING, parameter INTEGER, FOREIGN KEY(parameter) REFERENCES Parameters(id))");
-            using (SQLiteConnection con = new SQLiteConnection("Data Source=" + addressOfBases + "\\Parameters.sqlite3"))
+            string connection = "Data Source=" + addressOfBases + "\\Parameters.sqlite3";
+            SoftDatabase.RunQuery(connection, "CREATE TABLE IF NOT EXISTS Parameters ( id INTEGER PRIMARY KEY AUTOINCREMENT, parameter VARCHAR(200))");
+            SoftDatabase.RunQuery(connection, "CREATE TABLE IF NOT EXISTS Devices ( id INTEGER PRIMARY KEY AUTOINCREMENT, manufacturer STRING, model STRING, value STRING, parameter INTEGER, FOREIGN KEY(parameter) REFERENCES Parameters(id))");
+            using (SQLiteConnection con = new SQLiteConnection(connection))
             {
                 con.Open();
                 using (SQLiteTransaction transaction = con.BeginTransaction())
