@@ -38,12 +38,20 @@ namespace ElmeDor.Additional
                     ConnectorY = result.Count * 30
                 };
                 connector.IsEmpty = connector.Layer == "Analog Audio" && connector.Quantity == "1" && connector.ConnectorInfo == "SPACE" && connector.Description == "SPACE";
-                if (layers.Count == 0 || layers.Contains(connector.Layer))
+                if (IsOfLayers(connector, layers))
                 {
                     result.Add(connector);
                 }
             }
             return result;
+        }
+
+        /// <summary>
+        /// Whether the row is of one of the given layers; no layers given means all.
+        /// </summary>
+        internal static bool IsOfLayers(Connector connector, List<string> layers)
+        {
+            return layers.Count == 0 || layers.Contains(connector.Layer);
         }
 
         /// <summary>
@@ -66,8 +74,8 @@ namespace ElmeDor.Additional
         /// </summary>
         public static void CanvasDraw(Device device, List<Connector> ins, List<Connector> outs, Canvas canvas, List<string> layers)
         {
-            List<Connector> shownIns = ins.Where(x => layers.Count == 0 || layers.Contains(x.Layer)).ToList();
-            List<Connector> shownOuts = outs.Where(x => layers.Count == 0 || layers.Contains(x.Layer)).ToList();
+            List<Connector> shownIns = ins.Where(x => BlockCalculations.IsOfLayers(x, layers)).ToList();
+            List<Connector> shownOuts = outs.Where(x => BlockCalculations.IsOfLayers(x, layers)).ToList();
             new ZenvaVan.CanvasDraw(BlockCalculations.GetConnectorsStringFromList(shownIns), BlockCalculations.GetConnectorsStringFromList(shownOuts),
                 canvas, device.Sysname, device.Manufacturer, device.Model, device.Power.ToString());
         }
