@@ -156,9 +156,8 @@ namespace ZenvaVan
                 string temps = words[temp_ints];
                 string[] temp_words = temps.Split(':');
                 Layer_INs = temp_words[0];
-                // If "No" appears anywhere in the whole string, the method returns before adding
-                // anything, so the block gets no inputs.
-                if (INs.Contains("No")) return;
+                // "No" is the stored "none": the block gets no inputs.
+                if (INs == "No") return;
                 Inputs(temp_words);
                 temp_ints += 1;
             }
@@ -200,9 +199,8 @@ namespace ZenvaVan
                 string temps = words[temp_ints];
                 string[] temp_words = temps.Split(':');
                 Layer_OUTs = temp_words[0];
-                // Same rule as for inputs: any "No" in the string leaves the block with no
-                // outputs.
-                if (OUTs.Contains("No")) return;
+                // Same rule as for inputs: "No" leaves the block with no outputs.
+                if (OUTs == "No") return;
                 Outputs(temp_words);
                 temp_ints += 1;
             }

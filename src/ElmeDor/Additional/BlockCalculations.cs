@@ -74,10 +74,24 @@ namespace ElmeDor.Additional
         /// </summary>
         public static void CanvasDraw(Device device, List<Connector> ins, List<Connector> outs, Canvas canvas, List<string> layers)
         {
-            List<Connector> shownIns = ins.Where(x => BlockCalculations.IsOfLayers(x, layers)).ToList();
-            List<Connector> shownOuts = outs.Where(x => BlockCalculations.IsOfLayers(x, layers)).ToList();
-            new ZenvaVan.CanvasDraw(BlockCalculations.GetConnectorsStringFromList(shownIns), BlockCalculations.GetConnectorsStringFromList(shownOuts),
+            new ZenvaVan.CanvasDraw(DrawnText(ins, layers), DrawnText(outs, layers),
                 canvas, device.Sysname, device.Manufacturer, device.Model, device.Power.ToString());
+        }
+
+        /// <summary>
+        /// The text the block is drawn from: a quantity range "a-b" is drawn as its b-a+1 pins.
+        /// </summary>
+        private static string DrawnText(List<Connector> connectors, List<string> layers)
+        {
+            return BlockCalculations.GetConnectorsStringFromList(connectors.Where(x => BlockCalculations.IsOfLayers(x, layers))
+                .Select(x => new Connector { Layer = x.Layer, Quantity = PinCount(x.Quantity), ConnectorInfo = x.ConnectorInfo, Description = x.Description, Visible = x.Visible })
+                .ToList());
+        }
+
+        private static string PinCount(string quantity)
+        {
+            string[] range = quantity.Split('-');
+            return range.Length == 2 ? (int.Parse(range[1]) - int.Parse(range[0]) + 1).ToString() : quantity;
         }
     }
 }
