@@ -721,16 +721,5 @@ namespace ElmeDor
             AddUCtoCanvas(Canvas_OUT);
         }
         #endregion
-
-        /// <summary>
-        /// This reads the top offset of the input-canvas child at index. The index must be within
-        /// Children. An element whose top was never set returns NaN.
-        /// </summary>
-        public double GetTopOnIndexHO(int index)
-        {
-            var uiElement = Canvas_IN.Children[index];
-            var value = Canvas.GetTop(uiElement);
-            return value;
-        }
     }
 }

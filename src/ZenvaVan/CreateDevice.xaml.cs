@@ -788,14 +788,6 @@ namespace ZenvaVan
         {
         }
 
-        public double GetTopOnIndex(int index)
-        {
-            var control_to_move = Canvas_IN.Children[index];
-            var topvalue = Canvas.GetTop(control_to_move);
-
-            return topvalue;
-        }
-
         private void ParametersLoad()
         {
             try

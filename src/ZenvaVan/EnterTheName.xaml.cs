@@ -23,6 +23,7 @@ namespace ZenvaVan
         public EnterTheName(string label)
         {
             this.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+            _configuration = "";
             InitializeComponent();
             MainLabel.Content = label;
         }
@@ -30,6 +31,7 @@ namespace ZenvaVan
         public EnterTheName(string label, string oldName)
         {
             this.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+            _configuration = "";
             InitializeComponent();
             MainLabel.Content = label;
             InputTextBox.Text = oldName;
@@ -39,8 +41,8 @@ namespace ZenvaVan
         {
             this.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             // Must be set before Text is assigned below, because that assignment raises
-            // TextChanged, which reads _configuration. The other constructors do not reset it, so
-            // an earlier setting persists.
+            // TextChanged, which reads _configuration. The other constructors start from no
+            // configuration.
             _configuration = configuration;
             InitializeComponent();
             MainLabel.Content = label;

@@ -440,8 +440,8 @@ namespace ZenvaVan
                         List<Connector> INs = BlockCalculations.GetConnectors(dv.INs, new List<string>());
                         List<Connector> OUTs = BlockCalculations.GetConnectors(dv.OUTs, new List<string>());
                         CanvasClass.CanvasDraw(dv, INs, OUTs, Block_Canvas, new List<string>());
-                        string HO = GetHOOfDevice(Database, Table, Device);
-                        string SO = GetSOOfDevice(Database, Table, Device);
+                        string HO = GetHOOfDevice(listbox_Base_Name, currentItem.Table, Device);
+                        string SO = GetSOOfDevice(listbox_Base_Name, currentItem.Table, Device);
                         if (HO == "Yes")
                         {
                             Rbtn_HO_yes.IsChecked = true;

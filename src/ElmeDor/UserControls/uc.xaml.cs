@@ -242,24 +242,9 @@ namespace ElmeDor.UserControls
             this.clickPosition = e.GetPosition(this);
             clickPositionStart.Y = clickPosition.Y;
             element.CaptureMouse();
-            Canvas canvas = (Canvas)this.Parent;
-            UIElementCollection children = ((Canvas)this.Parent).Children;
-            int index = ((Canvas)this.Parent).Children.IndexOf(this);
-            ScrollViewer scrollViewer = (ScrollViewer)canvas.Parent;
-            Grid grid = (Grid)scrollViewer.Parent;
-            Grid grid2 = (Grid)grid.Parent;
-            try
-            {
-                ZenvaVan.CreateDevice _CreateDevice = (ZenvaVan.CreateDevice)grid2.Parent;
-                // deltaY is this row's stored top on the canvas; on release, top plus drag
-                // distance gives its new place.
-                deltaY = _CreateDevice.GetTopOnIndex(index);
-            }
-            catch (InvalidCastException)
-            {
-                HardOptions _HardOptions = (HardOptions)grid2.Parent;
-                deltaY = _HardOptions.GetTopOnIndexHO(index);
-            }
+            // deltaY is this row's stored top on its own canvas, input or output; on release, top
+            // plus drag distance gives its new place.
+            deltaY = Canvas.GetTop(this);
         }
 
 

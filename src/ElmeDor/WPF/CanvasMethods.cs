@@ -131,7 +131,8 @@ namespace ElmeDor.WPF
                         uc.MoveUC.IsEnabled = false;
                         uc.Opacity = 0.5;
                     }
-                    int layerNumber = Layers.Layers.GetLayerNumber(layer);
+                    // A row with no layer gets none selected.
+                    int layerNumber = layer == null ? -1 : Layers.Layers.GetLayerNumber(layer);
 
                     // The branch reads the checkbox just set from item.IsEmpty.
                     if (uc.EmptyTextBox.IsChecked == true)
