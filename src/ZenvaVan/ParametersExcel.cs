@@ -1,6 +1,7 @@
 using ElmeDor;
 using Microsoft.Win32;
 using SpreadsheetLight;
+using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Linq;
@@ -20,8 +21,15 @@ namespace ZenvaVan
             sfd.Filter = "Excel file (*.xlsx)|*.xlsx";
             if (sfd.ShowDialog() == true)
             {
-                ExportParameters(addressOfBases, sfd.FileName);
-                MessageBox.Show("File successfully saved to " + sfd.FileName);
+                try
+                {
+                    ExportParameters(addressOfBases, sfd.FileName);
+                    MessageBox.Show("File successfully saved to " + sfd.FileName);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message);
+                }
             }
         }
 
@@ -67,22 +75,34 @@ namespace ZenvaVan
             ofd.Filter = "Excel documents (.xlsx)|*.xlsx";
             if (ofd.ShowDialog() == true)
             {
-                ImportExcelWithParameters(addressOfBases, ofd.FileName);
-                MessageBox.Show("Parameters imported from " + ofd.FileName);
+                try
+                {
+                    ImportExcelWithParameters(addressOfBases, ofd.FileName);
+                    MessageBox.Show("Parameters imported from " + ofd.FileName);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message);
+                }
             }
         }
 
         /// <summary>
         /// Replaces the parameter names and values of Parameters.sqlite3 with those of the workbook's first sheet.
+        /// A column with an empty name is skipped.
         /// </summary>
         public static void ImportExcelWithParameters(string addressOfBases, string filePath)
         {
             SLDocument sl = new SLDocument(filePath);
-            int endRow = sl.GetWorksheetStatistics().EndRowIndex;
-            List<string> parameters = new List<string>();
-            for (int column = 3; sl.GetCellValueAsString(1, column) != ""; column++)
+            SLWorksheetStatistics statistics = sl.GetWorksheetStatistics();
+            int endRow = statistics.EndRowIndex;
+            List<int> columns = new List<int>();
+            for (int column = 3; column <= statistics.EndColumnIndex; column++)
             {
-                parameters.Add(sl.GetCellValueAsString(1, column));
+                if (sl.GetCellValueAsString(1, column) != "")
+                {
+                    columns.Add(column);
+                }
             }
             string connection = "Data Source=" + addressOfBases + "\\Parameters.sqlite3";
             SoftDatabase.RunQuery(connection, "CREATE TABLE IF NOT EXISTS Parameters ( id INTEGER PRIMARY KEY AUTOINCREMENT, parameter VARCHAR(200))");
@@ -97,18 +117,18 @@ namespace ZenvaVan
                     cmd.ExecuteNonQuery();
                     List<long> ids = new List<long>();
                     cmd.CommandText = "INSERT INTO Parameters (parameter) VALUES (@parameter); SELECT last_insert_rowid();";
-                    foreach (string parameter in parameters)
+                    foreach (int column in columns)
                     {
                         cmd.Parameters.Clear();
-                        cmd.Parameters.AddWithValue("@parameter", parameter);
+                        cmd.Parameters.AddWithValue("@parameter", sl.GetCellValueAsString(1, column));
                         ids.Add((long)cmd.ExecuteScalar());
                     }
                     cmd.CommandText = "INSERT INTO Devices (manufacturer, model, value, parameter) VALUES (@manufacturer, @model, @value, @parameter)";
                     for (int row = 2; row <= endRow; row++)
                     {
-                        for (int i = 0; i < parameters.Count; i++)
+                        for (int i = 0; i < columns.Count; i++)
                         {
-                            string value = sl.GetCellValueAsString(row, i + 3);
+                            string value = sl.GetCellValueAsString(row, columns[i]);
                             if (value == "")
                             {
                                 continue;

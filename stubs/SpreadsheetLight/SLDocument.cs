@@ -12,6 +12,7 @@ namespace SpreadsheetLight
     public class SLWorksheetStatistics
     {
         public int EndRowIndex { get; internal set; }
+        public int EndColumnIndex { get; internal set; }
     }
 
     public class SLFill
@@ -127,7 +128,11 @@ namespace SpreadsheetLight
 
         public SLWorksheetStatistics GetWorksheetStatistics()
         {
-            return new SLWorksheetStatistics { EndRowIndex = current.Values.Keys.Select(x => x.Row).DefaultIfEmpty(0).Max() };
+            return new SLWorksheetStatistics
+            {
+                EndRowIndex = current.Values.Keys.Select(x => x.Row).DefaultIfEmpty(0).Max(),
+                EndColumnIndex = current.Values.Keys.Select(x => x.Column).DefaultIfEmpty(0).Max()
+            };
         }
 
         public string GetCellValueAsString(int rowIndex, int columnIndex)

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using SpreadsheetLight;
 using Xunit;
 using ZenvaVan;
 
@@ -51,6 +52,31 @@ namespace ElmeDor.Tests
 
                 Assert.Equal(new[] { "Weight" }, SoftDatabase.ReturnList(target.Parameters, "SELECT * FROM Parameters", "parameter"));
                 Assert.Equal(new[] { "Kramer|VS-88|Weight|3" }, Table(target.Parameters));
+            }
+        }
+
+        [Fact]
+        public void AnEmptyHeaderCellDoesNotLoseTheParametersToItsRight()
+        {
+            using (TestFolder target = new TestFolder())
+            {
+                string workbook = Path.Combine(target.Path, "parameters.xlsx");
+                using (SLDocument sl = new SLDocument())
+                {
+                    string[] header = { "Manufacturer", "Model", "Weight", "", "Price" };
+                    string[] row = { "Kramer", "VS-88", "2.5", "", "900" };
+                    for (int i = 0; i < header.Length; i++)
+                    {
+                        sl.SetCellValue(1, i + 1, header[i]);
+                        sl.SetCellValue(2, i + 1, row[i]);
+                    }
+                    sl.SaveAs(workbook);
+                }
+
+                ParametersExcel.ImportExcelWithParameters(target.Path, workbook);
+
+                Assert.Equal(new[] { "Weight", "Price" }, SoftDatabase.ReturnList(target.Parameters, "SELECT * FROM Parameters", "parameter"));
+                Assert.Equal(new[] { "Kramer|VS-88|Price|900", "Kramer|VS-88|Weight|2.5" }, Table(target.Parameters));
             }
         }
     }
