@@ -12,11 +12,15 @@ namespace ElmeDor.API
 {
     /// <summary>
     /// A window that does its work once shown, a line a file in its log, and closes with DialogResult true when done.
+    /// When a file failed, it stays open until the user closes it, still with DialogResult true.
     /// </summary>
     public partial class DatabaseLog : Window
     {
         /// <summary>Set by each kind of log: the work, given the way to write a line.</summary>
         protected Func<Action<string>, Task> Work;
+
+        /// <summary>Set by the work when a file failed.</summary>
+        protected bool Failed;
 
         protected DatabaseLog(string title)
         {
@@ -27,7 +31,14 @@ namespace ElmeDor.API
                 try
                 {
                     await Work(line => LogTextBox.AppendText(line + Environment.NewLine));
-                    DialogResult = true;
+                    if (Failed)
+                    {
+                        Closing += (sender, args) => DialogResult = true;
+                    }
+                    else
+                    {
+                        DialogResult = true;
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -50,6 +61,7 @@ namespace ElmeDor.API
                     }
                     catch (Exception ex)
                     {
+                        Failed = true;
                         log(name + ": " + ex.Message);
                     }
                 }
@@ -101,6 +113,7 @@ namespace ElmeDor.API
                     }
                     catch (Exception ex)
                     {
+                        Failed = true;
                         log(fileName + ": " + ex.Message);
                     }
                     await Dispatcher.Yield(DispatcherPriority.Background);
