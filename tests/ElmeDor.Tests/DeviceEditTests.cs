@@ -64,7 +64,24 @@ namespace ElmeDor.Tests
         }
 
         [Fact]
+        public void AQuestionMarkOrAnEmptyColumnLeavesTheOtherFieldsInPlace()
+        {
+            using (TestFolder folder = new TestFolder())
+            {
+                string connection = ManufacturerDatabase.Create(folder.Path, "Kramer", "Switchers");
+                Device device = new Device { Manufacturer = "Kramer", Model = "VS-88", Comment = "Matrix? 8x8", INs = "No", OUTs = "No", Width = "19", Power = 45.5 };
+
+                SQLiteMethods.InsertDeviceToTable(folder.Path, "Kramer", "Switchers", device, "Yes", "No");
+                Device read = SQLiteMethods.GetDeviceInfo("Kramer", "Full_Table", "Kramer", "VS-88", connection);
+
+                Assert.Equal(new[] { "", "Matrix? 8x8", "19", "", "Yes", "No", "Yes" }, new[] { read.Sysname, read.Comment, read.Width, read.Height, read.SoftOptions, read.HardOptions, read.User });
+                Assert.Equal(45.5, read.Power);
+            }
+        }
+
+        [Fact]
         public void AHardOptionIsCopiedToAnotherModel()
+
         {
             using (TestFolder folder = new TestFolder())
             {

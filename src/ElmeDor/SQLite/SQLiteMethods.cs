@@ -2,6 +2,7 @@ using ElmeDor.Additional;
 using ElmeDor.Classes;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Data;
 using System.Data.SQLite;
 using System.Windows.Forms;
@@ -40,26 +41,27 @@ namespace ElmeDor.SQLite
                 con.Open();
                 using (SQLiteCommand cmd = con.CreateCommand())
                 {
-                    // All fourteen columns are joined into one string with '?' between them and
-                    // split back below, so a stored value containing '?' shifts every later field.
-                    // A NULL column makes the whole concatenation NULL in SQLite.
-                    string command = "SELECT Manuf || '?' || Mod || '?' || Sysname || '?' || INs || '?' || OUTs || '?' || Power || '?' || Options || '?' || Type || '?' || Options_Hard || '?' || User || '?' || Comment || '?' || Width || '?' || Height || '?' || Depth " +
+                    // The fourteen columns are read one by one, so a stored '?' or a NULL column
+                    // (read as an empty string) leaves the other fields in place.
+                    string command = "SELECT Manuf, Mod, Sysname, INs, OUTs, Power, Options, Type, Options_Hard, User, Comment, Width, Height, Depth " +
                         "FROM '" + table + "' " +
                         "WHERE upper(Model) = @Model";
                     cmd.CommandText = command;
                     cmd.CommandType = CommandType.Text;
                     cmd.Parameters.AddWithValue("@Model", model.ToUpper());
-                    // ExecuteScalar returns only the first column of the first row, so when
-                    // several rows match, only one device is read. With no match it returns null,
-                    // and the ToString call below throws.
-                    var MoN = cmd.ExecuteScalar();
-                    var stringForBreak = MoN.ToString();
+                    // Only the first matching row is read, so when several rows match, only one
+                    // device is read. With no match the reader has no row and reading it throws.
+                    string[] GetValuesFromDataBase;
+                    using (SQLiteDataReader MoN = cmd.ExecuteReader())
+                    {
+                        MoN.Read();
+                        GetValuesFromDataBase = Enumerable.Range(0, 14).Select(i => Convert.ToString(MoN[i], System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+
+                    }
                     // This runs the same SELECT a second time and its result is not used.
                     cmd.ExecuteNonQuery();
-                    char[] spearator = { '?' };
                     // The indexes below rely on the column order in the SELECT above. For example,
                     // index 5 is Power and index 13 is Depth.
-                    var GetValuesFromDataBase = stringForBreak.Split(spearator);
 
                     result.Manufacturer = GetValuesFromDataBase[0];
                     result.Model = GetValuesFromDataBase[1];
@@ -104,7 +106,7 @@ namespace ElmeDor.SQLite
                     cmd.CommandText = "select * from Options_Hard WHERE upper(OptName) = @OptName";
                     cmd.CommandType = CommandType.Text;
                     cmd.Parameters.AddWithValue("@OptName", model.ToUpper());
-                    var NdC = cmd.ExecuteReader();
+                    using (var NdC = cmd.ExecuteReader())
                     while (NdC.Read())
                     {
                         result.Manufacturer = NdC["Manufacturer"].ToString();
@@ -130,10 +132,11 @@ namespace ElmeDor.SQLite
         {   
             value = value.Replace(",", ".");
             double result;
-            // The TryParse result is ignored, so a failed parse returns 0 rather than
-            // defaultValue.
-            double.TryParse(value, System.Globalization.NumberStyles.Any, new System.Globalization.NumberFormatInfo() { NumberDecimalSeparator = "." }, out result);
+            // Text that does not parse gives defaultValue.
+            if (!double.TryParse(value, System.Globalization.NumberStyles.Any, new System.Globalization.NumberFormatInfo() { NumberDecimalSeparator = "." }, out result))
+                return defaultValue;
             return result;
+
         }
 
         /// <summary>
@@ -194,8 +197,8 @@ namespace ElmeDor.SQLite
         }
 
         /// <summary>
-        /// This overload never uses options and optionsHard, and it leaves Options and Options_Hard
-        /// unset in the new row.
+        /// This overload writes options and optionsHard into Options and Options_Hard in place of
+        /// the device's own flags.
         /// </summary>
         public static void InsertDeviceToTable(string addressOfBases, string database, string table, Additional.Device dv, string options, string optionsHard)
         {
@@ -205,7 +208,7 @@ namespace ElmeDor.SQLite
                 using (SQLiteCommand cmd = con.CreateCommand())
                 {
 
-                    cmd.CommandText = string.Format("INSERT INTO '{0}' (Manufacturer,Model,Comment,Manuf,Mod,Sysname,INs,OUTs,Width,Height,Depth,Power) VALUES (@Manufacturer,@Model,@Comment,@Manuf,@Mod,@Sysname,@INs,@OUTs,@Width,@Height,@Depth,@Power)", table);
+                    cmd.CommandText = string.Format("INSERT INTO '{0}' (Manufacturer,Model,Comment,Manuf,Mod,Sysname,INs,OUTs,Width,Height,Depth,Power,Options,Options_Hard) VALUES (@Manufacturer,@Model,@Comment,@Manuf,@Mod,@Sysname,@INs,@OUTs,@Width,@Height,@Depth,@Power,@Options,@Options_Hard)", table);
                     cmd.CommandType = CommandType.Text;
                     cmd.Parameters.AddWithValue("@Manufacturer", dv.Manufacturer);
                     cmd.Parameters.AddWithValue("@Model", dv.Model);
@@ -219,6 +222,8 @@ namespace ElmeDor.SQLite
                     cmd.Parameters.AddWithValue("@Height", dv.Height);
                     cmd.Parameters.AddWithValue("@Depth", dv.Depth);
                     cmd.Parameters.AddWithValue("@Power", dv.Power);
+                    cmd.Parameters.AddWithValue("@Options", options);
+                    cmd.Parameters.AddWithValue("@Options_Hard", optionsHard);
                     cmd.ExecuteNonQuery();
                 }
                 con.Close();
@@ -346,7 +351,7 @@ namespace ElmeDor.SQLite
                     cmd.CommandText = "select * from Options_Hard WHERE upper(OptName) = @OptName";
                     cmd.CommandType = CommandType.Text;
                     cmd.Parameters.AddWithValue("@OptName", model.ToUpper());
-                    var NdC = cmd.ExecuteReader();
+                    using (var NdC = cmd.ExecuteReader())
                     while (NdC.Read())
                     {
                         result.Manufacturer = NdC["Manufacturer"].ToString();
