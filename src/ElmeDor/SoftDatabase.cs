@@ -125,10 +125,7 @@ namespace ElmeDor
                     {
                         CM.CommandText = command;
                         CM.CommandType = CommandType.Text;
-                        // The reader is not disposed here; it is released when the connection
-                        // closes.
-                        SQLiteDataReader RD = CM.ExecuteReader();
-
+                        using (SQLiteDataReader RD = CM.ExecuteReader())
                         while (RD.Read())
                         {
                             // Convert.ToString turns a DBNull value into an empty string rather
@@ -166,8 +163,7 @@ namespace ElmeDor
                     {
                         CM.CommandText = command;
                         CM.CommandType = CommandType.Text;
-                        SQLiteDataReader RD = CM.ExecuteReader();
-
+                        using (SQLiteDataReader RD = CM.ExecuteReader())
                         while (RD.Read())
                         {
                             Parameter p = new Parameter();
@@ -211,8 +207,7 @@ namespace ElmeDor
                     {
                         CM.CommandText = command;
                         CM.CommandType = CommandType.Text;
-                        SQLiteDataReader RD = CM.ExecuteReader();
-
+                        using (SQLiteDataReader RD = CM.ExecuteReader())
                         while (RD.Read())
                         {
                             Analog a = new Analog();
@@ -253,8 +248,7 @@ namespace ElmeDor
                     {
                         CM.CommandText = command;
                         CM.CommandType = CommandType.Text;
-                        SQLiteDataReader RD = CM.ExecuteReader();
-
+                        using (SQLiteDataReader RD = CM.ExecuteReader())
                         while (RD.Read())
                         {
                             Kit k = new Kit();
@@ -294,8 +288,7 @@ namespace ElmeDor
                     {
                         CM.CommandText = command;
                         CM.CommandType = CommandType.Text;
-                        SQLiteDataReader RD = CM.ExecuteReader();
-
+                        using (SQLiteDataReader RD = CM.ExecuteReader())
                         while (RD.Read())
                         {
                             KitDevice kd = new KitDevice();
@@ -337,8 +330,7 @@ namespace ElmeDor
                     {
                         CM.CommandText = command;
                         CM.CommandType = CommandType.Text;
-                        SQLiteDataReader RD = CM.ExecuteReader();
-
+                        using (SQLiteDataReader RD = CM.ExecuteReader())
                         while (RD.Read())
                         {
                             KitAdditional ka = new KitAdditional();
