@@ -38,7 +38,7 @@ namespace ElmeDor
             if (openFileDialog1.ShowDialog() == DialogResult.OK)
             {
                 _pathToExternal = openFileDialog1.FileName;
-                _fileName = Path.GetFileNameWithoutExtension(_fileName);
+                _fileName = Path.GetFileNameWithoutExtension(_pathToExternal);
                 // FileNames holds every selected path, while FileName holds only the first.
                 stringList = openFileDialog1.FileNames.ToList();
             }
@@ -85,8 +85,10 @@ namespace ElmeDor
             {
                 var updated = Path.GetFileNameWithoutExtension(item);
                 // Overwrites any file of the same name. For example, "C:\in\Acme.xml" is copied to
-                // "<bases>\Acme.xml".
-                File.Copy(item, _addressOfBases + string.Format(@"\{0}", updated + ".xml"), true);
+                // "<bases>\Acme.xml". A file that can't be copied is reported and the rest go on.
+                try { File.Copy(item, _addressOfBases + string.Format(@"\{0}", updated + ".xml"), true); }
+                catch (Exception ex) { MessageBox.Show(ex.Message, "ERROR"); }
+
 
                 (sender as BackgroundWorker).ReportProgress(counter + 1);
                 counter++;

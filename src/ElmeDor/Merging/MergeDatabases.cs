@@ -176,7 +176,7 @@ namespace ElmeDor.Merging
                         currentManufacturers.Add(tabToInsert);
                     }
 
-                    string ConnectString = string.Format(@"Data Source=" + Path.GetDirectoryName(fullPath) + $@"\{fileName}.xml;Version=3");
+                    string ConnectString = @"Data Source=" + Path.GetDirectoryName(fullPath) + $@"\{fileName}.xml;Version=3";
                     Device device = SQLiteMethods.GetDeviceInfo(fileName, tabToInsert, fileName, dev, ConnectString);
                     SQLiteMethods.InsertDeviceToTable(addressOfBases, fileName, tabToInsert, device);
                 }
@@ -197,8 +197,9 @@ namespace ElmeDor.Merging
             List<string> paths = Directory.GetFiles(addressOfBases).ToList();
             List<string> names = paths.Select(x => Path.GetFileNameWithoutExtension(x)).ToList();
 
-            string connectStringUpdate = string.Format($@"Data Source=" + Path.GetDirectoryName(fullPath) + $@"\{fileName}.xml;Version=3");
-            string connectStringSave = string.Format($@"Data Source={addressOfBases}\{fileName}.xml;Version=3");
+            string connectStringUpdate = $@"Data Source=" + Path.GetDirectoryName(fullPath) + $@"\{fileName}.xml;Version=3";
+            string connectStringSave = $@"Data Source={addressOfBases}\{fileName}.xml;Version=3";
+
 
             //Если файла с таким имененем нет, добавляем полностью этот файл
             if (!names.Contains(fileName))
