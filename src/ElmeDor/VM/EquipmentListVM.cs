@@ -79,7 +79,8 @@ namespace ElmeDor.VM
         public static ObservableCollection<ExcelItem> GetExcelItems(string filePath)
         {
             ObservableCollection<ExcelItem> items = new ObservableCollection<ExcelItem>();
-            SLDocument slDocument = new SLDocument(filePath);
+            using SLDocument slDocument = new SLDocument(filePath);
+
             slDocument.SelectWorksheet("Equipment List");
             SLWorksheetStatistics slWorksheetStatistics = slDocument.GetWorksheetStatistics();
 

@@ -69,15 +69,17 @@ namespace ElmeDor.Kits.VM
         }
 
         /// <summary>
-        /// Reads the worksheet named "Kits" and skips header row 1. Column 1 is the kit and column
-        /// 2 the quantity, both read as text. Rows that throw are skipped. Empty rows within the
-        /// used range are still added, with empty strings.
+        /// Reads the worksheet named "Kits" and skips header row 1; a workbook without it has no
+        /// kits. Column 1 is the kit and column 2 the quantity, both read as text. Rows that throw
+        /// are skipped. Empty rows within the used range are still added, with empty strings.
         /// </summary>
         public static ObservableCollection<KitQuantity> GetExcelItems(string filePath)
         {
             ObservableCollection<KitQuantity> kits = new ObservableCollection<KitQuantity>();
-            SLDocument sl = new SLDocument(filePath);
-            sl.SelectWorksheet("Kits");
+            using SLDocument sl = new SLDocument(filePath);
+            if (!sl.SelectWorksheet("Kits"))
+                return kits;
+
             SLWorksheetStatistics stats = sl.GetWorksheetStatistics();
             for (int i = 2; i <= stats.EndRowIndex; i++)
             {
