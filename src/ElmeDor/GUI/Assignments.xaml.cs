@@ -214,8 +214,8 @@ namespace ElmeDor.GUI
             try
             {
                 // Replaces the shared copy with the working database. Both branches end in the
-                // same copy; the delete is needed because File.Copy without overwrite throws if
-                // the target exists.
+                // same copy; an existing copy is overwritten, so it stays as it was when the copy
+                // fails, and the error is shown.
                 if (!File.Exists(@"C:\Users\Public\SharedLibrary\Parameters.sqlite3"))
                 {
                     File.Copy(databaseFolder + @"\Parameters.sqlite3", @"C:\Users\Public\SharedLibrary\Parameters.sqlite3");
@@ -223,14 +223,15 @@ namespace ElmeDor.GUI
                 }
                 else
                 {
-                    File.Delete(@"C:\Users\Public\SharedLibrary\Parameters.sqlite3");
-                    File.Copy(databaseFolder + @"\Parameters.sqlite3", @"C:\Users\Public\SharedLibrary\Parameters.sqlite3");
+                    File.Copy(databaseFolder + @"\Parameters.sqlite3", @"C:\Users\Public\SharedLibrary\Parameters.sqlite3", true);
                     MessageBox.Show("The parameter synchronization has been completed successfully");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
+
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)

@@ -275,12 +275,11 @@ namespace ElmeDor.GUI
         {
             // Click is raised after the CheckBox has toggled, so IsChecked already holds the new
             // state.
-            if (sender is CheckBox cb && cb.DataContext is ManufacturerAlias selected &&
-        ManufacturerAliasesDatagrid.ItemsSource is IEnumerable<ManufacturerAlias> allItems)
+            if (sender is CheckBox cb && cb.DataContext is ManufacturerAlias selected)
             {
-                // Uses the grid's current list. While a search is active, only visible rows with
-                // this Name1 change in memory. UpdateDatabase covers every row with this Name1.
-                var sameName1 = allItems.Where(a => a.Name1 == selected.Name1);
+                // Uses the full list, so rows a search hides change in memory as UpdateDatabase
+                // changes every row with this Name1.
+                var sameName1 = allAliases.Where(a => a.Name1 == selected.Name1);
 
                 // Checking one alias unchecks every other alias with the same Name1, which keeps
                 // at most one default export per Name1.
@@ -364,16 +363,16 @@ namespace ElmeDor.GUI
                 }
                 else
                 {
-                    // File.Copy without overwrite throws when the target exists, so the shared
-                    // copy is deleted first.
-                    File.Delete(@"C:\Users\Public\SharedLibrary\Parameters.sqlite3");
-                    File.Copy($@"{path}\Parameters.sqlite3", @"C:\Users\Public\SharedLibrary\Parameters.sqlite3");
+                    // The shared copy is overwritten, so it stays as it was when the copy fails.
+                    File.Copy($@"{path}\Parameters.sqlite3", @"C:\Users\Public\SharedLibrary\Parameters.sqlite3", true);
                     MessageBox.Show("The parameter synchronization has been completed successfully");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
+
         }
     }
 }
