@@ -89,9 +89,10 @@ namespace ElmeDor.GUI
         {
             InitializeComponent();
 
-            // This overload never reads the saved setting; it lists the fixed shared folder, the
-            // same one GetModelsFromDatabase queries.
-            _manufacturers = GetFilesFromFolder("C:\\Users\\Public\\SharedLibrary");
+            // This overload never reads the saved setting; it lists the fixed shared folder, and
+            // GetModelsFromDatabase queries the same one.
+            _addressOfBases = "C:\\Users\\Public\\SharedLibrary";
+            _manufacturers = GetFilesFromFolder(_addressOfBases);
             ManufacturerCombobox.ItemsSource = _manufacturers.Select(x => Path.GetFileNameWithoutExtension(x)).ToList();
             ManufacturerCombobox.SelectedItem = manufacturer;
             ModelCombobox.SelectedItem = model;
@@ -110,15 +111,15 @@ namespace ElmeDor.GUI
         }
 
         /// <summary>
-        /// Files in the shared folder are opened as SQLite databases despite the .xml extension;
-        /// the manufacturer's display name maps directly to the file name.
+        /// Files in the folder the manufacturers were listed from are opened as SQLite databases
+        /// despite the .xml extension; the manufacturer's display name maps directly to the file name.
         /// </summary>
         private void GetModelsFromDatabase()
         {
             try
             {
                 var query = $"SELECT Model from Full_Table";
-                var connection = $"Data Source = C:\\Users\\Public\\SharedLibrary\\{ManufacturerCombobox.SelectedItem.ToString()}.xml;Version=3";
+                var connection = $"Data Source = {_addressOfBases}\\{ManufacturerCombobox.SelectedItem.ToString()}.xml;Version=3";
 
                 string dbRespons = "Model";
                 _models = SQLite.SQLiteMethods.ReturnList(connection, query, dbRespons);
@@ -128,7 +129,8 @@ namespace ElmeDor.GUI
                 string exc = except.Message;
                 // On any failure, including no manufacturer selected, the model list is emptied
                 // rather than left showing the previous manufacturer's models.
-                _models.Clear();
+                _models = new List<string>();
+
                 ModelCombobox.ItemsSource = _models;
                 return;
             }

@@ -88,13 +88,13 @@ namespace ElmeDor.GUI
 
         /// <summary>
         /// Takes the value from the first stored row whose ParameterForeign matches the parameter
-        /// name; later matches are ignored.
+        /// name; later matches are ignored, and with none the value is "0".
         /// </summary>
         private string FindValue(string parameter, List<ZenvaVan.Parameter> parameters)
         {
             string result = "0";
 
-            ZenvaVan.Parameter device = new ZenvaVan.Parameter();
+            ZenvaVan.Parameter device = null;
 
             if (parameters.Count > 0)
             {
@@ -108,7 +108,8 @@ namespace ElmeDor.GUI
 
             if(device != null) 
             {
-                // Whenever device is non-null, its Value replaces the "0" default.
+                // A stored row's Value replaces the "0" default.
+
                 result = device.Value;
             }
 

@@ -385,11 +385,10 @@ namespace ElmeDor.GUI
                         {
                             if (par.Manufacturer == eI.Manufacturer && par.Model == eI.Model)
                             {
-                                // Every Devices row must name a parameter that also appears in the
-                                // Parameters header list. An unknown name makes the dictionary
-                                // lookup throw, which is not caught for plain equipment rows and
-                                // aborts the whole export.
-                                sl.SetCellValue(row, parametersAddresses[par.ParameterForeign], par.Value);
+                                // A Devices row whose parameter is not in the Parameters header
+                                // list has no column, so its value is left out.
+                                if (parametersAddresses.TryGetValue(par.ParameterForeign, out int column))
+                                    sl.SetCellValue(row, column, par.Value);
                             }
                         }
                         // Styling starts at column 0 and runs up to cell-1, where cell is one past
@@ -413,7 +412,7 @@ namespace ElmeDor.GUI
                             // Kits are matched by title and version joined with one space, so
                             // kq.Kit must hold that exact joined text. If the lookup finds
                             // nothing, the kit's device and additional rows come back empty or
-                            // throw, and any exception skips only this kit.
+                            // throw, and any exception ends only this kit, with a message.
                             string kitId = SoftDatabase.ReturnValue("Data Source=" + _addressOfBases + "\\Parameters.sqlite3", string.Format(@"SELECT id FROM Kits WHERE(kit_title || "" "" || kit_version)= '{0}'", EscapeSqlValue(kq.Kit)));
                             sl.SetCellValue(row, 1, kq.Kit);
                             for (int j = 0; j < cell; j++)
@@ -428,13 +427,13 @@ namespace ElmeDor.GUI
                                 sl.SetCellValue(row, 2, kd.Model);
                                 // Kit rows show the per-kit quantity times the number of kits,
                                 // e.g. 3 per kit × 2 kits gives 6. A quantity that is not an
-                                // integer throws, and the rest of this kit is dropped silently.
+                                // integer throws, and the rest of this kit is dropped with a message.
                                 sl.SetCellValue(row, 3, (Convert.ToInt32(kd.Quantity) * Convert.ToInt32(kq.Quantity)).ToString());
                                 foreach (Parameter par in parameterSearch)
                                 {
-                                    if (par.Manufacturer == kd.Manufacturer && par.Model == kd.Model)
+                                    if (par.Manufacturer == kd.Manufacturer && par.Model == kd.Model && parametersAddresses.TryGetValue(par.ParameterForeign, out int column))
                                     {
-                                        sl.SetCellValue(row, parametersAddresses[par.ParameterForeign], par.Value);
+                                        sl.SetCellValue(row, column, par.Value);
                                     }
                                 }
                                 for (int j = 0; j < cell; j++)
@@ -455,8 +454,9 @@ namespace ElmeDor.GUI
                                 row++;
                             }
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            System.Windows.MessageBox.Show(kq.Kit + ": " + ex.Message);
                         }
                     }
                     sl.AutoFitColumn(1, cell);
@@ -499,14 +499,12 @@ namespace ElmeDor.GUI
                     try
                     {
                         sl.SaveAs(sfd.FileName);
+                        System.Windows.Forms.MessageBox.Show("File successfully saved!\nIMPORTANT NOTE: All exported parameters are shown for quantity 1 only!");
                     }
                     catch (Exception ex)
                     {
                         System.Windows.MessageBox.Show(ex.Message);
                     }
-                    // This message is shown even when SaveAs failed and its error was reported
-                    // above.
-                    System.Windows.Forms.MessageBox.Show("File successfully saved!\nIMPORTANT NOTE: All exported parameters are shown for quantity 1 only!");
                 }
             }
         }
@@ -615,14 +613,12 @@ namespace ElmeDor.GUI
         }
 
         /// <summary>
-        /// Returns the stored value for the parameter. When the device has no row for it, the
-        /// result is the Value of a fresh Parameter, not "0", because result is never null at the
-        /// check below.
+        /// Returns the stored value for the parameter, or "0" when the device has no row for it.
         /// </summary>
         private string FindValue(string parameter, List<Parameter> parameters)
         {
             string outcome = "0";
-            Parameter result = new Parameter();
+            Parameter result = null;
             if (parameters.Count > 0)
             {
                 List<Parameter> resultList = (from x in parameters
@@ -655,8 +651,8 @@ namespace ElmeDor.GUI
             pl.ShowDialog();
             try
             {
-                // The old children are not cleared here, so the rows added below are placed on top
-                // of those already on the canvas.
+                // The old rows are cleared first, so the rows added below replace them.
+                MainCanvas.Children.Clear();
                 MainCanvas.Height = 0;
                 VM.ExcelItem ei = (VM.ExcelItem)EquipmentDataGrid.SelectedItem;
                 ManufacturerLabel.Content = ei.Manufacturer + " " + ei.Model;
@@ -717,8 +713,8 @@ namespace ElmeDor.GUI
             try
             {
                 // This always copies to the fixed shared path, ignoring _addressOfBases as the
-                // target. Any existing copy is deleted first because File.Copy without overwrite
-                // throws when the target exists.
+                // target. An existing copy is overwritten, so it stays as it was when the copy
+                // fails, and the error is shown.
                 if (!File.Exists(@"C:\Users\Public\SharedLibrary\Parameters.sqlite3"))
                 {
                     File.Copy(_addressOfBases + @"\Parameters.sqlite3", @"C:\Users\Public\SharedLibrary\Parameters.sqlite3");
@@ -726,16 +722,15 @@ namespace ElmeDor.GUI
                 }
                 else
                 {
-                    // If the copy after this delete fails, the shared copy is gone, and the error
-                    // is swallowed without a message.
-                    File.Delete(@"C:\Users\Public\SharedLibrary\Parameters.sqlite3");
-                    File.Copy(_addressOfBases + @"\Parameters.sqlite3", @"C:\Users\Public\SharedLibrary\Parameters.sqlite3");
+                    File.Copy(_addressOfBases + @"\Parameters.sqlite3", @"C:\Users\Public\SharedLibrary\Parameters.sqlite3", true);
                     MessageBox.Show("The parameter synchronization has been successfully completed");
                 }
             }
             catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
+
             
         }
 
