@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Windows;
@@ -67,13 +68,12 @@ namespace ElmeDor.GUI
                 {
                     try
                     {
-                        // An archive in the database folder is rejected because
-                        // CreateFromDirectory would be writing into the directory it is reading.
-                        // Subfolders are not caught by this equality check.
-                        string selectedFolder = System.IO.Path.GetDirectoryName(dlg.FileName);
+                        // An archive in the database folder or one of its subfolders is rejected
+                        // because CreateFromDirectory would be writing into the tree it is reading.
+                        string selectedFolder = Path.GetFullPath(System.IO.Path.GetDirectoryName(dlg.FileName)) + Path.DirectorySeparatorChar;
 
                         // Compare with the database folder
-                        if (!string.Equals(selectedFolder, databaseFolder, StringComparison.OrdinalIgnoreCase))
+                        if (!selectedFolder.StartsWith(Path.GetFullPath(databaseFolder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
                         {
                             // The selected folder (selectedFolder) is different from the database folder (databaseFolder)
                             if (System.IO.Directory.Exists(databaseFolder))
@@ -141,7 +141,11 @@ namespace ElmeDor.GUI
                             baseFolder += Path.DirectorySeparatorChar;
                         }
 
+                        // What each written file held before (null for a new file), put back when
+                        // an entry fails, so a failed restore leaves the folder as it was.
+                        var previous = new Dictionary<string, byte[]>();
                         using (ZipArchive archive = ZipFile.OpenRead(dlg.FileName))
+                        try
                         {
                             foreach (var entry in archive.Entries)
                             {
@@ -165,12 +169,24 @@ namespace ElmeDor.GUI
                                 if (!string.IsNullOrEmpty(entry.Name)) // This protects against directories stored as separate entries
                                 {
                                     // Extraction stops at the first failing entry, such as a file
-                                    // locked by an open connection. Entries written before the
-                                    // failure stay on disk.
+                                    // locked by an open connection, and the files written before
+                                    // it get their old content back.
+                                    if (!previous.ContainsKey(destinationPath))
+                                        previous[destinationPath] = File.Exists(destinationPath) ? File.ReadAllBytes(destinationPath) : null;
                                     entry.ExtractToFile(destinationPath, overwrite: true);
                                 }
                             }
                         }
+                        catch
+                        {
+                            foreach (var file in previous)
+                            {
+                                if (file.Value == null) File.Delete(file.Key);
+                                else File.WriteAllBytes(file.Key, file.Value);
+                            }
+                            throw;
+                        }
+
 
                         MessageBox.Show("Restore completed successfully!", "Success", MessageBoxButton.OK, MessageBoxImage.Information);
                     }
