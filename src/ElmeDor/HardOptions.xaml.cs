@@ -551,9 +551,10 @@ namespace ElmeDor
                                 conn2.Open();
                                 using (var mCmd = conn2.CreateCommand())
                                 {
-                                    // The delete compares Model and OptName exactly, with no
-                                    // NOCASE.
-                                    mCmd.CommandText = "DELETE FROM Options_Hard WHERE Model=@model AND OptName = @optName";
+                                    // The delete matches the rows the count above found: Model
+                                    // exactly, OptName without regard to case.
+                                    mCmd.CommandText = "DELETE FROM Options_Hard WHERE Model=@model AND OptName = @optName COLLATE NOCASE";
+
                                     mCmd.Parameters.AddWithValue("@model", _model);
                                     mCmd.Parameters.AddWithValue("@optName", _optName);
                                     mCmd.CommandType = CommandType.Text;

@@ -44,8 +44,8 @@ namespace ElmeDor
             try
             {
                 // This also fires when FillHardOptLB replaces ItemsSource and the selection
-                // becomes null. The indexer then throws, and the empty catch below ends the
-                // handler without drawing.
+                // becomes null; the handler then ends without drawing. Any other failure is shown.
+                if (HO_ListBox.SelectedItem == null) return;
                 var SelectedItem = (System.Data.DataRowView)HO_ListBox.SelectedItem;
                 var HOName = SelectedItem[0].ToString();
 
@@ -74,9 +74,9 @@ namespace ElmeDor
                     var draw = new CanvasDraw(INs, OUTs, this.Block_Canvas, _optName, HardManufacturer, HardModel, HardPower);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                MessageBox.Show(ex.Message);
             }
         }
         private void CreateHO_BTN_Click(object sender, RoutedEventArgs e)
@@ -92,8 +92,8 @@ namespace ElmeDor
         }
         private void EditHO_BTN_Click(object sender, RoutedEventArgs e)
         {
-            // Requires a selected row. With none, SelectedItem is null, the indexer throws, and
-            // nothing here catches it.
+            // Requires a selected row; with none there is nothing to edit.
+            if (HO_ListBox.SelectedItem == null) return;
             var SelectedItem = (System.Data.DataRowView)HO_ListBox.SelectedItem;
             var HOName = SelectedItem[0].ToString();
 
@@ -157,6 +157,7 @@ namespace ElmeDor
         }
         private void RemoveHO_BTN_Click(object sender, RoutedEventArgs e)
         {
+            if (HO_ListBox.SelectedItem == null) return;
             MessageBoxResult result = MessageBox.Show("Do you really want to delete Hard Option?", "Information", MessageBoxButton.YesNo);
             if (result == MessageBoxResult.No)
                 return;
@@ -183,6 +184,7 @@ namespace ElmeDor
 
         private void Parameters_BTN_Click(object sender, RoutedEventArgs e)
         {
+            if (HO_ListBox.SelectedItem == null) return;
             var SelectedItem = (System.Data.DataRowView)HO_ListBox.SelectedItem;
             var HOName = SelectedItem[0].ToString();
 
@@ -195,6 +197,9 @@ namespace ElmeDor
             DeviceList DeviceLst = new DeviceList(true, _address, _manufacturer, _model, _table);
             DeviceLst.ShowDialog();
             FillHardOptLB(_manufacturer, _model, HO_ListBox, _address);
+            TextBlock_Description.Text = "";
+            Block_Canvas.Children.Clear();
+
         }
     }
 }

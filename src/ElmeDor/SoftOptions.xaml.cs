@@ -41,7 +41,7 @@ namespace ElmeDor
 
         /// <summary>
         /// This fires with a null selection when ItemsSource is replaced. The exception is
-        /// swallowed and the description keeps its text.
+        /// swallowed and the description is cleared.
         /// </summary>
         private void Listbox_SoftOptions_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -54,12 +54,11 @@ namespace ElmeDor
             }
             catch (Exception)
             {
-
+                TextBlock_Description.Text = "";
             }
         }
         /// <summary>
-        /// The flag is set true after a successful add, and deleting does not reset it. Because it
-        /// is static, it also carries over between windows.
+        /// The flag tells whether the device had options when the list was last filled.
         /// </summary>
         public bool ReturnIfOptionsExist()
         {
@@ -102,12 +101,12 @@ namespace ElmeDor
 
         private void Delete_SoftOption_BTN_Click(object sender, RoutedEventArgs e)
         {
+            // Requires a selected row; with none there is nothing to delete.
+            if (Listbox_SoftOptions.SelectedItem == null) return;
             MessageBoxResult result = MessageBox.Show("Do you really want to delete Soft Option?", "Information", MessageBoxButton.YesNo);
             if (result == MessageBoxResult.No)
                 return;
 
-            // Requires a selected row. With none, the indexer throws after the user has already
-            // confirmed.
             var SelectedItem = (System.Data.DataRowView)Listbox_SoftOptions.SelectedItem;
             var OptName = SelectedItem[0].ToString();
 
@@ -143,6 +142,8 @@ namespace ElmeDor
                     LB.DisplayMemberPath = "OptName";
 
                     LB.ItemsSource = set.Tables[0].DefaultView;
+                    _optionsExist = set.Tables[0].Rows.Count > 0;
+
                 }
                 connection.Close();
             }

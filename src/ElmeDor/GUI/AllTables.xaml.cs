@@ -26,7 +26,10 @@ namespace ElmeDor.GUI
 
         private void SubmitBTN_Click(object sender, RoutedEventArgs e)
         {
+            // With no table picked, Submit does nothing and the window stays open.
+            if (TablesListBox.SelectedItem == null) return;
             _selectedTable = TablesListBox.SelectedItem.ToString();
+
             // Setting DialogResult to true tells the ShowDialog caller that a table was picked;
             // Cancel leaves it unset.
             DialogResult = true;

@@ -94,17 +94,17 @@ namespace ElmeDor.GUI
         {
             try
             {
-                // With no selected row SelectedItem is null and the exception is swallowed, so the
-                // menu item does nothing.
+                // With no selected row the menu item does nothing; any other failure is shown.
+                if (DevicesListView.SelectedItem == null) return;
                 OptionsList optionList = new OptionsList(true, _address, _manufacturer, DevicesListView.SelectedItem.ToString(), _oldModel, _table);
                 if(optionList.ShowDialog() == true)
                 {
 
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
-
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -112,16 +112,18 @@ namespace ElmeDor.GUI
         {
             try
             {
+                if (DevicesListView.SelectedItem == null) return;
                 OptionsList optionList = new OptionsList(false, _address, _manufacturer, DevicesListView.SelectedItem.ToString(), _oldModel, _table);
                 if (optionList.ShowDialog() == true)
                 {
 
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
-
+                MessageBox.Show(ex.Message);
             }
+
         }
 
         /// <summary>
