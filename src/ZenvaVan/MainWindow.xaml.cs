@@ -64,11 +64,11 @@ namespace ZenvaVan
             if (ElmeDor.Properties.Settings.Default.PathToDatabases == "C:\\\\")
             {
                 string defaultfolderpath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "AVCAD", "Databases");
-                if (!Directory.Exists(defaultfolderpath))
+                // Where the resources are not found, no folder is made, so a later start can still
+                // fill it; the setting follows the folder whenever it exists.
+                if (!Directory.Exists(defaultfolderpath) && Directory.Exists("..\\..\\Database\\Databases Resources"))
                 {
                     Directory.CreateDirectory(defaultfolderpath);
-                    ElmeDor.Properties.Settings.Default.PathToDatabases = defaultfolderpath;
-                    ElmeDor.Properties.Settings.Default.Save();
                     File.Copy("..\\..\\Database\\Databases Resources\\AJA.xml", Path.Combine(defaultfolderpath, "AJA.xml"));
                     File.Copy("..\\..\\Database\\Databases Resources\\Biamp.xml", Path.Combine(defaultfolderpath, "Biamp.xml"));
                     File.Copy("..\\..\\Database\\Databases Resources\\BlackmagicDesign.xml", Path.Combine(defaultfolderpath, "BlackmagicDesign.xml"));
@@ -83,10 +83,16 @@ namespace ZenvaVan
                     File.Copy("..\\..\\Database\\Databases Resources\\Samsung.xml", Path.Combine(defaultfolderpath, "Samsung.xml"));
                     File.Copy("..\\..\\Database\\Databases Resources\\Sennheiser.xml", Path.Combine(defaultfolderpath, "Sennheiser.xml"));
                 }
+                if (Directory.Exists(defaultfolderpath))
+                {
+                    ElmeDor.Properties.Settings.Default.PathToDatabases = defaultfolderpath;
+                    ElmeDor.Properties.Settings.Default.Save();
+                }
             }
 
             _addressOfBases = ElmeDor.Properties.Settings.Default.PathToDatabases;
-            if (_addressOfBases == "" || !Directory.Exists(_addressOfBases))
+            if (_addressOfBases == "" || _addressOfBases == "C:\\\\" || !Directory.Exists(_addressOfBases))
+
             {
                 BetterFolderBrowser browser = new BetterFolderBrowser();
                 if (browser.ShowDialog() == System.Windows.Forms.DialogResult.OK)

@@ -55,11 +55,11 @@ namespace ZenvaVan
             if (ElmeDor.Properties.Settings.Default.PathToDatabases == "C:\\\\")
             {
                 var pathBases = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "AVCAD", "Databases");
-                if (!Directory.Exists(pathBases))
+                // Where the resources are not found, no folder is made, so a later start can still
+                // fill it; the setting follows the folder whenever it exists.
+                if (!Directory.Exists(pathBases) && Directory.Exists(@"..\..\Database\Databases Resources"))
                 {
                     Directory.CreateDirectory(pathBases);
-                    ElmeDor.Properties.Settings.Default.PathToDatabases = pathBases;
-                    ElmeDor.Properties.Settings.Default.Save();
                     File.Copy(@"..\..\Database\Databases Resources\AJA.xml", Path.Combine(pathBases, "AJA.xml"), false);
                     File.Copy(@"..\..\Database\Databases Resources\Biamp.xml", Path.Combine(pathBases, "Biamp.xml"), false);
                     File.Copy(@"..\..\Database\Databases Resources\BlackmagicDesign.xml", Path.Combine(pathBases, "BlackmagicDesign.xml"), false);
@@ -74,11 +74,17 @@ namespace ZenvaVan
                     File.Copy(@"..\..\Database\Databases Resources\Samsung.xml", Path.Combine(pathBases, "Samsung.xml"), false);
                     File.Copy(@"..\..\Database\Databases Resources\Sennheiser.xml", Path.Combine(pathBases, "Sennheiser.xml"), false);
                 }
+                if (Directory.Exists(pathBases))
+                {
+                    ElmeDor.Properties.Settings.Default.PathToDatabases = pathBases;
+                    ElmeDor.Properties.Settings.Default.Save();
+                }
             }
 
             _addressOfBases = ElmeDor.Properties.Settings.Default.PathToDatabases;
 
-            if (_addressOfBases == "" || !Directory.Exists(_addressOfBases))
+            if (_addressOfBases == "" || _addressOfBases == "C:\\\\" || !Directory.Exists(_addressOfBases))
+
             {
                 var bf = new BetterFolderBrowser();
                 if (bf.ShowDialog() == System.Windows.Forms.DialogResult.OK)

@@ -34,7 +34,7 @@ namespace ElmeDor.GUI
 
             // Asks for the folder when the setting is empty or points to a folder that no longer
             // exists. The choice is saved for later sessions.
-            if (path == "" || !Directory.Exists(path))
+            if (path == "" || path == @"C:\\" || !Directory.Exists(path))
             {
                 BetterFolderBrowser bfb = new BetterFolderBrowser();
                 if (bfb.ShowDialog() == System.Windows.Forms.DialogResult.OK)

@@ -22,7 +22,7 @@ namespace ElmeDor.GUI
         {
             InitializeComponent();
             string path = Properties.Settings.Default.PathToDatabases;
-            if (path == "" || !Directory.Exists(path))
+            if (path == "" || path == @"C:\\" || !Directory.Exists(path))
             {
                 BetterFolderBrowser bfb = new BetterFolderBrowser();
                 if (bfb.ShowDialog() == System.Windows.Forms.DialogResult.OK)

@@ -29,7 +29,7 @@ namespace ElmeDor.GUI
             // folder is known.
             var _addressOfBases = Properties.Settings.Default.PathToDatabases;
 
-            if (_addressOfBases == "" || !Directory.Exists(_addressOfBases))
+            if (_addressOfBases == "" || _addressOfBases == @"C:\\" || !Directory.Exists(_addressOfBases))
             {
                 var v = new BetterFolderBrowser();
 
@@ -58,7 +58,7 @@ namespace ElmeDor.GUI
             InitializeComponent();
 
             var _addressOfBases = Properties.Settings.Default.PathToDatabases;
-            if (_addressOfBases == "" || !Directory.Exists(_addressOfBases))
+            if (_addressOfBases == "" || _addressOfBases == @"C:\\" || !Directory.Exists(_addressOfBases))
             {
                 var v = new BetterFolderBrowser();
 

@@ -36,7 +36,7 @@ namespace ElmeDor.GUI
 
             // Asks for a folder only when no folder is saved or the saved one no longer exists.
             // The choice is saved, so later sessions skip the dialog.
-            if (path == "" || !Directory.Exists(path))
+            if (path == "" || path == @"C:\\" || !Directory.Exists(path))
             {
                 BetterFolderBrowser folderBrowser = new BetterFolderBrowser();
                 if (folderBrowser.ShowDialog() == System.Windows.Forms.DialogResult.OK)

@@ -48,13 +48,11 @@ namespace ElmeDor.GUI
             {
                 string localAppDataAVCAD = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "AVCAD");
                 string pathToDatabases = Path.Combine(localAppDataAVCAD, "Databases");
-                // Resource files are copied only when the folder is newly created. If the folder
-                // already exists, the setting is left pointing at the placeholder path.
-                if (!Directory.Exists(pathToDatabases))
+                // Resource files are copied only when the folder is newly created and they are
+                // found; where they are not, no folder is made, so a later start can still fill it.
+                if (!Directory.Exists(pathToDatabases) && Directory.Exists(@"..\..\Database\Databases Resources"))
                 {
                     Directory.CreateDirectory(pathToDatabases);
-                    Properties.Settings.Default.PathToDatabases = pathToDatabases;
-                    Properties.Settings.Default.Save();
                     // The paths are relative to the working directory, so they resolve only when
                     // the program is started two levels below the folder holding Database. A
                     // missing file throws from the constructor.
@@ -72,11 +70,18 @@ namespace ElmeDor.GUI
                     File.Copy(@"..\..\Database\Databases Resources\Samsung.xml", Path.Combine(pathToDatabases, "Samsung.xml"), false);
                     File.Copy(@"..\..\Database\Databases Resources\Sennheiser.xml", Path.Combine(pathToDatabases, "Sennheiser.xml"), false);
                 }
+                // Set whenever the folder exists, also when it was made before the setting was reset.
+                if (Directory.Exists(pathToDatabases))
+                {
+                    Properties.Settings.Default.PathToDatabases = pathToDatabases;
+                    Properties.Settings.Default.Save();
+                }
             }
             addresOfBases = Properties.Settings.Default.PathToDatabases;
             // If the folder picker is cancelled, the constructor returns early, leaving
-            // _addressOfBases at its default and the title unset.
-            if (addresOfBases == "" || !Directory.Exists(addresOfBases))
+            // _addressOfBases at its default and the title unset. The unset marker is no folder.
+            if (addresOfBases == "" || addresOfBases == @"C:\\" || !Directory.Exists(addresOfBases))
+
             {
                 WK.Libraries.BetterFolderBrowserNS.BetterFolderBrowser bfb = new WK.Libraries.BetterFolderBrowserNS.BetterFolderBrowser();
                 if (bfb.ShowDialog() == System.Windows.Forms.DialogResult.OK)

@@ -35,7 +35,7 @@ namespace ElmeDor.Analogs.GUI
             Model.Text = model;
             _kd = kd;
             string path = Settings.Default.PathToDatabases;
-            if (path == "" || !System.IO.Directory.Exists(path))
+            if (path == "" || path == @"C:\\" || !System.IO.Directory.Exists(path))
             {
                 WK.Libraries.BetterFolderBrowserNS.BetterFolderBrowser bfb = new WK.Libraries.BetterFolderBrowserNS.BetterFolderBrowser();
                 if (bfb.ShowDialog() == System.Windows.Forms.DialogResult.OK)
@@ -64,7 +64,7 @@ namespace ElmeDor.Analogs.GUI
             Model.Text = model;
             _ei = kd;
             string path = Settings.Default.PathToDatabases;
-            if (path == "" || !System.IO.Directory.Exists(path))
+            if (path == "" || path == @"C:\\" || !System.IO.Directory.Exists(path))
             {
                 WK.Libraries.BetterFolderBrowserNS.BetterFolderBrowser bfb = new WK.Libraries.BetterFolderBrowserNS.BetterFolderBrowser();
                 if (bfb.ShowDialog() == System.Windows.Forms.DialogResult.OK)

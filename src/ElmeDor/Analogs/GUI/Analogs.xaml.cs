@@ -20,7 +20,7 @@ namespace ElmeDor.Analogs.GUI
         {
             InitializeComponent();
             string path = Settings.Default.PathToDatabases;
-            if (path == "" || !Directory.Exists(path))
+            if (path == "" || path == @"C:\\" || !Directory.Exists(path))
             {
                 WK.Libraries.BetterFolderBrowserNS.BetterFolderBrowser bfb = new WK.Libraries.BetterFolderBrowserNS.BetterFolderBrowser();
                 if (bfb.ShowDialog() == System.Windows.Forms.DialogResult.OK)
