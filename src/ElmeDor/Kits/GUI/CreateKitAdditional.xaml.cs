@@ -34,7 +34,8 @@ namespace ElmeDor.Kits.GUI
         }
 
         /// <summary>
-        /// Edit mode keeps _kit unset; Submit then updates the row by _kd.ID instead of inserting.
+        /// Edit mode keeps _kit unset; Submit then updates the row by _kd.ID instead of inserting,
+        /// and "Submit and add", which needs the kit, is not offered.
         /// </summary>
         public CreateKitAdditional(KitAdditional kd)
         {
@@ -45,6 +46,7 @@ namespace ElmeDor.Kits.GUI
             _edit = true;
             AdditionalTextBox.Text = kd.Description;
             QuantityTextBox.Text = kd.Quantity;
+            SubmitAndAddBTN.Visibility = Visibility.Hidden;
         }
 
         private void SubmitBTN_Click(object sender, RoutedEventArgs e)
@@ -95,7 +97,8 @@ namespace ElmeDor.Kits.GUI
         }
 
         /// <summary>
-        /// Always inserts under _kit, in either mode.
+        /// Inserts under _kit; only add mode offers it.
+
         /// </summary>
         private void SubmitAndAddBTN_Click(object sender, RoutedEventArgs e)
         {

@@ -73,7 +73,10 @@ namespace ElmeDor.Kits.GUI
             ManufacturerCombobox.SelectedItem = kd.Manufacturer;
             ModelCombobox.SelectedItem = kd.Model;
             QuantityTextBox.Text = kd.Quantity;
+            // Edit mode has no kit to add another device to.
+            SubmitAndAddBTN.Visibility = Visibility.Hidden;
         }
+
 
         /// <summary>
         /// Loads the models of the selected maker from its own database file; on any failure,

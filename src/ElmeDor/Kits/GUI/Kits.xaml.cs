@@ -35,14 +35,12 @@ namespace ElmeDor.Kits.GUI
                 // backslashes. The default folder under LocalApplicationData is used only when the
                 // setting still equals that literal.
                 string defaultPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"AVCAD\Databases");
-                if (!Directory.Exists(defaultPath))
+                // The resource copies happen only when the default folder did not exist yet and the
+                // resources are found; where they are not, no folder is made, so a later start from
+                // the program's folder still fills it.
+                if (!Directory.Exists(defaultPath) && Directory.Exists(@"..\..\Database\Databases Resources"))
                 {
-                    // The resource copies happen only when the default folder did not exist yet.
-                    // If the folder already exists, the setting is left unchanged, and the
-                    // existence check below decides whether to prompt.
                     Directory.CreateDirectory(defaultPath);
-                    Properties.Settings.Default.PathToDatabases = defaultPath;
-                    Properties.Settings.Default.Save();
                     // The source path is relative to the current working directory. The overwrite
                     // flag is false, so any of these files already in the target makes File.Copy
                     // throw, and nothing catches it here.
@@ -60,11 +58,18 @@ namespace ElmeDor.Kits.GUI
                     File.Copy(@"..\..\Database\Databases Resources" + @"\" + @"Samsung.xml", Path.Combine(defaultPath, "Samsung.xml"), false);
                     File.Copy(@"..\..\Database\Databases Resources" + @"\" + @"Sennheiser.xml", Path.Combine(defaultPath, "Sennheiser.xml"), false);
                 }
+                // Set whenever the default folder exists, also when it was made before the setting
+                // was reset.
+                if (Directory.Exists(defaultPath))
+                {
+                    Properties.Settings.Default.PathToDatabases = defaultPath;
+                    Properties.Settings.Default.Save();
+                }
             }
             string tempPath = Properties.Settings.Default.PathToDatabases; // to use when path is short
-            // An empty or missing path opens a folder picker. The chosen folder is saved so later
-            // windows, such as SelectKit, read the same setting.
-            if (tempPath == "" || !Directory.Exists(tempPath))
+            // An empty, unset (the drive-root marker) or missing path opens a folder picker. The
+            // chosen folder is saved so later windows, such as SelectKit, read the same setting.
+            if (tempPath == "" || tempPath == @"C:\\" || !Directory.Exists(tempPath))
             {
                 BetterFolderBrowser bfb = new BetterFolderBrowser(); // to use when path is short
                 if (bfb.ShowDialog() == System.Windows.Forms.DialogResult.OK)
@@ -75,8 +80,9 @@ namespace ElmeDor.Kits.GUI
                 }
                 else
                 {
-                    // If the picker is cancelled, the constructor returns with _kvm still null.
-                    // Any button handler that calls _kvm afterwards will then throw.
+                    // If the picker is cancelled, there is no folder to work in: the window closes
+                    // as soon as it is shown, before any button can reach the missing _kvm.
+                    Loaded += (s, e) => Close();
                     return;
                 }
             }
@@ -100,9 +106,10 @@ namespace ElmeDor.Kits.GUI
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
-                // On failure the message is shown and the window closes from inside its own
-                // constructor.
-                this.Close();
+                // On failure the message is shown and the window closes as soon as it is shown;
+                // closed inside its constructor, it could not be shown at all.
+                Loaded += (s, e) => Close();
+
             }
         }
 
@@ -201,11 +208,17 @@ namespace ElmeDor.Kits.GUI
                                                         kit_id VARCHAR(250),
 		                                                description VARCHAR(250),
                                                         quantity VARCHAR(250))");
-                    // The new kit is found by the concatenated "title version" string. If two kits
-                    // share that string, ReturnValue picks one of them. Example: title "Room A",
-                    // version "2" matches "Room A 2".
-                    string lastKitID = SoftDatabase.ReturnValue($@"Data Source={_addressOfBases}\Parameters.sqlite3",
-                        string.Format("SELECT id FROM Kits WHERE(kit_title || \" \" || kit_version)= '{0}'", Escape(string.Format("{0} {1}",kitTitle, kitVersion))));
+                    // The new kit is found by its title and version, each matched on its own, so
+                    // title "Room A", version "2" is not taken for title "Room", version "A 2".
+                    string lastKitID;
+                    using (SQLiteConnection con = new SQLiteConnection($@"Data Source={_addressOfBases}\Parameters.sqlite3"))
+                    using (SQLiteCommand cmd = new SQLiteCommand("SELECT id FROM Kits WHERE kit_title = @title AND kit_version = @version", con))
+                    {
+                        con.Open();
+                        cmd.Parameters.AddWithValue("@title", kitTitle);
+                        cmd.Parameters.AddWithValue("@version", kitVersion);
+                        lastKitID = Convert.ToString(cmd.ExecuteScalar());
+                    }
                    
                     // The items are read by the source kit's ID and re-inserted under lastKitID.
                     // kit_id is stored as text in both tables.
@@ -299,8 +312,8 @@ namespace ElmeDor.Kits.GUI
         {
             try
             {
-                // The shared copy is replaced entirely: an existing file is deleted first, because
-                // File.Copy without the overwrite flag would throw.
+                // The shared copy is replaced entirely: an existing file is overwritten, so it stays
+                // as it was when the copy fails, and the error is shown.
                 if (!File.Exists(@"C:\Users\Public\SharedLibrary\Parameters.sqlite3"))
                 {
                     File.Copy(_addressOfBases + @"\Parameters.sqlite3", @"C:\Users\Public\SharedLibrary\Parameters.sqlite3");
@@ -308,16 +321,15 @@ namespace ElmeDor.Kits.GUI
                 }
                 else
                 {
-                    File.Delete(@"C:\Users\Public\SharedLibrary\Parameters.sqlite3");
-                    // If the copy fails after the delete, the shared file is gone. The empty catch
-                    // hides every error, including a missing SharedLibrary folder.
-                    File.Copy(_addressOfBases + @"\Parameters.sqlite3", @"C:\Users\Public\SharedLibrary\Parameters.sqlite3");
+                    File.Copy(_addressOfBases + @"\Parameters.sqlite3", @"C:\Users\Public\SharedLibrary\Parameters.sqlite3", true);
                     MessageBox.Show("The parameter synchronization has been completed successfully");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
+
         }
     }
 }
