@@ -203,10 +203,14 @@ namespace ElmeDor.LayersGUI
 
                     string[] text = File.ReadAllLines(_layersPath);
                     MainCanvas.Children.Clear();
+                    MainCanvas.Height = 30;
                     int count = text.Count();
                     for (int i = 0; i < count; i++)
                     {
+                        // Blank lines are no layers, as in the constructor and OK.
+                        if (string.IsNullOrEmpty(text[i])) continue;
                         MainCanvas.Height += 30;
+
                         LayerRow layerRow = new Layers.LayerRow(text[i]);
                         layerRow.Uid = i.ToString();
                         MainCanvas.Children.Add(layerRow);

@@ -98,7 +98,9 @@ namespace ElmeDor.WPF
                     uc.ConnTextBox.Text = item.ConnectorInfo;
                     uc.DescrTextBox.Text = item.Description;
                     uc.StateTextBox.IsChecked = item.Visible;
+                    uc.EmptyTextBox.IsChecked = false;
                     uc.LayerComboBox.Visibility = Visibility.Visible;
+
                     uc.QuantityTextBox.Visibility = Visibility.Visible;
                     uc.ConnTextBox.Visibility = Visibility.Visible;
                     uc.DescrTextBox.Visibility = Visibility.Visible;

@@ -38,7 +38,7 @@ namespace ElmeDor.Analogs.GUI
             // An empty or missing setting makes the user pick a folder, and the choice is saved so
             // later windows can reuse it.
             string path = Settings.Default.PathToDatabases;
-            if (path == "" || !System.IO.Directory.Exists(path))
+            if (path == "" || path == @"C:\\" || !System.IO.Directory.Exists(path))
             {
                 WK.Libraries.BetterFolderBrowserNS.BetterFolderBrowser bfb = new WK.Libraries.BetterFolderBrowserNS.BetterFolderBrowser();
                 if (bfb.ShowDialog() == System.Windows.Forms.DialogResult.OK)
@@ -66,7 +66,7 @@ namespace ElmeDor.Analogs.GUI
         {
             InitializeComponent();
             string path = Settings.Default.PathToDatabases;
-            if (path == "" || !System.IO.Directory.Exists(path))
+            if (path == "" || path == @"C:\\" || !System.IO.Directory.Exists(path))
             {
                 WK.Libraries.BetterFolderBrowserNS.BetterFolderBrowser bfb = new WK.Libraries.BetterFolderBrowserNS.BetterFolderBrowser();
                 if (bfb.ShowDialog() == System.Windows.Forms.DialogResult.OK)
@@ -121,9 +121,9 @@ namespace ElmeDor.Analogs.GUI
             catch (Exception ex)
             {
                 string exMss = ex.Message;
-                // The shared _models list may still be the one from the other combo box, so
-                // clearing it here can also empty that box's list.
-                _models.Clear();
+                // A new list is made, so the list the other combo box shows is left as it was.
+                _models = new List<string>();
+
                 models.ItemsSource = _models;
             }
         }

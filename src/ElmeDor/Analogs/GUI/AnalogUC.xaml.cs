@@ -32,7 +32,7 @@ namespace ElmeDor.Analogs.GUI
             Manufacturer2.Text = an.Manufacturer2;
             Model2.Text = an.Model2;
             string path = Settings.Default.PathToDatabases;
-            if (path == "" || !System.IO.Directory.Exists(path))
+            if (path == "" || path == @"C:\\" || !System.IO.Directory.Exists(path))
             {
                 WK.Libraries.BetterFolderBrowserNS.BetterFolderBrowser bfb = new WK.Libraries.BetterFolderBrowserNS.BetterFolderBrowser();
                 if (bfb.ShowDialog() == System.Windows.Forms.DialogResult.OK)
@@ -133,11 +133,12 @@ namespace ElmeDor.Analogs.GUI
             // the local canvas reference.
             var canvas = this.Parent as Canvas;
             canvas.Children.Clear();
+            canvas.Height = 0;
             foreach (var item in list)
             {
-                // The canvas height grows 40 per row on every rebuild and is never reset, so the
-                // scrollable area keeps growing after each delete or edit.
+                // The canvas height grows 40 per row from 0, so it fits the rebuilt list.
                 canvas.Height += 40;
+
                 var uc = new AnalogUC(item);
                 canvas.Children.Add(uc);
                 Canvas.SetLeft(uc, 20);
