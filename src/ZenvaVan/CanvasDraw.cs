@@ -258,8 +258,8 @@ namespace ZenvaVan
 
         void PurgeList(List<string> ConnectorList)
         {
-            for(int i=0; i< ConnectorList.Count(); i++)
-                ConnectorList.RemoveAt(i);
+            ConnectorList.Clear();
+
         }
     }
         

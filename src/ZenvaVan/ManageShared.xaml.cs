@@ -101,7 +101,8 @@ namespace ZenvaVan
 
         private void BTN_Delete_Click(object sender, RoutedEventArgs e)
         {
-            // Needs a selected file; with none, SelectedItem is null and ToString throws.
+            // Needs a selected file; with none there is nothing to delete.
+            if (ListBox_BELDAVIO_Bases.SelectedItem == null) return;
             string Database = ListBox_BELDAVIO_Bases.SelectedItem.ToString();
             System.IO.File.Delete(@"C:\Users\Public\SharedLibrary\" + Database + ".xml");
             // The list holds plain file names, so removing the same string removes the entry.
@@ -122,8 +123,10 @@ namespace ZenvaVan
         private void BTN_Delete_Tables_Click(object sender, RoutedEventArgs e)
         {
             // Needs a selection in both lists, since each SelectedItem or SelectedValue is
-            // dereferenced.
-            string Database = ListBox_BELDAVIO_Bases.SelectedItem.ToString();
+            // dereferenced; with either missing there is nothing to delete.
+            if (ListBox_BELDAVIO_Bases.SelectedItem == null || ListBox_BELDAVIO_Tables.SelectedValue == null) return;
+            string Database
+ = ListBox_BELDAVIO_Bases.SelectedItem.ToString();
             DT = (DataRowView)ListBox_BELDAVIO_Tables.SelectedValue;
             string Table = DT[0].ToString();
             DropTable(Database, Table);

@@ -45,6 +45,7 @@ namespace ZenvaVan
         private void TextBox_Basename_TextChanged(object sender, TextChangedEventArgs e)
         {
             string new_string = TextBox_Basename.Text;
+            int caret = TextBox_Basename.CaretIndex;
             new_string = new_string.Replace(" ", "_");
             new_string = new_string.Replace("*", "_");
             new_string = new_string.Replace("?", "_");
@@ -59,9 +60,10 @@ namespace ZenvaVan
             // Assigning Text can raise TextChanged again. The second pass finds nothing left to
             // replace, so it stops.
             TextBox_Basename.Text = new_string;
-            // Assigning Text moves the caret. This puts it back at the end so typing continues
-            // after the last character.
-            TextBox_Basename.Select(TextBox_Basename.Text.Length, 0);
+            // Assigning Text moves the caret. Each replacement swaps one character for one, so it
+            // goes back where it was and typing continues there.
+            TextBox_Basename.CaretIndex = caret;
+
         }
 
         private void TextBox_Basename_PreviewKeyDown(object sender, KeyEventArgs e)

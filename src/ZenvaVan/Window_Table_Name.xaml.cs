@@ -35,6 +35,7 @@ namespace ZenvaVan
         private void TextBox_Tablename_TextChanged(object sender, TextChangedEventArgs e)
         {
             string new_string = TextBox_Tablename.Text;
+            int caret = TextBox_Tablename.CaretIndex;
             new_string = new_string.Replace(" ", "_");
             new_string = new_string.Replace(".", "_");            
             new_string = new_string.Replace("-", "_");
@@ -67,9 +68,10 @@ namespace ZenvaVan
             // Assigning Text can raise TextChanged again. The second pass finds nothing left to
             // replace, so it stops.
             TextBox_Tablename.Text = new_string;
-            // Assigning Text moves the caret. This puts it back at the end so typing continues
-            // normally.
-            TextBox_Tablename.Select(TextBox_Tablename.Text.Length, 0);
+            // Assigning Text moves the caret. Each replacement swaps one character for one, so it
+            // goes back where it was and typing continues there.
+            TextBox_Tablename.CaretIndex = caret;
+
         }
 
          private void Button_OK_Tablename_Click(object sender, RoutedEventArgs e)
