@@ -131,18 +131,35 @@ namespace ZenvaVan
             if (systemSettings == "Inches")
             {
                 Inches_RBTN.IsChecked = true;
+                // Each size is converted on its own, so one that is not a number leaves the others
+                // converted.
                 try
                 {
                     dv.Width = Math.Round(Convert.ToDouble(dv.Width, System.Globalization.CultureInfo.InvariantCulture) * mmToInchValue, 1).ToString();
                     dv.Width = dv.Width.Replace(",", ".");
-                    dv.Height = Math.Round(Convert.ToDouble(dv.Height, System.Globalization.CultureInfo.InvariantCulture) * mmToInchValue, 1).ToString();
+                }
+                catch (Exception)
+                {
+                }
+                try
+                {
+                    // 1U, 2U and 3U show as the heights getHeight saves back as 44, 88 and 132 mm.
+                    double height = Convert.ToDouble(dv.Height, System.Globalization.CultureInfo.InvariantCulture);
+                    dv.Height = height == 44 ? "1.75" : height == 88 ? "3.5" : height == 132 ? "5.25" : Math.Round(height * mmToInchValue, 1).ToString();
                     dv.Height = dv.Height.Replace(",", ".");
+                }
+                catch (Exception)
+                {
+                }
+                try
+                {
                     dv.Depth = Math.Round(Convert.ToDouble(dv.Depth, System.Globalization.CultureInfo.InvariantCulture) * mmToInchValue, 1).ToString();
                     dv.Depth = dv.Depth.Replace(",", ".");
                 }
                 catch (Exception)
                 {
                 }
+
             }
             else
             {
@@ -415,7 +432,7 @@ namespace ZenvaVan
             }
             else if(Inches_RBTN.IsChecked == true && TextBox_Width.Text != "19")
             {
-                return (Convert.ToDouble(TextBox_Width.Text, System.Globalization.CultureInfo.InvariantCulture) * inchValue).ToString().Replace(",", ".");
+                return (GetDouble(TextBox_Width.Text, 0) * inchValue).ToString().Replace(",", ".");
             }
             else
             {
@@ -444,7 +461,7 @@ namespace ZenvaVan
             }
             else
             {
-                return (Convert.ToDouble(TextBox_Height.Text, System.Globalization.CultureInfo.InvariantCulture) * inchValue).ToString().Replace(",", ".");
+                return (GetDouble(TextBox_Height.Text, 0) * inchValue).ToString().Replace(",", ".");
             }
         }
 
@@ -452,7 +469,7 @@ namespace ZenvaVan
         {
             if (Inches_RBTN.IsChecked == true)
             {
-                return (Convert.ToDouble(TextBox_Depth.Text, System.Globalization.CultureInfo.InvariantCulture) * inchValue).ToString().Replace(",", ".");
+                return (GetDouble(TextBox_Depth.Text, 0) * inchValue).ToString().Replace(",", ".");
             }
             else return TextBox_Depth.Text;
         }
@@ -833,7 +850,9 @@ namespace ZenvaVan
         private string FindValue(string parameter, List<Parameter> parameters)
         {
             string val = "0";
-            Parameter destParameter = new Parameter();
+            // Stays null, and the value "0", when the device has no stored value for the parameter.
+            Parameter destParameter = null;
+
             if (parameters.Count > 0)
             {
                 var list = parameters.Where(x => x.ParameterForeign == parameter).ToList();
