@@ -554,7 +554,7 @@ namespace ZenvaVan
         private string FindValue(string parameter, List<Parameter> parameters)
         {
             string value = "0";
-            Parameter pr = new Parameter();
+            Parameter pr = null;
             if (parameters.Count > 0)
             {
                 List<Parameter> prs = parameters.Where(x => x.ParameterForeign == parameter).ToList();
@@ -677,7 +677,10 @@ namespace ZenvaVan
 
         private void Button_Bases_Remove_Click(object sender, RoutedEventArgs e)
         {
-            string Base_Name = Listbox_Base.SelectedItem.ToString();
+            // With no base selected, for example after the filter cleared it, there is nothing to remove.
+            if (Listbox_Base.SelectedItem == null) return;
+            string Base_Name
+ = Listbox_Base.SelectedItem.ToString();
             MessageBoxResult response = MessageBox.Show("Do you really want to delete " + Base_Name + " base?", "Information", MessageBoxButton.YesNo);
             if (response == MessageBoxResult.No)
             {
@@ -1354,10 +1357,10 @@ namespace ZenvaVan
                     oCmd.CommandText = "create table IF NOT EXISTS [" + TableName + "](" + "[ID] INTEGER PRIMARY KEY AUTOINCREMENT," + "[Manufacturer] STRING, [Model] STRING, [Comment] STRING, [Manuf] STRING, [Mod] STRING, [Sysname] STRING, [INs] STRING, [OUTs] STRING, [Width] DOUBLE, [Height] DOUBLE, [Depth] DOUBLE, [Power] DOUBLE, [Options] STRING DEFAULT No,[Options_Hard] STRING DEFAULT No, [Type] STRING DEFAULT Square, [User] STRING DEFAULT Yes)";
                     oCmd.CommandType = CommandType.Text;
                     oCmd.ExecuteNonQuery();
-                    oCmd.CommandText = "CREATE TRIGGER Delete_From_Full_Because_" + TableName + " AFTER DELETE ON " + "'" + TableName + "'" + " BEGIN " + "DELETE FROM Full_Table WHERE OLD." + "Model" + " = Model" + " AND User = 'Yes';" + "END;";
+                    oCmd.CommandText = "CREATE TRIGGER 'Delete_From_Full_Because_" + TableName + "' AFTER DELETE ON " + "'" + TableName + "'" + " BEGIN " + "DELETE FROM Full_Table WHERE OLD." + "Model" + " = Model" + " AND User = 'Yes';" + "END;";
                     oCmd.CommandType = CommandType.Text;
                     oCmd.ExecuteNonQuery();
-                    string command = "CREATE TRIGGER Insert_to_Full_from_" + TableName + "\n" +
+                    string command = "CREATE TRIGGER 'Insert_to_Full_from_" + TableName + "'\n" +
             "            AFTER INSERT\n" +
             "            ON '" + TableName + "'\n" +
             @"            BEGIN
@@ -1402,7 +1405,7 @@ namespace ZenvaVan
                     oCmd.CommandType = CommandType.Text;
                     oCmd.ExecuteNonQuery();
 
-                    string Insert_Command = "CREATE TRIGGER Update_Full_Because_" + TableName + "\n" +
+                    string Insert_Command = "CREATE TRIGGER 'Update_Full_Because_" + TableName + "'\n" +
         "            AFTER UPDATE\n" +
         "            ON '" + TableName + "'\n" + @"
         BEGIN
@@ -1625,7 +1628,10 @@ namespace ZenvaVan
 
             if (SearchEverywhereCheckBox.IsChecked == false)
             {
-                using (SQLiteConnection connect = new SQLiteConnection("Data Source=" + _addressOfBases + @"\" + Database + ".xml;Version=3"))
+                // With no table selected, or none in the database, there is no table to search.
+                if (Listbox_Tables.SelectedItem == null) return;
+                using (SQLiteConnection connect
+ = new SQLiteConnection("Data Source=" + _addressOfBases + @"\" + Database + ".xml;Version=3"))
                 {
                     connect.Open();
                     using (SQLiteDataAdapter sda = new SQLiteDataAdapter("SELECT Model from '" + Table + "' WHERE Model LIKE @pattern ORDER BY Model", connect))
@@ -1797,6 +1803,7 @@ namespace ZenvaVan
                 oCmd.ExecuteNonQuery();
 
                 string command = "CREATE TRIGGER Update_Full_Because_" + TableName + "\n" +
+
             "            AFTER UPDATE\n" +
             "            ON '" + TableName + "'\n" + @"
         BEGIN
@@ -1947,11 +1954,11 @@ namespace ZenvaVan
                         oCmd.CommandText = string.Format(@"DROP TABLE '{0}';", Table_Name);
                         oCmd.CommandType = CommandType.Text;
                         oCmd.ExecuteNonQuery();
-                        oCmd.CommandText = string.Format(@"CREATE TRIGGER Delete_From_Full_Because_{0}
+                        oCmd.CommandText = string.Format(@"CREATE TRIGGER 'Delete_From_Full_Because_{0}'
                                                             AFTER DELETE ON '{1}' BEGIN DELETE FROM Full_Table WHERE OLD.Model = Model AND User = 'Yes';END;", link, link);
                         oCmd.CommandType = CommandType.Text;
                         oCmd.ExecuteNonQuery();
-                        oCmd.CommandText = string.Format(@"CREATE TRIGGER Insert_to_Full_from_{0} AFTER INSERT ON '{1}' BEGIN INSERT INTO Full_Table 
+                        oCmd.CommandText = string.Format(@"CREATE TRIGGER 'Insert_to_Full_from_{0}' AFTER INSERT ON '{1}' BEGIN INSERT INTO Full_Table 
                             (
                                Manufacturer,
                                Model,
@@ -1990,7 +1997,7 @@ namespace ZenvaVan
                            );END;", link, link);
                         oCmd.CommandType = CommandType.Text;
                         oCmd.ExecuteNonQuery();
-                        oCmd.CommandText = string.Format(@"CREATE TRIGGER Update_Full_Because_{0} AFTER UPDATE ON '{1}'
+                        oCmd.CommandText = string.Format(@"CREATE TRIGGER 'Update_Full_Because_{0}' AFTER UPDATE ON '{1}'
 BEGIN
     UPDATE Full_Table
        SET Manufacturer = NEW.Manufacturer,
@@ -2047,7 +2054,7 @@ END;", link, link);
                 Table = DT[0].ToString();
                 DataRowView DM = (DataRowView)Listbox_Devices.SelectedValue; Device = DM[0].ToString();
                 string connection = string.Format(@"Data Source={0}\{1}.xml;Version=3", _addressOfBases, Database);
-                string commandText = "UPDATE " + Table + " SET Options_Hard = 'Yes' WHERE Model = '" + Device.Replace("'", "''") + "';";
+                string commandText = "UPDATE '" + Table + "' SET Options_Hard = 'Yes' WHERE Model = '" + Device.Replace("'", "''") + "';";
                 RunQuery(connection, commandText);
             }
             catch (Exception)
@@ -2065,7 +2072,7 @@ END;", link, link);
                 Table = DT[0].ToString();
                 DataRowView DM = (DataRowView)Listbox_Devices.SelectedValue; Device = DM[0].ToString();
                 string connection = string.Format(@"Data Source={0}\{1}.xml;Version=3", _addressOfBases, Database);
-                string commandText = "UPDATE " + Table + " SET Options_Hard = 'No' WHERE Model = '" + Device.Replace("'", "''") + "';";
+                string commandText = "UPDATE '" + Table + "' SET Options_Hard = 'No' WHERE Model = '" + Device.Replace("'", "''") + "';";
                 RunQuery(connection, commandText);
             }
             catch (Exception)
@@ -2083,7 +2090,7 @@ END;", link, link);
                 Table = DT[0].ToString();
                 DataRowView DM = (DataRowView)Listbox_Devices.SelectedValue; Device = DM[0].ToString();
                 string connection = string.Format(@"Data Source={0}\{1}.xml;Version=3", _addressOfBases, Database);
-                string commandText = "UPDATE " + Table + " SET Options = 'Yes' WHERE Model = '" + Device.Replace("'", "''") + "';";
+                string commandText = "UPDATE '" + Table + "' SET Options = 'Yes' WHERE Model = '" + Device.Replace("'", "''") + "';";
                 RunQuery(connection, commandText);
             }
             catch (Exception)
@@ -2101,7 +2108,7 @@ END;", link, link);
                 Table = DT[0].ToString();
                 DataRowView DM = (DataRowView)Listbox_Devices.SelectedValue; Device = DM[0].ToString();
                 string connection = string.Format(@"Data Source={0}\{1}.xml;Version=3", _addressOfBases, Database);
-                string commandText = "UPDATE " + Table + " SET Options = 'No' WHERE Model = '" + Device.Replace("'", "''") + "';";
+                string commandText = "UPDATE '" + Table + "' SET Options = 'No' WHERE Model = '" + Device.Replace("'", "''") + "';";
                 RunQuery(connection, commandText);
             }
             catch (Exception)
@@ -2147,15 +2154,16 @@ END;", link, link);
                 }
                 else
                 {
-                    File.Delete(@"C:\Users\Public\SharedLibrary" + @"\Parameters.sqlite3");
-                    File.Copy(_addressOfBases + @"\Parameters.sqlite3", @"C:\Users\Public\SharedLibrary" + @"\Parameters.sqlite3");
+                    // Overwritten, so the shared copy stays as it was when the copy fails.
+                    File.Copy(_addressOfBases + @"\Parameters.sqlite3", @"C:\Users\Public\SharedLibrary" + @"\Parameters.sqlite3", true);
                     MessageBox.Show("The parameter synchronization has been successfully completed");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                MessageBox.Show(ex.Message);
             }
+
         }
 
         private void CreateSimilarDevice_Click(object sender, RoutedEventArgs e)
@@ -2345,7 +2353,7 @@ END;", link, link);
                     }
                     try
                     {
-                        File.Delete(tempFolder);
+                        Directory.Delete(tempFolder, true);
                     }
                     catch (Exception ex)
                     {
@@ -2446,7 +2454,7 @@ END;", link, link);
                         }
                         try
                         {
-                            File.Delete(tempFolder);
+                            Directory.Delete(tempFolder, true);
                         }
                         catch (Exception ex)
                         {
@@ -2489,7 +2497,7 @@ END;", link, link);
                         }
                         try
                         {
-                            File.Delete(tempFolder);
+                            Directory.Delete(tempFolder, true);
                         }
                         catch (Exception ex)
                         {
@@ -2532,7 +2540,7 @@ END;", link, link);
                         }
                         try
                         {
-                            File.Delete(tempFolder);
+                            Directory.Delete(tempFolder, true);
                         }
                         catch (Exception ex)
                         {

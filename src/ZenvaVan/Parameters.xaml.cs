@@ -286,8 +286,14 @@ namespace ZenvaVan
 
 
                     //Draw Blocks
+                    // Cleared first, so a device that can't be read leaves no values of the one before.
                     INs = "";
                     OUTs = "";
+                    Sysname = "";
+                    ShortName = "";
+                    ShortModel = "";
+                    Power = "";
+
 
 
                     Get_All_Info_About_Device(Database, Table, Device);
@@ -296,10 +302,12 @@ namespace ZenvaVan
 
                 }
             }
-            catch (Exception)
+            catch (Exception exc)
             {
-
+                // Shown as Device edit shows it.
+                MessageBox.Show(exc.Message);
             }
+
 
             //Parameters
             try
@@ -342,7 +350,7 @@ namespace ZenvaVan
         {
             string returnMe = "0";
 
-            Parameter val = new Parameter();
+            Parameter val = null;
             if (parameters.Count > 0)
             {
                 List<Parameter> foundParameters = parameters.Where(x => x.ParameterForeign == parameter).ToList();
@@ -371,18 +379,21 @@ namespace ZenvaVan
                     con.Open();
                     using (var cmd = con.CreateCommand())
                     {
-                        cmd.CommandText = "SELECT Manuf || '?' || Mod || '?' || Sysname || '?' || INs || '?' || OUTs || '?' || Power || '?' || Options || '?' || Type || '?' || Options_Hard" +
+                        // The columns are read one by one, so a stored '?' or a NULL column leaves
+                        // the other fields in place.
+                        cmd.CommandText = "SELECT Manuf, Mod, Sysname, INs, OUTs, Power, Options, Type, Options_Hard" +
                                           " FROM '" + Table +
                                           "' WHERE Manufacturer =  @manufacturer AND Model = @model";
                         cmd.Parameters.AddWithValue("@manufacturer", Database);
                         cmd.Parameters.AddWithValue("@model", Device);
                         cmd.CommandType = CommandType.Text;
-                        string ResultFromDB = cmd.ExecuteScalar().ToString();
+                        string[] ResultFromDB_Parsed;
+                        using (SQLiteDataReader reader = cmd.ExecuteReader())
+                        {
+                            reader.Read();
+                            ResultFromDB_Parsed = Enumerable.Range(0, 9).Select(i => Convert.ToString(reader[i], System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                        }
                         cmd.ExecuteNonQuery();
-
-
-
-                        string[] ResultFromDB_Parsed = ResultFromDB.Split('?');
 
                         ShortName = ResultFromDB_Parsed[0];
                         ShortModel = ResultFromDB_Parsed[1];
@@ -512,6 +523,7 @@ namespace ZenvaVan
 
         private void Button_Bases_Remove_Click(object sender, RoutedEventArgs e)
         {
+            if (Listbox_Base.SelectedItem == null) return;
             string RemovedBase = Listbox_Base.SelectedItem.ToString();
 
             var result = MessageBox.Show("Do you really want to modify " + RemovedBase + "?", "Information", MessageBoxButton.YesNo);
@@ -605,13 +617,13 @@ namespace ZenvaVan
                         "[Type] STRING DEFAULT Square, " +
                         "[User] STRING DEFAULT Yes)");
 
-                CreateTrigger(BaseName, "CREATE TRIGGER Delete_From_Full_Because_" + TableName + " " +
+                CreateTrigger(BaseName, "CREATE TRIGGER 'Delete_From_Full_Because_" + TableName + "' " +
                     "AFTER DELETE ON \"" + TableName + "\" " +
                     "BEGIN " +
                     "DELETE FROM Full_Table WHERE OLD.Model = Model AND User = 'Yes';" +
                     "END;");
 
-                string triggerCommand = "CREATE TRIGGER Insert_to_Full_from_" + TableName + @"
+                string triggerCommand = "CREATE TRIGGER 'Insert_to_Full_from_" + TableName + @"'
             AFTER INSERT
             ON '" + TableName + @"'
             BEGIN
@@ -655,7 +667,7 @@ namespace ZenvaVan
 
                 CreateTrigger(BaseName, triggerCommand);
 
-                string triggerUpdate = "CREATE TRIGGER Update_Full_Because_" + TableName + @"
+                string triggerUpdate = "CREATE TRIGGER 'Update_Full_Because_" + TableName + @"'
             AFTER UPDATE
             ON '" + TableName + @"'
         BEGIN
@@ -1204,13 +1216,13 @@ namespace ZenvaVan
                     cmd.ExecuteNonQuery();
 
 
-                    cmd.CommandText = "CREATE TRIGGER Delete_From_Full_Because_" + TableName + @" 
+                    cmd.CommandText = "CREATE TRIGGER 'Delete_From_Full_Because_" + TableName + @"' 
                                             AFTER DELETE ON '" + TableName + "' BEGIN DELETE FROM Full_Table WHERE OLD.Model = Model AND User = 'Yes';END;";
                     cmd.CommandType = CommandType.Text;
                     cmd.ExecuteNonQuery();
 
 
-                    string triggerCommand = "CREATE TRIGGER Insert_to_Full_from_" + TableName + @"
+                    string triggerCommand = "CREATE TRIGGER 'Insert_to_Full_from_" + TableName + @"'
             AFTER INSERT
             ON '" + TableName + @"'
             BEGIN
@@ -1256,7 +1268,7 @@ namespace ZenvaVan
                     cmd.CommandType = CommandType.Text;
                     cmd.ExecuteNonQuery();
 
-                    string triggerUpdate = "CREATE TRIGGER Update_Full_Because_" + TableName + @"
+                    string triggerUpdate = "CREATE TRIGGER 'Update_Full_Because_" + TableName + @"'
             AFTER UPDATE
             ON '" + TableName + @"'
         BEGIN
@@ -1383,6 +1395,8 @@ namespace ZenvaVan
         private void TextBox_Find_Device_TextChanged(object sender, TextChangedEventArgs e)
         {
             string FindMe = TextBox_Find_Device.Text;
+            // With no table selected, or none in the database, there is no table to search.
+            if (Listbox_Tables.SelectedItem == null) return;
             using (SQLiteConnection conn = new SQLiteConnection("Data Source=" + _addressOfBases + "\\" + Database + ".xml;Version=3"))
             {
                 conn.Open();
@@ -1479,15 +1493,16 @@ namespace ZenvaVan
                 }
                 else
                 {
-                    File.Delete(@"C:\Users\Public\SharedLibrary\Parameters.sqlite3");
-                    File.Copy(_addressOfBases + "\\Parameters.sqlite3", @"C:\Users\Public\SharedLibrary\Parameters.sqlite3");
+                    // Overwritten, so the shared copy stays as it was when the copy fails.
+                    File.Copy(_addressOfBases + "\\Parameters.sqlite3", @"C:\Users\Public\SharedLibrary\Parameters.sqlite3", true);
                     MessageBox.Show("The parameter synchronization has been completed successfully");
                 }
             }
             catch(Exception ex)
             {
-
+                MessageBox.Show(ex.Message);
             }
+
         }
         private void FixBug1()
         {
