@@ -554,7 +554,6 @@ namespace ElmeDor
                                     // The delete matches the rows the count above found: Model
                                     // exactly, OptName without regard to case.
                                     mCmd.CommandText = "DELETE FROM Options_Hard WHERE Model=@model AND OptName = @optName COLLATE NOCASE";
-
                                     mCmd.Parameters.AddWithValue("@model", _model);
                                     mCmd.Parameters.AddWithValue("@optName", _optName);
                                     mCmd.CommandType = CommandType.Text;

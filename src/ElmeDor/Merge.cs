@@ -89,7 +89,6 @@ namespace ElmeDor
                 try { File.Copy(item, _addressOfBases + string.Format(@"\{0}", updated + ".xml"), true); }
                 catch (Exception ex) { MessageBox.Show(ex.Message, "ERROR"); }
 
-
                 (sender as BackgroundWorker).ReportProgress(counter + 1);
                 counter++;
             }

@@ -199,7 +199,6 @@ namespace ElmeDor
             FillHardOptLB(_manufacturer, _model, HO_ListBox, _address);
             TextBlock_Description.Text = "";
             Block_Canvas.Children.Clear();
-
         }
     }
 }

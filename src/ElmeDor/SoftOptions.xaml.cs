@@ -143,7 +143,6 @@ namespace ElmeDor
 
                     LB.ItemsSource = set.Tables[0].DefaultView;
                     _optionsExist = set.Tables[0].Rows.Count > 0;
-
                 }
                 connection.Close();
             }

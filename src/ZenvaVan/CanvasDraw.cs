@@ -259,7 +259,6 @@ namespace ZenvaVan
         void PurgeList(List<string> ConnectorList)
         {
             ConnectorList.Clear();
-
         }
     }
         

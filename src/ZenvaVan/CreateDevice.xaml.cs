@@ -159,7 +159,6 @@ namespace ZenvaVan
                 catch (Exception)
                 {
                 }
-
             }
             else
             {
@@ -852,7 +851,6 @@ namespace ZenvaVan
             string val = "0";
             // Stays null, and the value "0", when the device has no stored value for the parameter.
             Parameter destParameter = null;
-
             if (parameters.Count > 0)
             {
                 var list = parameters.Where(x => x.ParameterForeign == parameter).ToList();

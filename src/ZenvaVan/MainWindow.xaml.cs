@@ -92,7 +92,6 @@ namespace ZenvaVan
 
             _addressOfBases = ElmeDor.Properties.Settings.Default.PathToDatabases;
             if (_addressOfBases == "" || _addressOfBases == "C:\\\\" || !Directory.Exists(_addressOfBases))
-
             {
                 BetterFolderBrowser browser = new BetterFolderBrowser();
                 if (browser.ShowDialog() == System.Windows.Forms.DialogResult.OK)
@@ -679,8 +678,7 @@ namespace ZenvaVan
         {
             // With no base selected, for example after the filter cleared it, there is nothing to remove.
             if (Listbox_Base.SelectedItem == null) return;
-            string Base_Name
- = Listbox_Base.SelectedItem.ToString();
+            string Base_Name = Listbox_Base.SelectedItem.ToString();
             MessageBoxResult response = MessageBox.Show("Do you really want to delete " + Base_Name + " base?", "Information", MessageBoxButton.YesNo);
             if (response == MessageBoxResult.No)
             {
@@ -1630,8 +1628,7 @@ namespace ZenvaVan
             {
                 // With no table selected, or none in the database, there is no table to search.
                 if (Listbox_Tables.SelectedItem == null) return;
-                using (SQLiteConnection connect
- = new SQLiteConnection("Data Source=" + _addressOfBases + @"\" + Database + ".xml;Version=3"))
+                using (SQLiteConnection connect = new SQLiteConnection("Data Source=" + _addressOfBases + @"\" + Database + ".xml;Version=3"))
                 {
                     connect.Open();
                     using (SQLiteDataAdapter sda = new SQLiteDataAdapter("SELECT Model from '" + Table + "' WHERE Model LIKE @pattern ORDER BY Model", connect))
@@ -1803,7 +1800,6 @@ namespace ZenvaVan
                 oCmd.ExecuteNonQuery();
 
                 string command = "CREATE TRIGGER Update_Full_Because_" + TableName + "\n" +
-
             "            AFTER UPDATE\n" +
             "            ON '" + TableName + "'\n" + @"
         BEGIN
@@ -2163,7 +2159,6 @@ END;", link, link);
             {
                 MessageBox.Show(ex.Message);
             }
-
         }
 
         private void CreateSimilarDevice_Click(object sender, RoutedEventArgs e)

@@ -125,8 +125,7 @@ namespace ZenvaVan
             // Needs a selection in both lists, since each SelectedItem or SelectedValue is
             // dereferenced; with either missing there is nothing to delete.
             if (ListBox_BELDAVIO_Bases.SelectedItem == null || ListBox_BELDAVIO_Tables.SelectedValue == null) return;
-            string Database
- = ListBox_BELDAVIO_Bases.SelectedItem.ToString();
+            string Database = ListBox_BELDAVIO_Bases.SelectedItem.ToString();
             DT = (DataRowView)ListBox_BELDAVIO_Tables.SelectedValue;
             string Table = DT[0].ToString();
             DropTable(Database, Table);

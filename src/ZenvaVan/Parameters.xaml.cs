@@ -84,7 +84,6 @@ namespace ZenvaVan
             _addressOfBases = ElmeDor.Properties.Settings.Default.PathToDatabases;
 
             if (_addressOfBases == "" || _addressOfBases == "C:\\\\" || !Directory.Exists(_addressOfBases))
-
             {
                 var bf = new BetterFolderBrowser();
                 if (bf.ShowDialog() == System.Windows.Forms.DialogResult.OK)
@@ -295,7 +294,6 @@ namespace ZenvaVan
                     Power = "";
 
 
-
                     Get_All_Info_About_Device(Database, Table, Device);
                     CanvasDraw BKS = new CanvasDraw(INs, OUTs, Block_Canvas, Sysname, ShortName, ShortModel, Power);
 
@@ -307,7 +305,6 @@ namespace ZenvaVan
                 // Shown as Device edit shows it.
                 MessageBox.Show(exc.Message);
             }
-
 
             //Parameters
             try
@@ -1502,7 +1499,6 @@ namespace ZenvaVan
             {
                 MessageBox.Show(ex.Message);
             }
-
         }
         private void FixBug1()
         {

@@ -63,7 +63,6 @@ namespace ZenvaVan
             // Assigning Text moves the caret. Each replacement swaps one character for one, so it
             // goes back where it was and typing continues there.
             TextBox_Basename.CaretIndex = caret;
-
         }
 
         private void TextBox_Basename_PreviewKeyDown(object sender, KeyEventArgs e)

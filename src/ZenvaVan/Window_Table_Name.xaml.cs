@@ -71,7 +71,6 @@ namespace ZenvaVan
             // Assigning Text moves the caret. Each replacement swaps one character for one, so it
             // goes back where it was and typing continues there.
             TextBox_Tablename.CaretIndex = caret;
-
         }
 
          private void Button_OK_Tablename_Click(object sender, RoutedEventArgs e)

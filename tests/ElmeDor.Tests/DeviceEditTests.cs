@@ -81,7 +81,6 @@ namespace ElmeDor.Tests
 
         [Fact]
         public void AHardOptionIsCopiedToAnotherModel()
-
         {
             using (TestFolder folder = new TestFolder())
             {

@@ -29,7 +29,6 @@ namespace ElmeDor.GUI
             // With no table picked, Submit does nothing and the window stays open.
             if (TablesListBox.SelectedItem == null) return;
             _selectedTable = TablesListBox.SelectedItem.ToString();
-
             // Setting DialogResult to true tells the ShowDialog caller that a table was picked;
             // Cancel leaves it unset.
             DialogResult = true;

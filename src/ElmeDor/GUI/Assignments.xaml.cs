@@ -231,7 +231,6 @@ namespace ElmeDor.GUI
             {
                 MessageBox.Show(ex.Message);
             }
-
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)

@@ -187,7 +187,6 @@ namespace ElmeDor.GUI
                             throw;
                         }
 
-
                         MessageBox.Show("Restore completed successfully!", "Success", MessageBoxButton.OK, MessageBoxImage.Information);
                     }
                     catch (Exception ex)

@@ -130,7 +130,6 @@ namespace ElmeDor.GUI
                 // On any failure, including no manufacturer selected, the model list is emptied
                 // rather than left showing the previous manufacturer's models.
                 _models = new List<string>();
-
                 ModelCombobox.ItemsSource = _models;
                 return;
             }

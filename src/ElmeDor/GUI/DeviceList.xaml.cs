@@ -123,7 +123,6 @@ namespace ElmeDor.GUI
             {
                 MessageBox.Show(ex.Message);
             }
-
         }
 
         /// <summary>

@@ -372,7 +372,6 @@ namespace ElmeDor.GUI
             {
                 MessageBox.Show(ex.Message);
             }
-
         }
     }
 }

@@ -109,7 +109,6 @@ namespace ElmeDor.GUI
             if(device != null) 
             {
                 // A stored row's Value replaces the "0" default.
-
                 result = device.Value;
             }
 

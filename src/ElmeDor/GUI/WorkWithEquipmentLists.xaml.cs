@@ -81,7 +81,6 @@ namespace ElmeDor.GUI
             // If the folder picker is cancelled, the constructor returns early, leaving
             // _addressOfBases at its default and the title unset. The unset marker is no folder.
             if (addresOfBases == "" || addresOfBases == @"C:\\" || !Directory.Exists(addresOfBases))
-
             {
                 WK.Libraries.BetterFolderBrowserNS.BetterFolderBrowser bfb = new WK.Libraries.BetterFolderBrowserNS.BetterFolderBrowser();
                 if (bfb.ShowDialog() == System.Windows.Forms.DialogResult.OK)
@@ -735,7 +734,6 @@ namespace ElmeDor.GUI
             {
                 MessageBox.Show(ex.Message);
             }
-
             
         }
 

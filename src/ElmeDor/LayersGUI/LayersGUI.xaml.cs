@@ -210,7 +210,6 @@ namespace ElmeDor.LayersGUI
                         // Blank lines are no layers, as in the constructor and OK.
                         if (string.IsNullOrEmpty(text[i])) continue;
                         MainCanvas.Height += 30;
-
                         LayerRow layerRow = new Layers.LayerRow(text[i]);
                         layerRow.Uid = i.ToString();
                         MainCanvas.Children.Add(layerRow);

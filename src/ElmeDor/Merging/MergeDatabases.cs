@@ -200,7 +200,6 @@ namespace ElmeDor.Merging
             string connectStringUpdate = $@"Data Source=" + Path.GetDirectoryName(fullPath) + $@"\{fileName}.xml;Version=3";
             string connectStringSave = $@"Data Source={addressOfBases}\{fileName}.xml;Version=3";
 
-
             //Если файла с таким имененем нет, добавляем полностью этот файл
             if (!names.Contains(fileName))
             {

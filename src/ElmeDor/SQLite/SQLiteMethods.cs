@@ -56,7 +56,6 @@ namespace ElmeDor.SQLite
                     {
                         MoN.Read();
                         GetValuesFromDataBase = Enumerable.Range(0, 14).Select(i => Convert.ToString(MoN[i], System.Globalization.CultureInfo.InvariantCulture)).ToArray();
-
                     }
                     // This runs the same SELECT a second time and its result is not used.
                     cmd.ExecuteNonQuery();
@@ -136,7 +135,6 @@ namespace ElmeDor.SQLite
             if (!double.TryParse(value, System.Globalization.NumberStyles.Any, new System.Globalization.NumberFormatInfo() { NumberDecimalSeparator = "." }, out result))
                 return defaultValue;
             return result;
-
         }
 
         /// <summary>

@@ -80,7 +80,6 @@ namespace ElmeDor.VM
         {
             ObservableCollection<ExcelItem> items = new ObservableCollection<ExcelItem>();
             using SLDocument slDocument = new SLDocument(filePath);
-
             slDocument.SelectWorksheet("Equipment List");
             SLWorksheetStatistics slWorksheetStatistics = slDocument.GetWorksheetStatistics();
 

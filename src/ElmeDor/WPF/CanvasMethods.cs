@@ -100,7 +100,6 @@ namespace ElmeDor.WPF
                     uc.StateTextBox.IsChecked = item.Visible;
                     uc.EmptyTextBox.IsChecked = false;
                     uc.LayerComboBox.Visibility = Visibility.Visible;
-
                     uc.QuantityTextBox.Visibility = Visibility.Visible;
                     uc.ConnTextBox.Visibility = Visibility.Visible;
                     uc.DescrTextBox.Visibility = Visibility.Visible;

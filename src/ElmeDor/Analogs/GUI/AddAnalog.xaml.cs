@@ -123,7 +123,6 @@ namespace ElmeDor.Analogs.GUI
                 string exMss = ex.Message;
                 // A new list is made, so the list the other combo box shows is left as it was.
                 _models = new List<string>();
-
                 models.ItemsSource = _models;
             }
         }

@@ -138,7 +138,6 @@ namespace ElmeDor.Analogs.GUI
             {
                 // The canvas height grows 40 per row from 0, so it fits the rebuilt list.
                 canvas.Height += 40;
-
                 var uc = new AnalogUC(item);
                 canvas.Children.Add(uc);
                 Canvas.SetLeft(uc, 20);

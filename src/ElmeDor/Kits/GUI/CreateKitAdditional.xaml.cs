@@ -98,7 +98,6 @@ namespace ElmeDor.Kits.GUI
 
         /// <summary>
         /// Inserts under _kit; only add mode offers it.
-
         /// </summary>
         private void SubmitAndAddBTN_Click(object sender, RoutedEventArgs e)
         {

@@ -77,7 +77,6 @@ namespace ElmeDor.Kits.GUI
             SubmitAndAddBTN.Visibility = Visibility.Hidden;
         }
 
-
         /// <summary>
         /// Loads the models of the selected maker from its own database file; on any failure,
         /// including no selection, the model list is emptied instead.

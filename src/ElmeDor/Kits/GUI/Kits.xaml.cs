@@ -109,7 +109,6 @@ namespace ElmeDor.Kits.GUI
                 // On failure the message is shown and the window closes as soon as it is shown;
                 // closed inside its constructor, it could not be shown at all.
                 Loaded += (s, e) => Close();
-
             }
         }
 
@@ -329,7 +328,6 @@ namespace ElmeDor.Kits.GUI
             {
                 MessageBox.Show(ex.Message);
             }
-
         }
     }
 }

@@ -79,7 +79,6 @@ namespace ElmeDor.Kits.VM
             using SLDocument sl = new SLDocument(filePath);
             if (!sl.SelectWorksheet("Kits"))
                 return kits;
-
             SLWorksheetStatistics stats = sl.GetWorksheetStatistics();
             for (int i = 2; i <= stats.EndRowIndex; i++)
             {
