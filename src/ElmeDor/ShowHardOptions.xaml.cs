@@ -55,9 +55,6 @@ namespace ElmeDor
 
                 if (HO_ListBox.Items.Count != 0)
                 {
-                    if (HO_ListBox.SelectedIndex == -1)
-                        HO_ListBox.SelectedIndex = 0;
-
                     SelectedItem = (System.Data.DataRowView)HO_ListBox.SelectedValue;
                     _optName = SelectedItem[0].ToString();
 

@@ -96,7 +96,6 @@ namespace ElmeDor
 
             FillSoftOptLB(_database, _device, Listbox_SoftOptions, _address);
             TextBlock_Description.Text = "";
-            _optionsExist = true;
         }
 
         private void Delete_SoftOption_BTN_Click(object sender, RoutedEventArgs e)
