@@ -114,11 +114,8 @@ namespace ZenvaVan
             MW.Title = ElmeDor.Additional.StaticProperties.Version + _addressOfBases + "                    Mode: Device edit";
 
 
-            List<string> files = new List<string>();
-
-            string[] bases = Directory.GetFiles(_addressOfBases, "*.xml");
             //Sorted by name
-            files = Directory.GetFiles(_addressOfBases, "*.xml")
+            List<string> files = Directory.GetFiles(_addressOfBases, "*.xml")
                               .ToList()
                               .OrderBy(x => x)
                               .ToList();
@@ -166,7 +163,6 @@ namespace ZenvaVan
                 " WHERE type='table'" +
                      " AND name IS NOT 'sqlite_sequence' AND name IS NOT 'Options' AND name IS NOT 'Options_Hard' AND name IS NOT 'Full_Table' ORDER BY name", connect))
                     {
-                        DataTable tbl = new DataTable();
                         DataSet ds = new DataSet();
                         sda.Fill(ds);
                         LB.DisplayMemberPath = "name";
@@ -304,8 +300,7 @@ namespace ZenvaVan
                         oCmd.CommandType = CommandType.Text;
                         oCmd.Parameters.AddWithValue("@manufacturer", Database);
                         oCmd.Parameters.AddWithValue("@model", Device);
-                        string s = (oCmd.ExecuteScalar()).ToString();
-                        HOdevice = s;
+                        HOdevice = oCmd.ExecuteScalar().ToString();
                     }
                     connect.Close();
                 }
@@ -332,8 +327,7 @@ namespace ZenvaVan
                         oCmd.CommandType = CommandType.Text;
                         oCmd.Parameters.AddWithValue("@manufacturer", Database);
                         oCmd.Parameters.AddWithValue("@model", Device);
-                        string s = (oCmd.ExecuteScalar()).ToString();
-                        SOdevice = s;
+                        SOdevice = oCmd.ExecuteScalar().ToString();
                     }
                     connect.Close();
                 }
@@ -360,8 +354,7 @@ namespace ZenvaVan
                         oCmd.CommandType = CommandType.Text;
                         oCmd.Parameters.AddWithValue("@manufacturer", Database);
                         oCmd.Parameters.AddWithValue("@model", Device);
-                        string s = (oCmd.ExecuteScalar()).ToString();
-                        Comment = s;
+                        Comment = oCmd.ExecuteScalar().ToString();
                     }
                     connect.Close();
                 }
@@ -586,9 +579,9 @@ namespace ZenvaVan
                         command.CommandType = CommandType.Text;
                         command.Parameters.AddWithValue("@manufacturer", Database);
                         command.Parameters.AddWithValue("@model", Device);
-                        string establich = (command.ExecuteScalar()).ToString();
+                        string deviceInfo = command.ExecuteScalar().ToString();
                         command.ExecuteNonQuery();
-                        var splitted = establich.Split('?');
+                        var splitted = deviceInfo.Split('?');
                         ShortName = splitted[0];
                         ShortModel = splitted[1];
                         Sysname = splitted[2];
@@ -803,7 +796,7 @@ namespace ZenvaVan
 
                 CreateTrigger(Base_Name, command);
 
-                var Insert_Command = "CREATE TRIGGER Update_Full_Because_" + link.Replace(' ', '_') + "\n" +
+                var Update_Command = "CREATE TRIGGER Update_Full_Because_" + link.Replace(' ', '_') + "\n" +
             "            AFTER UPDATE\n" +
             "            ON '" + link + "'\n" + @"
         BEGIN
@@ -827,7 +820,7 @@ namespace ZenvaVan
              WHERE OLD.Model = Model;
         END;";
 
-                CreateTrigger(Base_Name, Insert_Command);
+                CreateTrigger(Base_Name, Update_Command);
 
                 FillDataComboBases(Base_Name, Listbox_Tables);
             }
@@ -970,25 +963,17 @@ namespace ZenvaVan
 
         public string getBaseName()
         {
-            string selectedBase = "";
-
-            selectedBase = Listbox_Base.SelectedValue.ToString();
-
-            return selectedBase;
+            return Listbox_Base.SelectedValue.ToString();
         }
 
         public DataRowView getTableName()
         {
-            DataRowView table = (DataRowView)Listbox_Tables.SelectedValue;
-
-            return table;
+            return (DataRowView)Listbox_Tables.SelectedValue;
         }
 
         public DataRowView getDeviceName()
         {
-            DataRowView device = (DataRowView)Listbox_Devices.SelectedValue;
-
-            return device;
+            return (DataRowView)Listbox_Devices.SelectedValue;
         }
 
         private void CheckFolderExist(string Path)
@@ -997,7 +982,7 @@ namespace ZenvaVan
             {
                 try
                 {
-                    DirectoryInfo di = Directory.CreateDirectory(Path);
+                    Directory.CreateDirectory(Path);
                 }
                 catch (Exception exc)
                 {
@@ -1010,9 +995,8 @@ namespace ZenvaVan
 
         private void CheckFolderForFalseStart(string Path)
         {
-            string mainPath = Path;
             string searchPattern = "._*.xml";
-            string[] falseBases = Directory.GetFiles(mainPath, searchPattern);
+            string[] falseBases = Directory.GetFiles(Path, searchPattern);
             foreach (string _falseBase in falseBases)
             {
                 File.Delete(_falseBase);
@@ -1023,8 +1007,7 @@ namespace ZenvaVan
         {
             try
             {
-                string selectedItem = "";
-                selectedItem = Listbox_Base.SelectedValue.ToString();
+                string selectedItem = Listbox_Base.SelectedValue.ToString();
                 if (!File.Exists(@"C:\Users\Public\SharedLibrary" + @"\" + selectedItem + ".xml"))
                 {
                     File.Copy(_addressOfBases + @"\" + selectedItem + ".xml", @"C:\Users\Public\SharedLibrary" + @"\" + selectedItem + ".xml");
@@ -1034,17 +1017,16 @@ namespace ZenvaVan
                 {
                     File.Delete(@"C:\Users\Public\SharedLibrary" + @"\" + selectedItem + ".xml");
                     File.Copy(_addressOfBases + @"\" + selectedItem + ".xml", @"C:\Users\Public\SharedLibrary" + @"\" + selectedItem + ".xml");
-                    string lookingFor = selectedItem;
                     string fileTobeUsed = "";
-                    string[] myArray = System.IO.Directory.GetFiles(@"C:\\Users\\Public\\SharedLibrary\\");
-                    List<string> myList = new List<string>();
-                    for (int i = 0; i < myArray.Length; i++)
+                    string[] sharedFiles = System.IO.Directory.GetFiles(@"C:\\Users\\Public\\SharedLibrary\\");
+                    List<string> sharedNames = new List<string>();
+                    for (int i = 0; i < sharedFiles.Length; i++)
                     {
-                        myList.Add(Path.GetFileNameWithoutExtension(myArray[i]));
+                        sharedNames.Add(Path.GetFileNameWithoutExtension(sharedFiles[i]));
                     }
-                    foreach (string name in myList)
+                    foreach (string name in sharedNames)
                     {
-                        if (lookingFor.ToUpper().Equals(name.ToUpper()))
+                        if (selectedItem.ToUpper().Equals(name.ToUpper()))
                         {
                             fileTobeUsed = name;
                         }
@@ -1055,7 +1037,6 @@ namespace ZenvaVan
                         using (SQLiteCommand oCmd = connect.CreateCommand())
                         {
                             oCmd.Parameters.AddWithValue("@manufacturer", fileTobeUsed);
-                            List<string> _tables = new List<string>();
                             DataTable dt = connect.GetSchema("Tables");
                             List<string> tableNames = new List<string>();
                             foreach (DataRow row in dt.Rows)
@@ -1063,8 +1044,7 @@ namespace ZenvaVan
                                 string tableName = (string)row[2];
                                 tableNames.Add(tableName);
                             }
-                            _tables = tableNames;
-                            foreach (string table in _tables)
+                            foreach (string table in tableNames)
                             {
                                 if (table != "sqlite_sequence")
                                 {
@@ -1073,7 +1053,6 @@ namespace ZenvaVan
                                     oCmd.ExecuteNonQuery();
                                 }
                             }
-                            _tables.Clear();
                             tableNames.Clear();
                         }
                         connect.Close();
@@ -1116,13 +1095,13 @@ namespace ZenvaVan
                     CreateTableFromAnotherDatabase(@"Data Source=C:\Users\Public\SharedLibrary" + @"\" + Database + ".xml", Database, trueTablesList[j]);
                 }
             }
-            RemovePK();
+            RemoveOptionsPrimaryKey();
             List<string> Backup = SoftDatabase.ReturnList("Data Source=C:\\Users\\Public\\SharedLibrary" + @"\" + Database + ".xml", "SELECT name  FROM sqlite_master WHERE type='table'", "name");
             if (!Backup.Contains("Options_Backup"))
             {
                 SoftDatabase.RunQuery("Data Source=C:\\Users\\Public\\SharedLibrary" + @"\" + Database + ".xml",
     "create table IF NOT EXISTS [Options_Backup] ([ID] INTEGER, [Manufacturer] STRING, [Model] STRING, [OptName] STRING, [Comment] STRING, [Counter_Options] STRING)");
-                RemovePK();
+                RemoveOptionsPrimaryKey();
                 SoftDatabase.RunQuery("Data Source=C:\\Users\\Public\\SharedLibrary" + @"\" + Database + ".xml", $"INSERT INTO Options_Backup  SELECT * FROM Options;");
             }
             Backup.Clear();
@@ -1141,7 +1120,7 @@ namespace ZenvaVan
                     "([ID] INTEGER PRIMARY KEY AUTOINCREMENT, [Manufacturer] STRING, [Model] STRING, [OptName] STRING, [Comment] STRING, [Counter_Options] STRING)";
                     oCmd.CommandType = CommandType.Text;
                     oCmd.ExecuteNonQuery();
-                    RemovePK();
+                    RemoveOptionsPrimaryKey();
                     oCmd.CommandText = "INSERT INTO Options SELECT * FROM Options_Backup";
                     oCmd.CommandType = CommandType.Text;
                     oCmd.ExecuteNonQuery();
@@ -1151,13 +1130,13 @@ namespace ZenvaVan
                     connect.Close();
                 }
             }
-            RemovePK1();
+            RemoveHardOptionsPrimaryKey();
             Backup = SoftDatabase.ReturnList("Data Source=C:\\Users\\Public\\SharedLibrary" + @"\" + Database + ".xml", "SELECT name  FROM sqlite_master WHERE type='table'", "name");
             if (!Backup.Contains("OptionsHard_Backup"))
             {
                 SoftDatabase.RunQuery("Data Source=C:\\Users\\Public\\SharedLibrary" + @"\" + Database + ".xml",
     "create table IF NOT EXISTS [OptionsHard_Backup] ([ID] INTEGER, [Manufacturer] STRING, [Model] STRING, [Manuf] STRING, [Mod] STRING, [OptName] STRING, [INs] STRING, [OUTs] STRING,[Comment] STRING, [Width] STRING, [Heigth] STRING,[Depth] STRING, [Power] STRING, [Counter_Options] STRING)");
-                RemovePK1();
+                RemoveHardOptionsPrimaryKey();
                 SoftDatabase.RunQuery("Data Source=C:\\Users\\Public\\SharedLibrary" + @"\" + Database + ".xml", $"INSERT INTO OptionsHard_Backup  SELECT * FROM Options_Hard;");
             }
             Backup.Clear();
@@ -1175,7 +1154,7 @@ namespace ZenvaVan
                     oCmd.CommandText = "create table IF NOT EXISTS [Options_Hard] ([ID] INTEGER, [Manufacturer] STRING, [Model] STRING, [Manuf] STRING, [Mod] STRING, [OptName] STRING, [INs] STRING, [OUTs] STRING,[Comment] STRING, [Width] STRING, [Heigth] STRING,[Depth] STRING, [Power] STRING, [Counter_Options] STRING)";
                     oCmd.CommandType = CommandType.Text;
                     oCmd.ExecuteNonQuery();
-                    RemovePK1();
+                    RemoveHardOptionsPrimaryKey();
                     oCmd.CommandText = "INSERT INTO Options_Hard SELECT * FROM OptionsHard_Backup";
                     oCmd.CommandType = CommandType.Text;
                     oCmd.ExecuteNonQuery();
@@ -1190,7 +1169,7 @@ namespace ZenvaVan
             tablesToDrop.Clear();
         }
 
-        private void RemovePK()
+        private void RemoveOptionsPrimaryKey()
         {
             using (SQLiteConnection connect = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary" + @"\" + Database + ".xml;Version=3"))
             {
@@ -1244,7 +1223,7 @@ namespace ZenvaVan
             }
         }
 
-        private void RemovePK1()
+        private void RemoveHardOptionsPrimaryKey()
         {
             using (SQLiteConnection connect = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary" + @"\" + Database + ".xml;Version=3"))
             {
@@ -1325,7 +1304,7 @@ namespace ZenvaVan
                     oCmd.CommandText = "DELETE FROM '" + TableName + "'";
                     oCmd.CommandType = CommandType.Text;
                     oCmd.ExecuteNonQuery();
-                    oCmd.CommandText = "DROP TRIGGER Delete_From_Full_Because_" + TableName; ;
+                    oCmd.CommandText = "DROP TRIGGER Delete_From_Full_Because_" + TableName;
                     oCmd.CommandType = CommandType.Text;
                     oCmd.ExecuteNonQuery();
                     oCmd.CommandText = "DROP TRIGGER Insert_to_Full_from_" + TableName;
@@ -1403,7 +1382,7 @@ namespace ZenvaVan
                     oCmd.CommandType = CommandType.Text;
                     oCmd.ExecuteNonQuery();
 
-                    string Insert_Command = "CREATE TRIGGER 'Update_Full_Because_" + TableName + "'\n" +
+                    string Update_Command = "CREATE TRIGGER 'Update_Full_Because_" + TableName + "'\n" +
         "            AFTER UPDATE\n" +
         "            ON '" + TableName + "'\n" + @"
         BEGIN
@@ -1426,7 +1405,7 @@ namespace ZenvaVan
             User = NEW.User
              WHERE OLD.Model = Model AND OLD.User = User;
         END;";
-                    oCmd.CommandText = Insert_Command;
+                    oCmd.CommandText = Update_Command;
                     oCmd.CommandType = CommandType.Text;
                     oCmd.ExecuteNonQuery();
                     oCmd.CommandText = "insert into '" + TableName + "'" + "  select * from Source." + "'" + TableName + "'";
@@ -1676,11 +1655,11 @@ namespace ZenvaVan
                         try
                         {
 
-                            foreach (string tablee in tableModels.Keys)
+                            foreach (string table in tableModels.Keys)
                             {
-                                if (tableModels[tablee].Contains(model))
+                                if (tableModels[table].Contains(model))
                                 {
-                                    foundTable = tablee;
+                                    foundTable = table;
                                     break;
                                 }
                             }
@@ -1850,7 +1829,7 @@ namespace ZenvaVan
 
         }
 
-        private void FixBug1()
+        private void RecreateOptionTables()
         {
             using (SQLiteConnection connect = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary" + @"\" + Database + ".xml;Version=3"))
             {
@@ -2320,7 +2299,6 @@ END;", link, link);
                 {
                     var neededFiles = initialDatabases.ReturnSelectedDatabases();
                     string tempFolder = Path.GetTempFileName();
-                    List<CopiedDevice> list = new List<CopiedDevice>();
                     File.Delete(tempFolder);
                     Directory.CreateDirectory(tempFolder);
                     NextcloudLogPaid nlp = new NextcloudLogPaid(tempFolder, "/Initial", neededFiles);
@@ -2328,9 +2306,6 @@ END;", link, link);
 
                     string[] files = Directory.GetFiles(_addressOfBases, "*.xml");
                     List<string> tempFiles = Directory.GetFiles(tempFolder).ToList();
-                    List<string> filesWithoutExtension = files.ToList().Select(x => Path.GetFileNameWithoutExtension(x)).ToList();
-                    List<string> filesWithoutExtensionUpper = filesWithoutExtension.Select(x => x.ToUpper()).ToList();
-                    List<string> differentCases = new List<string>();
                     MergeDatabaseLog mdl = new MergeDatabaseLog(tempFiles, tempFolder, files, _addressOfBases);
                     if (mdl.ShowDialog().GetValueOrDefault())
                     {
@@ -2416,12 +2391,11 @@ END;", link, link);
                 }
                 if (ElmeDor.Properties.Settings.Default.PremiumServer == "YANDEX")
                 {
-                    SelectDatabaseToDownload initialDatabases = new SelectDatabaseToDownload();
-                    if (initialDatabases.ShowDialog().GetValueOrDefault())
+                    SelectDatabaseToDownload premiumDatabases = new SelectDatabaseToDownload();
+                    if (premiumDatabases.ShowDialog().GetValueOrDefault())
                     {
-                        var neededFiles = initialDatabases.ReturnSelectedDatabases();
+                        var neededFiles = premiumDatabases.ReturnSelectedDatabases();
                         string tempFolder = Path.GetTempFileName();
-                        List<CopiedDevice> list = new List<CopiedDevice>();
                         File.Delete(tempFolder);
                         Directory.CreateDirectory(tempFolder);
                         YandexLogPaid ylp = new YandexLogPaid(tempFolder, "/Paid", neededFiles);
@@ -2429,9 +2403,6 @@ END;", link, link);
 
                         string[] files = Directory.GetFiles(_addressOfBases, "*.xml");
                         List<string> tempFiles = Directory.GetFiles(tempFolder).ToList();
-                        List<string> filesWithoutExtension = files.ToList().Select(x => Path.GetFileNameWithoutExtension(x)).ToList();
-                        List<string> filesWithoutExtensionUpper = filesWithoutExtension.Select(x => x.ToUpper()).ToList();
-                        List<string> differentCases = new List<string>();
                         MergeDatabaseLog mdl = new MergeDatabaseLog(tempFiles, tempFolder, files, _addressOfBases);
                         if (mdl.ShowDialog().GetValueOrDefault())
                         {
@@ -2458,22 +2429,18 @@ END;", link, link);
                 }
                 else if (ElmeDor.Properties.Settings.Default.PremiumServer == "DROPBOX")
                 {
-                    SelectDatabaseToDownloadDropbox initialDatabases = new SelectDatabaseToDownloadDropbox();
-                    if (initialDatabases.ShowDialog().GetValueOrDefault())
+                    SelectDatabaseToDownloadDropbox premiumDatabases = new SelectDatabaseToDownloadDropbox();
+                    if (premiumDatabases.ShowDialog().GetValueOrDefault())
                     {
-                        var neededFiles = initialDatabases.ReturnSelectedDatabases();
+                        var neededFiles = premiumDatabases.ReturnSelectedDatabases();
                         string tempFolder = Path.GetTempFileName();
-                        List<CopiedDevice> list = new List<CopiedDevice>();
                         File.Delete(tempFolder);
                         Directory.CreateDirectory(tempFolder);
-                        DropboxLogPaid ylp = new DropboxLogPaid(tempFolder, "/Paid", neededFiles);
-                        ylp.ShowDialog();
+                        DropboxLogPaid dlp = new DropboxLogPaid(tempFolder, "/Paid", neededFiles);
+                        dlp.ShowDialog();
 
                         string[] files = Directory.GetFiles(_addressOfBases, "*.xml");
                         List<string> tempFiles = Directory.GetFiles(tempFolder).ToList();
-                        List<string> filesWithoutExtension = files.ToList().Select(x => Path.GetFileNameWithoutExtension(x)).ToList();
-                        List<string> filesWithoutExtensionUpper = filesWithoutExtension.Select(x => x.ToUpper()).ToList();
-                        List<string> differentCases = new List<string>();
                         MergeDatabaseLog mdl = new MergeDatabaseLog(tempFiles, tempFolder, files, _addressOfBases);
 
                         if (mdl.ShowDialog().GetValueOrDefault())
@@ -2501,22 +2468,18 @@ END;", link, link);
                 }
                 else if (ElmeDor.Properties.Settings.Default.PremiumServer == "NEXTCLOUD")
                 {
-                    SelectDatabaseToDownloadNextcloud initialDatabases = new SelectDatabaseToDownloadNextcloud();
-                    if (initialDatabases.ShowDialog().GetValueOrDefault())
+                    SelectDatabaseToDownloadNextcloud premiumDatabases = new SelectDatabaseToDownloadNextcloud();
+                    if (premiumDatabases.ShowDialog().GetValueOrDefault())
                     {
-                        var neededFiles = initialDatabases.ReturnSelectedDatabases();
+                        var neededFiles = premiumDatabases.ReturnSelectedDatabases();
                         string tempFolder = Path.GetTempFileName();
-                        List<CopiedDevice> list = new List<CopiedDevice>();
                         File.Delete(tempFolder);
                         Directory.CreateDirectory(tempFolder);
-                        NextcloudLogPaid ylp = new NextcloudLogPaid(tempFolder, "/Paid", neededFiles);
-                        ylp.ShowDialog();
+                        NextcloudLogPaid nlp = new NextcloudLogPaid(tempFolder, "/Paid", neededFiles);
+                        nlp.ShowDialog();
 
                         string[] files = Directory.GetFiles(_addressOfBases, "*.xml");
                         List<string> tempFiles = Directory.GetFiles(tempFolder).ToList();
-                        List<string> filesWithoutExtension = files.ToList().Select(x => Path.GetFileNameWithoutExtension(x)).ToList();
-                        List<string> filesWithoutExtensionUpper = filesWithoutExtension.Select(x => x.ToUpper()).ToList();
-                        List<string> differentCases = new List<string>();
                         MergeDatabaseLog mdl = new MergeDatabaseLog(tempFiles, tempFolder, files, _addressOfBases);
 
                         if (mdl.ShowDialog().GetValueOrDefault())
@@ -2624,7 +2587,6 @@ END;", link, link);
                 " ORDER BY name", connect))
                 {
                     sda.SelectCommand.Parameters.AddWithValue("@pattern", "%" + searchPattern + "%");
-                    DataTable tbl = new DataTable();
                     DataSet ds = new DataSet();
                     sda.Fill(ds);
                     Listbox_Tables.DisplayMemberPath = "name";

@@ -160,7 +160,6 @@ namespace ZenvaVan
                                                                         "AND name IS NOT 'Full_Table' " +
                                                                         "ORDER BY name", conn))
                     {
-                        DataTable dt = new DataTable();
                         DataSet ds = new DataSet();
 
                         da.Fill(ds);
@@ -295,7 +294,7 @@ namespace ZenvaVan
 
 
                     Get_All_Info_About_Device(Database, Table, Device);
-                    CanvasDraw BKS = new CanvasDraw(INs, OUTs, Block_Canvas, Sysname, ShortName, ShortModel, Power);
+                    new CanvasDraw(INs, OUTs, Block_Canvas, Sysname, ShortName, ShortModel, Power);
 
 
                 }
@@ -312,16 +311,16 @@ namespace ZenvaVan
                 MainCanvas.Children.Clear();
                 MainCanvas.Height = 0;
                 SoftDatabase.RunQuery("Data Source=" + _addressOfBases + "\\Parameters.sqlite3", "CREATE TABLE IF NOT EXISTS Devices ( id INTEGER PRIMARY KEY AUTOINCREMENT, manufacturer STRING, model STRING, value STRING, parameter INTEGER, FOREIGN KEY(parameter) REFERENCES Parameters(id))");
-                List<Parameter> s = SoftDatabase.ReturnParameters("Data Source=" + _addressOfBases + "\\Parameters.sqlite3", $"SELECT * FROM Devices WHERE manufacturer='{EscapeSql(Database)}' AND model='{EscapeSql(Device)}'");
+                List<Parameter> deviceParameters = SoftDatabase.ReturnParameters("Data Source=" + _addressOfBases + "\\Parameters.sqlite3", $"SELECT * FROM Devices WHERE manufacturer='{EscapeSql(Database)}' AND model='{EscapeSql(Device)}'");
 
-                List<string> Params = SoftDatabase.ReturnList("Data Source=" + _addressOfBases + "\\Parameters.sqlite3", "SELECT * FROM Parameters", "parameter");
+                List<string> parameterNames = SoftDatabase.ReturnList("Data Source=" + _addressOfBases + "\\Parameters.sqlite3", "SELECT * FROM Parameters", "parameter");
 
                 int i = 0;
-                foreach (string p in Params)
+                foreach (string p in parameterNames)
                 {
                     MainCanvas.Height += 30;
 
-                    ParameterValueSmall pv = new ParameterValueSmall(p, FindValue(p, s));
+                    ParameterValueSmall pv = new ParameterValueSmall(p, FindValue(p, deviceParameters));
                     MainCanvas.Children.Add(pv);
                     Canvas.SetLeft(pv, 20);
                     Canvas.SetTop(pv, i * 30);
@@ -553,7 +552,7 @@ namespace ZenvaVan
 
         private int CheckIfTableExists(string Database, string Table)
         {
-            int FinalCounter; ;
+            int FinalCounter;
             using (SQLiteConnection conn = new SQLiteConnection("Data Source=" + _addressOfBases + "\\" + Database + ".xml;Version=3"))
             {
                 conn.Open();
@@ -592,7 +591,7 @@ namespace ZenvaVan
                     MessageBox.Show("Table '" + TableName + "' is already in list of tables");
                     return;
                 }
-                Check = new int();
+                Check = 0;
 
 
                 CreateTable(BaseName, TableName, "(" +
@@ -772,23 +771,17 @@ namespace ZenvaVan
 
         public string getBaseName()
         {
-            string currentBase = "";
-            currentBase = Listbox_Base.SelectedValue.ToString();
-            return currentBase;
+            return Listbox_Base.SelectedValue.ToString();
         }
 
         public DataRowView getTableName()
         {
-
-            DataRowView currentTable = (DataRowView)Listbox_Tables.SelectedValue;
-            return currentTable;
+            return (DataRowView)Listbox_Tables.SelectedValue;
         }
 
         public DataRowView getDeviceName()
         {
-
-            DataRowView currentDevice = (DataRowView)Listbox_Devices.SelectedValue;
-            return currentDevice;
+            return (DataRowView)Listbox_Devices.SelectedValue;
         }
 
         private void CheckFolderExist(string Path)
@@ -797,7 +790,7 @@ namespace ZenvaVan
             {
                 try
                 {
-                    DirectoryInfo di = Directory.CreateDirectory(Path);
+                    Directory.CreateDirectory(Path);
                 }
                 catch (Exception ex)
                 {
@@ -808,9 +801,8 @@ namespace ZenvaVan
 
         private void CheckFolderForFalseStart(string Path)
         {
-            string folderPath = Path;
             string filePattern = "._*.xml";
-            string[] filesToDelete = Directory.GetFiles(folderPath, filePattern);
+            string[] filesToDelete = Directory.GetFiles(Path, filePattern);
 
             foreach (var item in filesToDelete)
             {
@@ -854,7 +846,7 @@ namespace ZenvaVan
                 }
             }
 
-            RemovePK();
+            RemoveOptionsPrimaryKey();
 
             List<string> tableList = SoftDatabase.ReturnList("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml", "SELECT name " +
                                                                                                                                                     " FROM sqlite_master WHERE type='table'", "name");
@@ -870,7 +862,7 @@ namespace ZenvaVan
                         "[Counter_Options] STRING)");
 
 
-                RemovePK();
+                RemoveOptionsPrimaryKey();
                 SoftDatabase.RunQuery("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml", "INSERT INTO Options_Backup " +
                                             " SELECT * FROM Options;");
             }
@@ -899,7 +891,7 @@ namespace ZenvaVan
                     cmd.CommandType = CommandType.Text;
                     cmd.ExecuteNonQuery();
 
-                    RemovePK();
+                    RemoveOptionsPrimaryKey();
 
                     cmd.CommandText = "INSERT INTO Options SELECT * FROM Options_Backup";
                     cmd.CommandType = CommandType.Text;
@@ -913,7 +905,7 @@ namespace ZenvaVan
                 }
             }
 
-            RemovePK1();
+            RemoveHardOptionsPrimaryKey();
 
             tableList = SoftDatabase.ReturnList("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml", "SELECT name " +
                                                                                                                                                     " FROM sqlite_master WHERE type='table'", "name");
@@ -937,7 +929,7 @@ namespace ZenvaVan
                        "[Counter_Options] STRING)");
 
 
-                RemovePK1();
+                RemoveHardOptionsPrimaryKey();
                 SoftDatabase.RunQuery("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml", "INSERT INTO OptionsHard_Backup " +
                                             " SELECT * FROM Options_Hard;");
             }
@@ -975,7 +967,7 @@ namespace ZenvaVan
                     cmd.CommandType = CommandType.Text;
                     cmd.ExecuteNonQuery();
 
-                    RemovePK1();
+                    RemoveHardOptionsPrimaryKey();
 
                     cmd.CommandText = "INSERT INTO Options_Hard SELECT * FROM OptionsHard_Backup";
                     cmd.CommandType = CommandType.Text;
@@ -994,7 +986,7 @@ namespace ZenvaVan
             DestTables_Copy.Clear();
         }
 
-        private void RemovePK()
+        private void RemoveOptionsPrimaryKey()
         {
             using (SQLiteConnection syncOptions = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml;Version=3"))
             {
@@ -1054,7 +1046,7 @@ namespace ZenvaVan
             }
         }
 
-        private void RemovePK1()
+        private void RemoveHardOptionsPrimaryKey()
         {
             using (SQLiteConnection syncOptions = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml;Version=3"))
             {
@@ -1333,8 +1325,7 @@ namespace ZenvaVan
         {
             for (int i = 0; i < Listbox_Base.Items.Count; i++)
             {
-                string item = "";
-                item = Listbox_Base.Items.GetItemAt(i).ToString();
+                string item = Listbox_Base.Items.GetItemAt(i).ToString();
 
                 if (!File.Exists("C:\\Users\\Public\\SharedLibrary\\" + item + ".xml"))
                 {
@@ -1345,21 +1336,20 @@ namespace ZenvaVan
                     File.Delete(@"C:\Users\Public\SharedLibrary\" + item + ".xml");  //Destination
                     File.Copy(_addressOfBases + "\\" + item + ".xml", @"C:\Users\Public\SharedLibrary\" + item + ".xml");
 
-                    string itemUpper = item;
                     string itemDuplicate = "";
 
                     string[] DestinationDatabases = Directory.GetFiles(@"C:\\Users\\Public\\SharedLibrary\\");
-                    List<string> dd = new List<string>();
+                    List<string> destinationNames = new List<string>();
                     for (int j = 0; j < DestinationDatabases.Length; j++)
                     {
 
-                        dd.Add(Path.GetFileNameWithoutExtension(DestinationDatabases[j]));
+                        destinationNames.Add(Path.GetFileNameWithoutExtension(DestinationDatabases[j]));
                     }
-                    foreach (string s in dd)
+                    foreach (string name in destinationNames)
                     {
-                        if (itemUpper.ToUpper().Equals(s.ToUpper()))
+                        if (item.ToUpper().Equals(name.ToUpper()))
                         {
-                            itemDuplicate = s;
+                            itemDuplicate = name;
                         }
                     }
                     using (SQLiteConnection sync_Options = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + itemDuplicate + ".xml;Version=3"))
@@ -1368,11 +1358,11 @@ namespace ZenvaVan
                         using (var cmd = sync_Options.CreateCommand())
                         {
                             List<string> SourceTables = GetTables("Data Source=C:\\Users\\Public\\SharedLibrary\\" + itemDuplicate + ".xml");
-                            foreach (var dm in SourceTables)
+                            foreach (var table in SourceTables)
                             {
-                                if (dm != "sqlite_sequence")
+                                if (table != "sqlite_sequence")
                                 {
-                                    cmd.CommandText = "UPDATE '" + dm + "' SET Manufacturer = @manufacturer";
+                                    cmd.CommandText = "UPDATE '" + table + "' SET Manufacturer = @manufacturer";
                                     cmd.Parameters.Clear();
                                     cmd.Parameters.AddWithValue("@manufacturer", itemDuplicate);
                                     cmd.CommandType = CommandType.Text;
@@ -1500,7 +1490,7 @@ namespace ZenvaVan
                 MessageBox.Show(ex.Message);
             }
         }
-        private void FixBug1()
+        private void RecreateOptionTables()
         {
             using (SQLiteConnection syncOptions = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml;Version=3"))
             {
@@ -1667,7 +1657,6 @@ namespace ZenvaVan
                                                                         "and name LIKE @find ORDER BY name", conn))
                 {
                     da.SelectCommand.Parameters.AddWithValue("@find", "%" + FindTab + "%");
-                    DataTable dt = new DataTable();
                     DataSet ds = new DataSet();
 
                     da.Fill(ds);
