@@ -49,7 +49,7 @@ namespace ZenvaVan
         private static int _quantityOfStrings = 20;
         private static bool _optionsExists;
 
-        public List<Connector> listOuts123 = new List<Connector>();
+        public List<Connector> outputConnectors = new List<Connector>();
         private static List<string> widthComboBoxList = new List<string>();
         private static List<string> heightComboBoxList = new List<string>();
 
@@ -227,9 +227,8 @@ namespace ZenvaVan
 
         public List<Connector> GetCanvasConnectorsOut()
         {
-            var TempCanvaOut = Canvas_OUT;
-            listOuts123 = CanvasMethods.GetConnectorsFromCanvas(TempCanvaOut);
-            return listOuts123;
+            outputConnectors = CanvasMethods.GetConnectorsFromCanvas(Canvas_OUT);
+            return outputConnectors;
         }
 
         private Device GetDeviceInfo()
@@ -330,13 +329,13 @@ namespace ZenvaVan
         {
             DefaultInformation();
 
-            Device dVice = GetDeviceInfo();
+            Device device = GetDeviceInfo();
 
             var connInInfo = CanvasMethods.GetConnectorsFromCanvas(Canvas_IN);
-            dVice.INs = BlockCalculations.GetConnectorsStringFromList(connInInfo);
+            device.INs = BlockCalculations.GetConnectorsStringFromList(connInInfo);
 
             var connOutInfo = CanvasMethods.GetConnectorsFromCanvas(Canvas_OUT);
-            dVice.OUTs = BlockCalculations.GetConnectorsStringFromList(connOutInfo);
+            device.OUTs = BlockCalculations.GetConnectorsStringFromList(connOutInfo);
 
 
             var sqlGetAllTables =
@@ -358,7 +357,7 @@ namespace ZenvaVan
             foreach (var t in lists)
             {
                 var doesExist = SQLiteMethods.CheckIfDeviceExistsInTable(_addressOfBases, Database_local, t,
-                    dVice.Model);
+                    device.Model);
                 if (doesExist) result.Add(t);
             }
 
@@ -367,9 +366,9 @@ namespace ZenvaVan
                 if (result.Contains(Table_local))
                 {
                     MessageBox.Show(
-                        "The device " + getModel().ToString() + " is already in the Database",
+                        "The device " + getModel() + " is already in the Database",
                         "Information");
-                    var result1 = MessageBox.Show("Do you really want to modify " + getModel().ToString() + "?",
+                    var result1 = MessageBox.Show("Do you really want to modify " + getModel() + "?",
                         "Information", MessageBoxButton.YesNo);
                     if (result1 == MessageBoxResult.No) return;
                     SQLiteMethods.RemoveDeviceFromTable(_addressOfBases, Database_local, Table_local,
@@ -385,16 +384,15 @@ namespace ZenvaVan
                         TextBox_ShortModel.Text);
                 }
 
-                SQLiteMethods.InsertDeviceToTable(_addressOfBases, Database_local, Table_local, dVice);
+                SQLiteMethods.InsertDeviceToTable(_addressOfBases, Database_local, Table_local, device);
 
-                var str =
-                    string.Format("Data Source=" + _addressOfBases + "\\" + Database_local + ".xml;Version=3");
-                var sql1 =
+                var connection = "Data Source=" + _addressOfBases + "\\" + Database_local + ".xml;Version=3";
+                var hardOptionsQuery =
                     $"select * from Options_Hard WHERE Manufacturer='{Database_local}' and Model='{getModel()}'";
-                var Options_Hard = SQLiteMethods.GetHardOptions(str, sql1);
-                var sql =
+                var Options_Hard = SQLiteMethods.GetHardOptions(connection, hardOptionsQuery);
+                var softOptionsQuery =
                     $"select * from Options WHERE Manufacturer='{Database_local}' and Model='{getModel()}'";
-                var Options = SQLiteMethods.GetSoftOptions(str, sql);
+                var Options = SQLiteMethods.GetSoftOptions(connection, softOptionsQuery);
 
                 if (Options.Count > 0)
                     SoftDatabase.RunQuery("Data Source=" + _addressOfBases + "\\" + Database_local + ".xml;Version=3",
@@ -404,7 +402,7 @@ namespace ZenvaVan
                     SoftDatabase.RunQuery("Data Source=" + _addressOfBases + "\\" + Database_local + ".xml;Version=3",
                         $"UPDATE {Table_local} SET Options_Hard = '{"Yes"}' WHERE Manufacturer = '{Database_local}' AND Model = '{getModel()}' AND User = 'Yes'");
 
-                MessageBox.Show(Database_local + " " + getModel().ToString() + " was added to database");
+                MessageBox.Show(Database_local + " " + getModel() + " was added to database");
 
                 AddSoft_BTN.IsEnabled = true;
                 AddHard_BTN.IsEnabled = true;
@@ -495,7 +493,7 @@ namespace ZenvaVan
             e.CancelCommand();
         }
 
-        private void Foo(object sender, ExecutedRoutedEventArgs e)
+        private void IgnorePaste(object sender, ExecutedRoutedEventArgs e)
         {
             e.Handled = true;
         }
@@ -703,8 +701,8 @@ namespace ZenvaVan
 
         private void AddHard_BTN_Click(object sender, RoutedEventArgs e)
         {
-            var SoftOptions = new ShowHardOptions(Database_local, getModel(), Table_local, _addressOfBases);
-            SoftOptions.ShowDialog();
+            var hardOptions = new ShowHardOptions(Database_local, getModel(), Table_local, _addressOfBases);
+            hardOptions.ShowDialog();
         }
 
         private void Height_ComboBox_SelectionChanged(object sender,System.Windows.Controls.SelectionChangedEventArgs e)
@@ -743,12 +741,12 @@ namespace ZenvaVan
                 if(Metric_RBTN.IsChecked == true)
                 {
                     double valueU = Convert.ToDouble(Width_ComboBox.SelectedItem.ToString().Split(new string[] { @""""}, StringSplitOptions.None).ElementAt(0));
-                    TextBox_Width.Text = Math.Round((25.4 * valueU)).ToString();
+                    TextBox_Width.Text = Math.Round(inchValue * valueU).ToString();
                 }
                 else
                 {
                     double valueU = Convert.ToDouble(Width_ComboBox.SelectedItem.ToString().Split(new string[] { @"""" }, StringSplitOptions.None).ElementAt(0));
-                    TextBox_Width.Text = (valueU).ToString();
+                    TextBox_Width.Text = valueU.ToString();
                 }
 
             }
@@ -886,14 +884,14 @@ namespace ZenvaVan
                     }
                     string ParameterID = SoftDatabase.ReturnValue("Data Source=" + _folderPath,
                         $"SELECT ID FROM Parameters WHERE parameter='{Parameter}'");
-                    string FullValue2 = SoftDatabase.ReturnValue("Data Source=" + _folderPath,
+                    string deviceParameterID = SoftDatabase.ReturnValue("Data Source=" + _folderPath,
                         $"SELECT ID FROM Devices WHERE manufacturer='{TextBox_ShortName.Text}' and model='{TextBox_ShortModel.Text}' and parameter={ParameterID}");
-                    if (FullValue2 == "")
+                    if (deviceParameterID == "")
                         SoftDatabase.RunQuery("Data Source=" + _folderPath,
                             $"REPLACE INTO Devices(manufacturer, model, value, parameter) VALUES ('{TextBox_ShortName.Text}','{TextBox_ShortModel.Text}','{Value}','{ParameterID}' )");
                     else
                         SoftDatabase.RunQuery("Data Source=" + _folderPath,
-                            $"REPLACE INTO Devices(id, manufacturer, model, value, parameter) VALUES ('{FullValue2}','{TextBox_ShortName.Text}','{TextBox_ShortModel.Text}','{Value}', '{ParameterID}')");
+                            $"REPLACE INTO Devices(id, manufacturer, model, value, parameter) VALUES ('{deviceParameterID}','{TextBox_ShortName.Text}','{TextBox_ShortModel.Text}','{Value}', '{ParameterID}')");
                 }
 
                 MessageBox.Show("Parameters saved");
@@ -908,8 +906,7 @@ namespace ZenvaVan
         {
             try
             {
-                string basename = "";
-                basename = TextBox_ShortName.Text;
+                string basename = TextBox_ShortName.Text;
                 string pathtocreate = @"C:\Users\Public\SharedLibrary\" + basename + ".xml";
 
                 if (!File.Exists(pathtocreate))
@@ -924,7 +921,6 @@ namespace ZenvaVan
                     System.IO.File.Copy(_addressOfBases + "\\" + basename + ".xml", "C:\\Users\\Public\\SharedLibrary\\" + basename + ".xml");
 
 
-                    string openfilename = basename;
                     string selectedFile = "";
                     string[] fileArray = Directory.GetFiles(@"C:\\Users\\Public\\SharedLibrary\\");
                     var list = new List<string>();
@@ -933,7 +929,7 @@ namespace ZenvaVan
 
                     foreach (var item in list)
                     {
-                        if (openfilename.ToUpper() == item.ToUpper()) selectedFile = item;
+                        if (basename.ToUpper() == item.ToUpper()) selectedFile = item;
                     }
 
                     using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + "C:\\Users\\Public\\SharedLibrary\\" + selectedFile + ".xml;Version=3"))
@@ -943,18 +939,16 @@ namespace ZenvaVan
                         using (SQLiteCommand fmd = connection.CreateCommand())
                         {
 
-                            List<string> newList = new List<string>();
-                            DataTable myList = connection.GetSchema("Tables");
-                            List<string> myReal = new List<string>();
-                            foreach (DataRow row in myList.Rows)
+                            DataTable schemaTables = connection.GetSchema("Tables");
+                            List<string> tableNames = new List<string>();
+                            foreach (DataRow row in schemaTables.Rows)
                             {
-                                myReal.Add(row[2].ToString());
+                                tableNames.Add(row[2].ToString());
 
                             }
-                            newList = myReal;
 
                             fmd.Parameters.AddWithValue("@manufacturer", selectedFile);
-                            foreach (var item in newList)
+                            foreach (var item in tableNames)
                             {
                                 if (item != "sqlite_sequence")
                                 {
@@ -964,8 +958,7 @@ namespace ZenvaVan
 
                                 }
                             }
-                            newList.Clear();
-                            myReal.Clear();
+                            tableNames.Clear();
                         }
                         connection.Close();
                     }
