@@ -20,8 +20,6 @@ namespace ZenvaVan
         /// </summary>
         static int SUM_INs = 0;
         static int SUM_OUTs = 0;
-        static int temp_ints = 0;
-        static int temps = 0;
         static List<string> LIST_INs = new List<string>();
         static List<string> LIST_OUTs = new List<string>();
 
@@ -107,14 +105,14 @@ namespace ZenvaVan
 
             for (int i = 0; i < SUM_OUTs; i++)
             {
-                Line line_in_1 = new Line();
-                line_in_1.Stroke = Brushes.Black;
-                line_in_1.X1 = 230;
-                line_in_1.X2 = 245;
-                line_in_1.Y1 = 41 + i * Between_Lines;
-                line_in_1.Y2 = 41 + i * Between_Lines;
-                line_in_1.StrokeThickness = 1;
-                BlockCanvas.Children.Add(line_in_1);
+                Line line_out_1 = new Line();
+                line_out_1.Stroke = Brushes.Black;
+                line_out_1.X1 = 230;
+                line_out_1.X2 = 245;
+                line_out_1.Y1 = 41 + i * Between_Lines;
+                line_out_1.Y2 = 41 + i * Between_Lines;
+                line_out_1.StrokeThickness = 1;
+                BlockCanvas.Children.Add(line_out_1);
             }
             Text(105, 17, ShortName, BlockCanvas, "Center");
             Text(105, 25, ShortModel, BlockCanvas, "Center");
@@ -124,22 +122,22 @@ namespace ZenvaVan
             for (int i = 0; i < SUM_INs; i++)
             {
                 // Labels are placed 14 above their pin line: 27 + i*15 against 41 + i*15.
-                Text(-25, 27 + i * Between_Lines, LIST_INs.ElementAt(i).ToString(), BlockCanvas, "Right");
+                Text(-25, 27 + i * Between_Lines, LIST_INs[i], BlockCanvas, "Right");
             }
             LIST_INs.Clear();
             for (int i = 0; i < SUM_OUTs; i++)
             {
-                Text(235, 27 + i * Between_Lines, LIST_OUTs.ElementAt(i).ToString(), BlockCanvas, "Left");
+                Text(235, 27 + i * Between_Lines, LIST_OUTs[i], BlockCanvas, "Left");
             }
             LIST_OUTs.Clear();
             for (int i = 0; i < SUM_INs; i++)
             {
-                Text(105, 33 + i * Between_Lines, LIST_INs_Descr.ElementAt(i).ToString(), BlockCanvas, "Left");
+                Text(105, 33 + i * Between_Lines, LIST_INs_Descr[i], BlockCanvas, "Left");
             }
             LIST_INs_Descr.Clear();
             for (int i = 0; i < SUM_OUTs; i++)
             {
-                Text(105, 33 + i * Between_Lines, LIST_OUTs_Descr.ElementAt(i).ToString(), BlockCanvas, "Right");
+                Text(105, 33 + i * Between_Lines, LIST_OUTs_Descr[i], BlockCanvas, "Right");
             }
             LIST_OUTs_Descr.Clear();
         }
@@ -149,17 +147,17 @@ namespace ZenvaVan
             // Entries are separated by backslashes, each shaped as layer:count_type(description.
             // For example, "L:2_USB(Port" gives two USB pins described "Port 1" and "Port 2".
             string[] words = INs.Split('\\');
-            int temp_ints = 0;
+            int index = 0;
             SUM_INs = 0;
-            while (temp_ints < words.Count())
+            while (index < words.Count())
             {
-                string temps = words[temp_ints];
-                string[] temp_words = temps.Split(':');
+                string entry = words[index];
+                string[] temp_words = entry.Split(':');
                 Layer_INs = temp_words[0];
                 // "No" is the stored "none": the block gets no inputs.
                 if (INs == "No") return;
                 Inputs(temp_words);
-                temp_ints += 1;
+                index += 1;
             }
         }
 
@@ -192,17 +190,17 @@ namespace ZenvaVan
         void OUTs_Info_Divide(string OUTs)
         {
             string[] words = OUTs.Split('\\');
-            int temp_ints = 0;
+            int index = 0;
             SUM_OUTs = 0;
-            while (temp_ints < words.Count())
+            while (index < words.Count())
             {
-                string temps = words[temp_ints];
-                string[] temp_words = temps.Split(':');
+                string entry = words[index];
+                string[] temp_words = entry.Split(':');
                 Layer_OUTs = temp_words[0];
                 // Same rule as for inputs: "No" leaves the block with no outputs.
                 if (OUTs == "No") return;
                 Outputs(temp_words);
-                temp_ints += 1;
+                index += 1;
             }
         }
 

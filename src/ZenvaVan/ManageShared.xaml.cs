@@ -65,7 +65,6 @@ namespace ZenvaVan
                 " AND name IS NOT 'Full_Table' " +
                 " ORDER BY name", connection))
                 {
-                    DataTable dt = new DataTable();
                     DataSet ds = new DataSet();
                     da.Fill(ds);
                     LB.DisplayMemberPath = "name";
@@ -95,7 +94,7 @@ namespace ZenvaVan
             if (!System.IO.Directory.Exists(Path))
             {
                 // Try to create the directory.
-                System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(Path);
+                System.IO.Directory.CreateDirectory(Path);
             }
         }
 

@@ -29,7 +29,7 @@ namespace ZenvaVan
     /// Two rows are equal only when both Manufacturer and Model match exactly, case-sensitively. A
     /// null Manufacturer or Model on either row throws.
     /// </summary>
-    public class EqualityComparer : System.Collections.Generic.IEqualityComparer<Row>
+    public class RowComparer : System.Collections.Generic.IEqualityComparer<Row>
     {
         public bool Equals(Row x, Row y)
         {
