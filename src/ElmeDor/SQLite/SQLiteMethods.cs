@@ -51,38 +51,38 @@ namespace ElmeDor.SQLite
                     cmd.Parameters.AddWithValue("@Model", model.ToUpper());
                     // Only the first matching row is read, so when several rows match, only one
                     // device is read. With no match the reader has no row and reading it throws.
-                    string[] GetValuesFromDataBase;
-                    using (SQLiteDataReader MoN = cmd.ExecuteReader())
+                    string[] values;
+                    using (SQLiteDataReader reader = cmd.ExecuteReader())
                     {
-                        MoN.Read();
-                        GetValuesFromDataBase = Enumerable.Range(0, 14).Select(i => Convert.ToString(MoN[i], System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                        reader.Read();
+                        values = Enumerable.Range(0, 14).Select(i => Convert.ToString(reader[i], System.Globalization.CultureInfo.InvariantCulture)).ToArray();
                     }
                     // This runs the same SELECT a second time and its result is not used.
                     cmd.ExecuteNonQuery();
                     // The indexes below rely on the column order in the SELECT above. For example,
                     // index 5 is Power and index 13 is Depth.
 
-                    result.Manufacturer = GetValuesFromDataBase[0];
-                    result.Model = GetValuesFromDataBase[1];
-                    result.Sysname = GetValuesFromDataBase[2];
-                    result.INs = GetValuesFromDataBase[3];
-                    result.OUTs = GetValuesFromDataBase[4];
+                    result.Manufacturer = values[0];
+                    result.Model = values[1];
+                    result.Sysname = values[2];
+                    result.INs = values[3];
+                    result.OUTs = values[4];
                     // Power is the only field parsed to a number, and text that does not parse
                     // gives 0.
-                    result.Power = GetDouble(GetValuesFromDataBase[5], 0);
-                    result.SoftOptions = GetValuesFromDataBase[6];
-                    result.BlockForm = GetValuesFromDataBase[7];
-                    result.HardOptions = GetValuesFromDataBase[8];
+                    result.Power = GetDouble(values[5], 0);
+                    result.SoftOptions = values[6];
+                    result.BlockForm = values[7];
+                    result.HardOptions = values[8];
                     // FullName uses the caller's manufacturer and model arguments, while BlockName
                     // uses the values read from the row, so the two can differ in case or
                     // spelling.
                     result.FullName = manufacturer + model + "_1";
                     result.BlockName = result.Manufacturer + result.Model + "_1";
-                    result.User = GetValuesFromDataBase[9];
-                    result.Comment = GetValuesFromDataBase[10];
-                    result.Width = GetValuesFromDataBase[11];
-                    result.Height = GetValuesFromDataBase[12];
-                    result.Depth = GetValuesFromDataBase[13];
+                    result.User = values[9];
+                    result.Comment = values[10];
+                    result.Width = values[11];
+                    result.Height = values[12];
+                    result.Depth = values[13];
                 }
                 con.Close();
             }
@@ -105,16 +105,16 @@ namespace ElmeDor.SQLite
                     cmd.CommandText = "select * from Options_Hard WHERE upper(OptName) = @OptName";
                     cmd.CommandType = CommandType.Text;
                     cmd.Parameters.AddWithValue("@OptName", model.ToUpper());
-                    using (var NdC = cmd.ExecuteReader())
-                    while (NdC.Read())
+                    using (var reader = cmd.ExecuteReader())
+                    while (reader.Read())
                     {
-                        result.Manufacturer = NdC["Manufacturer"].ToString();
-                        result.Model = NdC["Model"].ToString();
-                        result.INs = NdC["INs"].ToString();
-                        result.OUTs = NdC["OUTs"].ToString();
-                        result.Comment = NdC["Comment"].ToString();
-                        result.Power = NdC["Power"].ToString();
-                        result.OptName = NdC["OptName"].ToString();
+                        result.Manufacturer = reader["Manufacturer"].ToString();
+                        result.Model = reader["Model"].ToString();
+                        result.INs = reader["INs"].ToString();
+                        result.OUTs = reader["OUTs"].ToString();
+                        result.Comment = reader["Comment"].ToString();
+                        result.Power = reader["Power"].ToString();
+                        result.OptName = reader["OptName"].ToString();
                     }
                 }
                 con.Close();
@@ -184,8 +184,7 @@ namespace ElmeDor.SQLite
                     cmd.Parameters.AddWithValue("@Height", dv.Height);
                     cmd.Parameters.AddWithValue("@Depth", dv.Depth);                        
                     cmd.Parameters.AddWithValue("@Power", dv.Power);
-                    // Null option strings are stored as "No" instead of NULL. A NULL here would
-                    // make the concatenated SELECT in GetDeviceInfo return NULL.
+                    // Null option strings are stored as "No" instead of NULL.
                     cmd.Parameters.AddWithValue("@Options", dv.SoftOptions ?? "No");
                     cmd.Parameters.AddWithValue("@Options_Hard", dv.HardOptions ?? "No");                 
                     cmd.ExecuteNonQuery();
@@ -247,7 +246,7 @@ namespace ElmeDor.SQLite
                     var sqlReader = cmd.ExecuteReader();
                     while (sqlReader.Read())
                     {
-                        result.Add((Convert.ToString(sqlReader[whatToParse])));
+                        result.Add(Convert.ToString(sqlReader[whatToParse]));
                     }
                     // The connection is closed before the reader is disposed. Every row has
                     // already been read by this point.
@@ -276,7 +275,7 @@ namespace ElmeDor.SQLite
                     var sqlReader = cmd.ExecuteReader();
                     while (sqlReader.Read())
                     {
-                        result.Add((Convert.ToString(sqlReader[whatToParse])));
+                        result.Add(Convert.ToString(sqlReader[whatToParse]));
                     }
                     con.Close();
                 }
@@ -325,7 +324,7 @@ namespace ElmeDor.SQLite
                     var sqlReader = cmd.ExecuteReader();
                     while (sqlReader.Read())
                     {
-                        result.Add((Convert.ToString(sqlReader[whatToParse])));
+                        result.Add(Convert.ToString(sqlReader[whatToParse]));
                     }
                     con.Close();
                 }
@@ -349,16 +348,16 @@ namespace ElmeDor.SQLite
                     cmd.CommandText = "select * from Options_Hard WHERE upper(OptName) = @OptName";
                     cmd.CommandType = CommandType.Text;
                     cmd.Parameters.AddWithValue("@OptName", model.ToUpper());
-                    using (var NdC = cmd.ExecuteReader())
-                    while (NdC.Read())
+                    using (var reader = cmd.ExecuteReader())
+                    while (reader.Read())
                     {
-                        result.Manufacturer = NdC["Manufacturer"].ToString();
-                        result.Model = NdC["Model"].ToString();
-                        result.INs = NdC["INs"].ToString();
-                        result.OUTs = NdC["OUTs"].ToString();
-                        result.Comment = NdC["Comment"].ToString();
-                        result.Power = NdC["Power"].ToString();
-                        result.OptName = NdC["OptName"].ToString();
+                        result.Manufacturer = reader["Manufacturer"].ToString();
+                        result.Model = reader["Model"].ToString();
+                        result.INs = reader["INs"].ToString();
+                        result.OUTs = reader["OUTs"].ToString();
+                        result.Comment = reader["Comment"].ToString();
+                        result.Power = reader["Power"].ToString();
+                        result.OptName = reader["OptName"].ToString();
                     }
                 }
                 con.Close();
@@ -381,18 +380,18 @@ namespace ElmeDor.SQLite
                 {
                     cmd.CommandText = command;
                     cmd.CommandType = CommandType.Text;
-                    var NdC = cmd.ExecuteReader();
-                    while (NdC.Read())
+                    var reader = cmd.ExecuteReader();
+                    while (reader.Read())
                     {
-                        HardOption r = new HardOption();
-                        r.Manufacturer = NdC["Manufacturer"].ToString();
-                        r.Model = NdC["Model"].ToString();
-                        r.INs = NdC["INs"].ToString();
-                        r.OUTs = NdC["OUTs"].ToString();
-                        r.Comment = NdC["Comment"].ToString();
-                        r.Power = NdC["Power"].ToString();
-                        r.OptName = NdC["OptName"].ToString();
-                        result.Add(r);
+                        HardOption option = new HardOption();
+                        option.Manufacturer = reader["Manufacturer"].ToString();
+                        option.Model = reader["Model"].ToString();
+                        option.INs = reader["INs"].ToString();
+                        option.OUTs = reader["OUTs"].ToString();
+                        option.Comment = reader["Comment"].ToString();
+                        option.Power = reader["Power"].ToString();
+                        option.OptName = reader["OptName"].ToString();
+                        result.Add(option);
                     }
                 }
                 con.Close();
@@ -456,13 +455,13 @@ namespace ElmeDor.SQLite
                     cmd.CommandText = "select * from Options WHERE upper(OptName) = @OptName";
                     cmd.CommandType = CommandType.Text;
                     cmd.Parameters.AddWithValue("@OptName", model.ToUpper());
-                    var NdC = cmd.ExecuteReader();
-                    while (NdC.Read())
+                    var reader = cmd.ExecuteReader();
+                    while (reader.Read())
                     {
-                        result.Manufacturer = NdC["Manufacturer"].ToString();
-                        result.Model = NdC["Model"].ToString();
-                        result.Comment = NdC["Comment"].ToString();
-                        result.OptName = NdC["OptName"].ToString();
+                        result.Manufacturer = reader["Manufacturer"].ToString();
+                        result.Model = reader["Model"].ToString();
+                        result.Comment = reader["Comment"].ToString();
+                        result.OptName = reader["OptName"].ToString();
                     }
                 }
                 con.Close();
@@ -481,15 +480,15 @@ namespace ElmeDor.SQLite
                 {
                     cmd.CommandText = command;
                     cmd.CommandType = CommandType.Text;
-                    var NdC = cmd.ExecuteReader();
-                    while (NdC.Read())
+                    var reader = cmd.ExecuteReader();
+                    while (reader.Read())
                     {
-                        SoftOption r = new SoftOption();
-                        r.Manufacturer = NdC["Manufacturer"].ToString();
-                        r.Model = NdC["Model"].ToString();
-                        r.Comment = NdC["Comment"].ToString();
-                        r.OptName = NdC["OptName"].ToString();
-                        result.Add(r);
+                        SoftOption option = new SoftOption();
+                        option.Manufacturer = reader["Manufacturer"].ToString();
+                        option.Model = reader["Model"].ToString();
+                        option.Comment = reader["Comment"].ToString();
+                        option.OptName = reader["OptName"].ToString();
+                        result.Add(option);
                     }
                 }
                 con.Close();
@@ -498,7 +497,7 @@ namespace ElmeDor.SQLite
             return result;
         }
 
-        public static void CreateSoftOption(string connection, Classes.SoftOption ho)
+        public static void CreateSoftOption(string connection, Classes.SoftOption so)
         {
             using (SQLiteConnection con = new SQLiteConnection(connection))
             {
@@ -508,10 +507,10 @@ namespace ElmeDor.SQLite
                     // The table name is fixed to Options. Counter_Options always starts as "No".
                     cmd.CommandText = string.Format("INSERT INTO '{0}' (Manufacturer, Model, OptName, Comment, Counter_Options) VALUES (@Manufacturer,@Model,@OptName,@Comment,'No')", "Options");
                     cmd.CommandType = CommandType.Text;
-                    cmd.Parameters.AddWithValue("@Manufacturer", ho.Manufacturer);
-                    cmd.Parameters.AddWithValue("@Model", ho.Model);
-                    cmd.Parameters.AddWithValue("@OptName", ho.OptName);
-                    cmd.Parameters.AddWithValue("@Comment", ho.Comment);
+                    cmd.Parameters.AddWithValue("@Manufacturer", so.Manufacturer);
+                    cmd.Parameters.AddWithValue("@Model", so.Model);
+                    cmd.Parameters.AddWithValue("@OptName", so.OptName);
+                    cmd.Parameters.AddWithValue("@Comment", so.Comment);
                     cmd.ExecuteNonQuery();
                 }
                 con.Close();
