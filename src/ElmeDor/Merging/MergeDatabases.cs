@@ -36,21 +36,20 @@ namespace ElmeDor.Merging
                 MessageBox.Show($"There was not a database {fileName}, so the file was just imported");
                 return;
             }
-            string cutPath = Path.Combine(addressOfBases, fileName + ".xml");
-            string fullPathModified = fullPath;
+            string localPath = Path.Combine(addressOfBases, fileName + ".xml");
             // Merging a database into itself would only re-read the same rows, so it stops here
             // without a message.
-            if (fullPathModified == cutPath)
+            if (fullPath == localPath)
                 return;
 
-            string q = "SELECT Model from Full_Table";
-            List<string> selectedDevices = SQLiteMethods.ReturnList(fullPathModified, q, "Model", false);
-            List<string> currentDevices = SQLiteMethods.ReturnList(cutPath, q, "Model", false);
+            string modelsQuery = "SELECT Model from Full_Table";
+            List<string> selectedDevices = SQLiteMethods.ReturnList(fullPath, modelsQuery, "Model", false);
+            List<string> currentDevices = SQLiteMethods.ReturnList(localPath, modelsQuery, "Model", false);
             // Every user table except these four is treated as one manufacturer's table of
             // devices.
-            string queryC = "SELECT name FROM sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite_%' AND name NOT LIKE 'Full_Table' and name NOT LIKE 'Parameters' and name NOT LIKE 'Options' and name NOT LIKE 'Options_Hard';";
-            List<string> selectedManufacturers = SQLiteMethods.ReturnList(fullPathModified, queryC, "name", false);
-            List<string> currentManufacturers = SQLiteMethods.ReturnList(cutPath, queryC, "name", false);
+            string tablesQuery = "SELECT name FROM sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite_%' AND name NOT LIKE 'Full_Table' and name NOT LIKE 'Parameters' and name NOT LIKE 'Options' and name NOT LIKE 'Options_Hard';";
+            List<string> selectedManufacturers = SQLiteMethods.ReturnList(fullPath, tablesQuery, "name", false);
+            List<string> currentManufacturers = SQLiteMethods.ReturnList(localPath, tablesQuery, "name", false);
             foreach (var dev in selectedDevices)
             {
                 // Stays empty if no imported manufacturer table holds the device; the code below
@@ -60,14 +59,14 @@ namespace ElmeDor.Merging
                 if (!currentDevices.Contains(dev))
                 {
                     //Ищем производителя, в выбранной базе, для устройства
-                    foreach (string sManuf in selectedManufacturers)
+                    foreach (string manufacturerTable in selectedManufacturers)
                     {
                         // Checks by directory plus fileName, so the imported file must itself be
                         // named fileName.xml for this lookup to see it.
-                        bool exists = SQLiteMethods.CheckIfDeviceExistsInTable(Path.GetDirectoryName(fullPath), fileName, sManuf, dev);
+                        bool exists = SQLiteMethods.CheckIfDeviceExistsInTable(Path.GetDirectoryName(fullPath), fileName, manufacturerTable, dev);
                         if (exists)
                         {
-                            tabToInsert = sManuf;
+                            tabToInsert = manufacturerTable;
                             break;
                         }
                     }
@@ -76,7 +75,7 @@ namespace ElmeDor.Merging
                     {
                         // Table, trigger names and defaults are built from escaped text: doubling
                         // single quotes keeps names like O'Brien inside one SQL literal.
-                        string qq = $@"CREATE TABLE IF NOT EXISTS '{Escape(tabToInsert)}' (
+                        string createTable = $@"CREATE TABLE IF NOT EXISTS '{Escape(tabToInsert)}' (
                             ID           INTEGER PRIMARY KEY,
                             Manufacturer STRING  CONSTRAINT '{Escape(fileName)}' DEFAULT '{Escape(fileName)}',
                             Model        STRING,
@@ -95,11 +94,11 @@ namespace ElmeDor.Merging
                             Type         STRING  CONSTRAINT Square DEFAULT Square,
                             User         STRING  CONSTRAINT Yes DEFAULT Yes
                             );";
-                        SoftDatabase.RunQuery($"Data Source={cutPath}", qq);
+                        SoftDatabase.RunQuery($"Data Source={localPath}", createTable);
                         // Deleting from a manufacturer table removes the matching Full_Table row
                         // only when that row is marked User = 'Yes'.
                         string qDelete = $@"CREATE TRIGGER 'Delete_From_Full_Because_{Escape(tabToInsert)}' AFTER DELETE ON '{Escape(tabToInsert)}' BEGIN DELETE FROM Full_Table WHERE OLD.Model = Model AND User = 'Yes';END;";
-                        SoftDatabase.RunQuery($"Data Source={cutPath}", qDelete);
+                        SoftDatabase.RunQuery($"Data Source={localPath}", qDelete);
                         // This trigger keeps Full_Table in step with inserts, so
                         // InsertDeviceToTable below must run after it exists or Full_Table will
                         // miss the new device.
@@ -144,7 +143,7 @@ namespace ElmeDor.Merging
                             NEW.User
                         );
         END;";
-                        SoftDatabase.RunQuery($"Data Source={cutPath}", qInsert);
+                        SoftDatabase.RunQuery($"Data Source={localPath}", qInsert);
                         // Updates are mirrored by model name, so two tables holding the same model
                         // would both rewrite the one Full_Table row.
                         string qUpdate = $@"CREATE TRIGGER 'Update_Full_Because_{Escape(tabToInsert)}'
@@ -170,7 +169,7 @@ namespace ElmeDor.Merging
         User = NEW.User
             WHERE OLD.Model = Model;
     END;";
-                        SoftDatabase.RunQuery($"Data Source={cutPath}", qUpdate);
+                        SoftDatabase.RunQuery($"Data Source={localPath}", qUpdate);
                         // Recorded so later devices of the same manufacturer skip creating the
                         // table and triggers again.
                         currentManufacturers.Add(tabToInsert);
@@ -197,7 +196,7 @@ namespace ElmeDor.Merging
             List<string> paths = Directory.GetFiles(addressOfBases).ToList();
             List<string> names = paths.Select(x => Path.GetFileNameWithoutExtension(x)).ToList();
 
-            string connectStringUpdate = $@"Data Source=" + Path.GetDirectoryName(fullPath) + $@"\{fileName}.xml;Version=3";
+            string connectStringUpdate = @"Data Source=" + Path.GetDirectoryName(fullPath) + $@"\{fileName}.xml;Version=3";
             string connectStringSave = $@"Data Source={addressOfBases}\{fileName}.xml;Version=3";
 
             //Если файла с таким имененем нет, добавляем полностью этот файл
@@ -208,32 +207,31 @@ namespace ElmeDor.Merging
                 return;
             }
 
-            string qHard = string.Format($@"select * from Options_Hard");
+            string qHard = "select * from Options_Hard";
             // Options are read from both files after the missing-file check, so both fileName.xml
             // files exist at this point.
             var savedHardOptions = SQLiteMethods.GetHardOptions(connectStringUpdate, qHard);
-            string qSoft = string.Format($@"select * from Options");
+            string qSoft = "select * from Options";
             var savedSoftOptions = SQLiteMethods.GetSoftOptions(connectStringUpdate, qSoft);
             var hardOptions = SQLiteMethods.GetHardOptions(connectStringSave, qHard);
             var softOptions = SQLiteMethods.GetSoftOptions(connectStringSave, qSoft);
-            string cutPath = Path.Combine(addressOfBases, fileName + ".xml");
-            string fullPathModified = fullPath;
+            string localPath = Path.Combine(addressOfBases, fileName + ".xml");
 
-            string q = "SELECT Model from Full_Table";
-            string queryC = "SELECT name FROM sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite_%' AND name NOT LIKE 'Full_Table' and name NOT LIKE 'Parameters' and name NOT LIKE 'Options' and name NOT LIKE 'Options_Hard';";
-            if (fullPathModified != cutPath)
+            string modelsQuery = "SELECT Model from Full_Table";
+            string tablesQuery = "SELECT name FROM sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite_%' AND name NOT LIKE 'Full_Table' and name NOT LIKE 'Parameters' and name NOT LIKE 'Options' and name NOT LIKE 'Options_Hard';";
+            if (fullPath != localPath)
             {
-                List<string> selectedDevices = SQLiteMethods.ReturnList(fullPathModified, q, "Model", false);
-                List<string> currentDevices = SQLiteMethods.ReturnList(cutPath, q, "Model", false);
-                List<string> selectedManufacturers = SQLiteMethods.ReturnList(fullPathModified, queryC, "name", false);
-                List<string> currentManufacturers = SQLiteMethods.ReturnList(cutPath, queryC, "name", false);
+                List<string> selectedDevices = SQLiteMethods.ReturnList(fullPath, modelsQuery, "Model", false);
+                List<string> currentDevices = SQLiteMethods.ReturnList(localPath, modelsQuery, "Model", false);
+                List<string> selectedManufacturers = SQLiteMethods.ReturnList(fullPath, tablesQuery, "name", false);
+                List<string> currentManufacturers = SQLiteMethods.ReturnList(localPath, tablesQuery, "name", false);
 
                 foreach (var item in savedHardOptions)
                 {
                     // An option counts as present when both model and option name match; a new
                     // option for an existing model is still copied.
-                    var qw = hardOptions.Where(x => x.Model == item.Model && x.OptName == item.OptName).ToList();
-                    if (qw.Count == 0)
+                    var existing = hardOptions.Where(x => x.Model == item.Model && x.OptName == item.OptName).ToList();
+                    if (existing.Count == 0)
                     {
                         SQLiteMethods.CreateHardOption(connectStringSave, item);
                         // Options and devices share this list, so an entry holds either an option
@@ -243,8 +241,8 @@ namespace ElmeDor.Merging
                 }
                 foreach (var item in savedSoftOptions)
                 {
-                    var qw = softOptions.Where(x => x.Model == item.Model && x.OptName == item.OptName).ToList();
-                    if (qw.Count == 0)
+                    var existing = softOptions.Where(x => x.Model == item.Model && x.OptName == item.OptName).ToList();
+                    if (existing.Count == 0)
                     {
                         SQLiteMethods.CreateSoftOption(connectStringSave, item);
                         copied.Add(new CopiedDevice(fileName, item.OptName));
@@ -258,19 +256,19 @@ namespace ElmeDor.Merging
                     if (!currentDevices.Contains(dev))
                     {
                         //Ищем производителя, в выбранной базе, для устройства
-                        foreach (string sManuf in selectedManufacturers)
+                        foreach (string manufacturerTable in selectedManufacturers)
                         {
-                            bool exists = SQLiteMethods.CheckIfDeviceExistsInTable(Path.GetDirectoryName(fullPath), fileName, sManuf, dev);
+                            bool exists = SQLiteMethods.CheckIfDeviceExistsInTable(Path.GetDirectoryName(fullPath), fileName, manufacturerTable, dev);
                             if (exists)
                             {
-                                tabToInsert = sManuf;
+                                tabToInsert = manufacturerTable;
                                 break;
                             }
                         }
                         //Если результат поиска не содержится в текущей базе данных
                         if (!currentManufacturers.Contains(tabToInsert))
                         {
-                            string qq = $@"CREATE TABLE IF NOT EXISTS '{Escape(tabToInsert)}' (
+                            string createTable = $@"CREATE TABLE IF NOT EXISTS '{Escape(tabToInsert)}' (
                             ID           INTEGER PRIMARY KEY,
                             Manufacturer STRING  CONSTRAINT '{Escape(fileName)}' DEFAULT '{Escape(fileName)}',
                             Model        STRING,
@@ -289,9 +287,9 @@ namespace ElmeDor.Merging
                             Type         STRING  CONSTRAINT Square DEFAULT Square,
                             User         STRING  CONSTRAINT Yes DEFAULT Yes
                             );";
-                            SoftDatabase.RunQuery($"Data Source={cutPath}", qq);
+                            SoftDatabase.RunQuery($"Data Source={localPath}", createTable);
                             string qDelete = $@"CREATE TRIGGER 'Delete_From_Full_Because_{Escape(tabToInsert)}' AFTER DELETE ON '{Escape(tabToInsert)}' BEGIN DELETE FROM Full_Table WHERE OLD.Model = Model AND User = 'Yes';END;";
-                            SoftDatabase.RunQuery($"Data Source={cutPath}", qDelete);
+                            SoftDatabase.RunQuery($"Data Source={localPath}", qDelete);
                             string qInsert = $@"CREATE TRIGGER 'Insert_to_Full_from_{Escape(tabToInsert)}'
         AFTER INSERT
         ON '{Escape(tabToInsert)}'
@@ -333,7 +331,7 @@ namespace ElmeDor.Merging
                             NEW.User
                         );
         END;";
-                            SoftDatabase.RunQuery($"Data Source={cutPath}", qInsert);
+                            SoftDatabase.RunQuery($"Data Source={localPath}", qInsert);
                             string qUpdate = $@"CREATE TRIGGER 'Update_Full_Because_{Escape(tabToInsert)}'
         AFTER UPDATE
         ON '{Escape(tabToInsert)}'
@@ -357,7 +355,7 @@ namespace ElmeDor.Merging
         User = NEW.User
             WHERE OLD.Model = Model;
     END;";
-                            SoftDatabase.RunQuery($"Data Source={cutPath}", qUpdate);
+                            SoftDatabase.RunQuery($"Data Source={localPath}", qUpdate);
                             currentManufacturers.Add(tabToInsert);
                         }
 
@@ -372,46 +370,46 @@ namespace ElmeDor.Merging
 
             // Reloaded after the copy so the flags below also cover devices just inserted, and run
             // even when both paths are the same file.
-            List<string> models = SQLiteMethods.ReturnList(cutPath, q, "Model", false);
-            List<string> tablnames = SQLiteMethods.ReturnList(cutPath, queryC, "name", false);
+            List<string> models = SQLiteMethods.ReturnList(localPath, modelsQuery, "Model", false);
+            List<string> tableNames = SQLiteMethods.ReturnList(localPath, tablesQuery, "name", false);
             Dictionary<string, List<string>> tables = new Dictionary<string, List<string>>();
-            foreach (var item in tablnames)
+            foreach (var item in tableNames)
             {
-                string q2 = $"SELECT Model from '{Escape(item)}'";
-                tables.Add(item, SQLiteMethods.ReturnList(cutPath, q2, "Model", false));
+                string tableModelsQuery = $"SELECT Model from '{Escape(item)}'";
+                tables.Add(item, SQLiteMethods.ReturnList(localPath, tableModelsQuery, "Model", false));
             }
 
-            foreach (var sDev in models)
+            foreach (var model in models)
             {
                 // When a model appears in several tables the last one enumerated wins; when it
                 // appears in none, the update targets a table named by an empty string.
-                string who = "";
+                string deviceTable = "";
                 foreach (var item in tables)
                 {
-                    if (item.Value.Contains(sDev))
+                    if (item.Value.Contains(model))
                     {
-                        who = item.Key;
+                        deviceTable = item.Key;
                     }
                 }
                 // Options come from the lists read before merging, so a device is flagged Yes when
                 // either the local or the imported file had a soft option for it.
-                if (softOptions.ToList().Where(x => x.Model == sDev).ToList().Count > 0 || savedSoftOptions.ToList().Where(x => x.Model == sDev).ToList().Count > 0)
+                if (softOptions.ToList().Where(x => x.Model == model).ToList().Count > 0 || savedSoftOptions.ToList().Where(x => x.Model == model).ToList().Count > 0)
                 {
                     // Only rows marked User = 'Yes' under this fileName as Manufacturer are
                     // flagged; other rows keep their stored value.
-                    SoftDatabase.RunQuery(connectStringSave, $"UPDATE '{Escape(who)}' SET Options = '{"Yes"}' WHERE Manufacturer = '{Escape(fileName)}' AND Model = '{Escape(sDev)}' AND User = 'Yes'");
+                    SoftDatabase.RunQuery(connectStringSave, $"UPDATE '{Escape(deviceTable)}' SET Options = 'Yes' WHERE Manufacturer = '{Escape(fileName)}' AND Model = '{Escape(model)}' AND User = 'Yes'");
                 }
                 else
                 {
-                    SoftDatabase.RunQuery(connectStringSave, $"UPDATE '{Escape(who)}' SET Options = '{"No"}' WHERE Manufacturer = '{Escape(fileName)}' AND Model = '{Escape(sDev)}' AND User = 'Yes'");
+                    SoftDatabase.RunQuery(connectStringSave, $"UPDATE '{Escape(deviceTable)}' SET Options = 'No' WHERE Manufacturer = '{Escape(fileName)}' AND Model = '{Escape(model)}' AND User = 'Yes'");
                 }
-                if (hardOptions.ToList().Where(x => x.Model == sDev).ToList().Count > 0 || savedHardOptions.ToList().Where(x => x.Model == sDev).ToList().Count > 0)
+                if (hardOptions.ToList().Where(x => x.Model == model).ToList().Count > 0 || savedHardOptions.ToList().Where(x => x.Model == model).ToList().Count > 0)
                 {
-                    SoftDatabase.RunQuery(connectStringSave, $"UPDATE '{Escape(who)}' SET Options_Hard = '{"Yes"}' WHERE Manufacturer = '{Escape(fileName)}' AND Model = '{Escape(sDev)}' AND User = 'Yes'");
+                    SoftDatabase.RunQuery(connectStringSave, $"UPDATE '{Escape(deviceTable)}' SET Options_Hard = 'Yes' WHERE Manufacturer = '{Escape(fileName)}' AND Model = '{Escape(model)}' AND User = 'Yes'");
                 }
                 else
                 {
-                    SoftDatabase.RunQuery(connectStringSave, $"UPDATE '{Escape(who)}' SET Options_Hard = '{"No"}' WHERE Manufacturer = '{Escape(fileName)}' AND Model = '{Escape(sDev)}' AND User = 'Yes'");
+                    SoftDatabase.RunQuery(connectStringSave, $"UPDATE '{Escape(deviceTable)}' SET Options_Hard = 'No' WHERE Manufacturer = '{Escape(fileName)}' AND Model = '{Escape(model)}' AND User = 'Yes'");
                 }
             }
         }
