@@ -28,7 +28,7 @@ namespace ElmeDor
             _addressOfBases = addressOfBases;
             _mw = mw;
 
-            List<string> stringList = new List<string>();
+            List<string> selectedFiles = new List<string>();
             System.Windows.Forms.OpenFileDialog openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
             openFileDialog1.Filter = "AVCAD Databases (*.xml)|*.xml";
             openFileDialog1.RestoreDirectory = true;
@@ -40,7 +40,7 @@ namespace ElmeDor
                 _pathToExternal = openFileDialog1.FileName;
                 _fileName = Path.GetFileNameWithoutExtension(_pathToExternal);
                 // FileNames holds every selected path, while FileName holds only the first.
-                stringList = openFileDialog1.FileNames.ToList();
+                selectedFiles = openFileDialog1.FileNames.ToList();
             }
             else return;
 
@@ -48,8 +48,7 @@ namespace ElmeDor
             // Except compares full path strings. A picked file is dropped only when it was chosen
             // from the bases folder itself; a file of the same name picked from another folder
             // stays in the list.
-            var added = stringList.Except(exist).ToList();
-            _toCopy = added;
+            _toCopy = selectedFiles.Except(exist).ToList();
             ShowProgress();
         }
 
@@ -64,13 +63,13 @@ namespace ElmeDor
             {
                 BackgroundWorker worker = new BackgroundWorker();
                 worker.WorkerReportsProgress = true;
-                worker.DoWork += ProcessLogsAsynch;
+                worker.DoWork += CopyDatabases;
                 worker.ProgressChanged += worker_ProgressChanged;
                 worker.RunWorkerAsync();
             }
             catch (Exception ex) { MessageBox.Show(ex.Message, "ERROR"); }
         }
-        private void ProcessLogsAsynch(object sender, DoWorkEventArgs e)
+        private void CopyDatabases(object sender, DoWorkEventArgs e)
         {
             // DoWork runs on a pool thread, and a WPF window must be created and shown on the
             // dispatcher thread.
@@ -83,10 +82,10 @@ namespace ElmeDor
             var counter = 0;
             foreach (var item in _toCopy)
             {
-                var updated = Path.GetFileNameWithoutExtension(item);
+                var name = Path.GetFileNameWithoutExtension(item);
                 // Overwrites any file of the same name. For example, "C:\in\Acme.xml" is copied to
                 // "<bases>\Acme.xml". A file that can't be copied is reported and the rest go on.
-                try { File.Copy(item, _addressOfBases + string.Format(@"\{0}", updated + ".xml"), true); }
+                try { File.Copy(item, _addressOfBases + string.Format(@"\{0}", name + ".xml"), true); }
                 catch (Exception ex) { MessageBox.Show(ex.Message, "ERROR"); }
 
                 (sender as BackgroundWorker).ReportProgress(counter + 1);
