@@ -396,11 +396,11 @@ namespace ZenvaVan
 
                 if (Options.Count > 0)
                     SoftDatabase.RunQuery("Data Source=" + _addressOfBases + "\\" + Database_local + ".xml;Version=3",
-                        $"UPDATE {Table_local} SET Options = '{"Yes"}' WHERE Manufacturer = '{Database_local}' AND Model = '{getModel()}' AND User = 'Yes'");
+                        $"UPDATE {Table_local} SET Options = 'Yes' WHERE Manufacturer = '{Database_local}' AND Model = '{getModel()}' AND User = 'Yes'");
 
                 if (Options_Hard.Count > 0)
                     SoftDatabase.RunQuery("Data Source=" + _addressOfBases + "\\" + Database_local + ".xml;Version=3",
-                        $"UPDATE {Table_local} SET Options_Hard = '{"Yes"}' WHERE Manufacturer = '{Database_local}' AND Model = '{getModel()}' AND User = 'Yes'");
+                        $"UPDATE {Table_local} SET Options_Hard = 'Yes' WHERE Manufacturer = '{Database_local}' AND Model = '{getModel()}' AND User = 'Yes'");
 
                 MessageBox.Show(Database_local + " " + getModel() + " was added to database");
 

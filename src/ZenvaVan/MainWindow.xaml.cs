@@ -1524,7 +1524,7 @@ namespace ZenvaVan
                 BackgroundWorker worker = new BackgroundWorker();
                 worker.WorkerReportsProgress = true;
 
-                worker.DoWork += new DoWorkEventHandler(ProcessLogsAsynch);
+                worker.DoWork += new DoWorkEventHandler(SyncAllDatabases);
                 worker.ProgressChanged += new ProgressChangedEventHandler(worker_ProgressChanged);
 
                 worker.RunWorkerAsync();
@@ -1536,7 +1536,7 @@ namespace ZenvaVan
             }
         }
 
-        private void ProcessLogsAsynch(object sender, DoWorkEventArgs e)
+        private void SyncAllDatabases(object sender, DoWorkEventArgs e)
         {
             Dispatcher.Invoke(() =>
             {
