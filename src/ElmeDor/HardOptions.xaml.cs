@@ -25,7 +25,7 @@ namespace ElmeDor
     /// </summary>
     public partial class HardOptions : Window
     {
-        #region just a sample
+        #region Fields
         /// <summary>
         /// These fields are static, so every HardOptions window shares them. The first constructor
         /// clears the lists so that a new window does not inherit connectors from an earlier one.
@@ -201,7 +201,6 @@ namespace ElmeDor
             CanvasAddConnector(connectorsIn, Canvas_IN);
             CanvasAddConnector(connectorsOut, Canvas_OUT);
 
-            //---Фикс ошибок----
             BTN_Test_Block.IsEnabled = true;
             BTN_Add_To_Base.IsEnabled = true;
         }
@@ -211,11 +210,10 @@ namespace ElmeDor
             // A comma or a dot is accepted as the decimal mark. "1,5" and "1.5" both give 1.5, and
             // text that cannot be parsed gives defaultValue.
             value = value.Replace(",", ".");
-            var result = double.TryParse(value, NumberStyles.Any, new NumberFormatInfo()
+            return double.TryParse(value, NumberStyles.Any, new NumberFormatInfo()
             {
                 NumberDecimalSeparator = "."
             }, out var number) ? number : defaultValue;
-            return result;
         }
 
         /// <summary>
@@ -272,23 +270,23 @@ namespace ElmeDor
 
         private Dictionary<string, string> CreateLayers(List<string> Layers)
         {
-            var dictyionary = new Dictionary<string, string>();
-            dictyionary.Add("Digital Video", "VideoD");
-            dictyionary.Add("Analog Video", "VideoA");
-            dictyionary.Add("Digital Audio", "AudioD");
-            dictyionary.Add("Analog Audio", "AudioA");
-            dictyionary.Add("LAN", "LAN");
-            dictyionary.Add("Control", "CTRL");
-            dictyionary.Add("Syncronization", "Sync");
-            dictyionary.Add("Power", "PWR");
-            dictyionary.Add("Fiber", "Fibre");
-            dictyionary.Add("Data", "Data");
-            dictyionary.Add("PoE", "PoE");
-            dictyionary.Add("Radio Frequency", "RF");
-            dictyionary.Add("Hybrid", "Hybrid");
-            dictyionary.Add("Intercom", "Intercom");
+            var dictionary = new Dictionary<string, string>();
+            dictionary.Add("Digital Video", "VideoD");
+            dictionary.Add("Analog Video", "VideoA");
+            dictionary.Add("Digital Audio", "AudioD");
+            dictionary.Add("Analog Audio", "AudioA");
+            dictionary.Add("LAN", "LAN");
+            dictionary.Add("Control", "CTRL");
+            dictionary.Add("Syncronization", "Sync");
+            dictionary.Add("Power", "PWR");
+            dictionary.Add("Fiber", "Fibre");
+            dictionary.Add("Data", "Data");
+            dictionary.Add("PoE", "PoE");
+            dictionary.Add("Radio Frequency", "RF");
+            dictionary.Add("Hybrid", "Hybrid");
+            dictionary.Add("Intercom", "Intercom");
 
-            return dictyionary;
+            return dictionary;
         }
 
         /// <summary>
@@ -489,8 +487,6 @@ namespace ElmeDor
         /// </summary>
         private void BTN_Add_To_Base_Click(object sender, RoutedEventArgs e)
         {
-            var tempLayers = CreateLayers(Layers);
-
             if (string.IsNullOrEmpty(TextBox_Power.Text))
             {
                 TextBox_Power.Text = "0";
@@ -615,8 +611,8 @@ namespace ElmeDor
                     var safeModel = (_model ?? "").Replace("'", "''");
                     // Marks the device as having a hard option, both in its own table and in
                     // Full_Table. Only rows with User = 'Yes' are touched.
-                    SoftDatabase.RunQuery(@"Data Source=" + _addressOfBases + "\\" + Database_local + ".xml;Version=3", $"UPDATE '{safeTable}' SET Options_Hard = '{"Yes"}' WHERE Manufacturer = '{safeManufacturer}' AND Model = '{safeModel}' AND User = 'Yes'");
-                    SoftDatabase.RunQuery(@"Data Source=" + _addressOfBases + "\\" + Database_local + ".xml;Version=3", $"UPDATE '{"Full_Table"}' SET Options_Hard = '{"Yes"}' WHERE Manufacturer = '{safeManufacturer}' AND Model = '{safeModel}' AND User = 'Yes'");
+                    SoftDatabase.RunQuery(@"Data Source=" + _addressOfBases + "\\" + Database_local + ".xml;Version=3", $"UPDATE '{safeTable}' SET Options_Hard = 'Yes' WHERE Manufacturer = '{safeManufacturer}' AND Model = '{safeModel}' AND User = 'Yes'");
+                    SoftDatabase.RunQuery(@"Data Source=" + _addressOfBases + "\\" + Database_local + ".xml;Version=3", $"UPDATE 'Full_Table' SET Options_Hard = 'Yes' WHERE Manufacturer = '{safeManufacturer}' AND Model = '{safeModel}' AND User = 'Yes'");
                 }
 
                 MessageBox.Show(_optName + " was added to database");
@@ -671,13 +667,13 @@ namespace ElmeDor
             // Assigning Text moves the caret, so its position is saved first and restored
             // afterwards. Each replaced character is swapped one for one with '_', so the saved
             // index still fits.
-            int num = TextBox_OptName.CaretIndex;
+            int caret = TextBox_OptName.CaretIndex;
             // ? " ' and | are not allowed in option names and become '_'.
             TextBox_OptName.Text = TextBox_OptName.Text.Replace("?", "_");
             TextBox_OptName.Text = TextBox_OptName.Text.Replace("\"", "_");
             TextBox_OptName.Text = TextBox_OptName.Text.Replace("'", "_");
             TextBox_OptName.Text = TextBox_OptName.Text.Replace("|", "_");
-            TextBox_OptName.CaretIndex = num;
+            TextBox_OptName.CaretIndex = caret;
             RefreshBlock();
         }
 
@@ -695,7 +691,7 @@ namespace ElmeDor
         private void TextBox_Power_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             // Typed text containing anything other than digits and '.' is rejected.
-            e.Handled = IsDigitsAllowed(e.Text) ? false : true;
+            e.Handled = !IsDigitsAllowed(e.Text);
         }
 
         private static bool IsDigitsAllowed(string text)
