@@ -15,7 +15,7 @@ namespace ElmeDor
         /// values until the next Add.
         /// </summary>
         private static bool _result = false;
-        private static List<string> curr = new List<string>();
+        private static List<string> _currentList = new List<string>();
 
         public AddSoftOption(List<string> currentList)
         {
@@ -24,7 +24,7 @@ namespace ElmeDor
             _result = false;
             // The caller's list is kept by reference, so changes the caller makes to it before Add
             // is pressed affect the duplicate check.
-            curr = currentList;
+            _currentList = currentList;
         }
 
         private static string _optName;
@@ -34,7 +34,7 @@ namespace ElmeDor
         {
             // The duplicate check is an exact, case-sensitive match against the caller's list; an
             // empty name is accepted unless the list already holds an empty string.
-            if (curr.Contains(OptName_TextBox.Text))
+            if (_currentList.Contains(OptName_TextBox.Text))
             {
                 MessageBox.Show("Option already exists", "Information", MessageBoxButton.OK);
             }

@@ -67,8 +67,8 @@ namespace ElmeDor
                     string HardModel = QueryValue(("Data Source=" + _address + "\\" + _manufacturer + ".xml;Version=3"), "SELECT Mod FROM Options_Hard WHERE Manufacturer = @p0 AND Model = @p1 AND OptName = @p2", _manufacturer, _model, _optName);
                     string HardPower = QueryValue(("Data Source=" + _address + "\\" + _manufacturer + ".xml;Version=3"), "SELECT Power FROM Options_Hard WHERE Manufacturer = @p0 AND Model = @p1 AND OptName = @p2", _manufacturer, _model, _optName);
 
-                    // The instance is not kept, so only the constructor call has any effect here.
-                    var draw = new CanvasDraw(INs, OUTs, this.Block_Canvas, _optName, HardManufacturer, HardModel, HardPower);
+                    // The constructor draws the block; the instance is not kept.
+                    new CanvasDraw(INs, OUTs, this.Block_Canvas, _optName, HardManufacturer, HardModel, HardPower);
                 }
             }
             catch (Exception ex)
@@ -185,8 +185,8 @@ namespace ElmeDor
             var SelectedItem = (System.Data.DataRowView)HO_ListBox.SelectedItem;
             var HOName = SelectedItem[0].ToString();
 
-            ParameterValues HP = new ParameterValues(_address, _manufacturer, HOName);
-            HP.ShowDialog();
+            ParameterValues parameterValues = new ParameterValues(_address, _manufacturer, HOName);
+            parameterValues.ShowDialog();
         }
 
         private void CopyBTN_Click(object sender, RoutedEventArgs e)

@@ -48,9 +48,9 @@ namespace ElmeDor
             try
             {
                 var SelectedItem = (System.Data.DataRowView)Listbox_SoftOptions.SelectedItem;
-                var HOName = SelectedItem[0].ToString();
+                var OptName = SelectedItem[0].ToString();
 
-                TextBlock_Description.Text = QueryValue(("Data Source=" + _address + "\\" + _database + ".xml;Version=3"), "SELECT Comment FROM Options WHERE OptName = @p0 AND Manufacturer = @p1 AND Model = @p2", HOName, _database, _device);
+                TextBlock_Description.Text = QueryValue(("Data Source=" + _address + "\\" + _database + ".xml;Version=3"), "SELECT Comment FROM Options WHERE OptName = @p0 AND Manufacturer = @p1 AND Model = @p2", OptName, _database, _device);
             }
             catch (Exception)
             {
@@ -67,14 +67,14 @@ namespace ElmeDor
 
         private void Add_SoftOption_BTN_Click(object sender, RoutedEventArgs e)
         {
-            List<string> Name = new List<string>();
+            List<string> names = new List<string>();
             // The rows come from FillSoftOptLB, and column 0 is OptName.
             foreach (System.Data.DataRowView item in Listbox_SoftOptions.Items)
             {
-                Name.Add(item[0].ToString());
+                names.Add(item[0].ToString());
             }
 
-            AddSoftOption addSoft = new AddSoftOption(Name);
+            AddSoftOption addSoft = new AddSoftOption(names);
             addSoft.ShowDialog();
 
             // When the dialog reports no result, nothing is written to the database.
@@ -84,10 +84,8 @@ namespace ElmeDor
             _optName = addSoft.ReturnOptName();
             _optDescr = addSoft.ReturnOptDescr();
 
-            {
-                // New options are stored with Counter_Options set to "No".
-                ExecuteQuery(("Data Source=" + _address + "\\" + _database + ".xml;Version=3"), "INSERT INTO 'Options' (Manufacturer, Model, OptName, Comment, Counter_Options) VALUES (@p0,@p1,@p2,@p3,@p4)", _database, _device, _optName, _optDescr, "No");
-            }
+            // New options are stored with Counter_Options set to "No".
+            ExecuteQuery(("Data Source=" + _address + "\\" + _database + ".xml;Version=3"), "INSERT INTO 'Options' (Manufacturer, Model, OptName, Comment, Counter_Options) VALUES (@p0,@p1,@p2,@p3,@p4)", _database, _device, _optName, _optDescr, "No");
             // The flag is set to "Yes" in the device's table and in Full_Table on every add, but
             // only on rows with User = 'Yes'. The table name is formatted in with quotes doubled
             // because it cannot be a parameter.
@@ -182,10 +180,10 @@ namespace ElmeDor
             {
                 // With no selection the indexer throws, and the catch shows the message instead.
                 var SelectedItem = (System.Data.DataRowView)Listbox_SoftOptions.SelectedItem;
-                var SoftOMame = SelectedItem[0].ToString();
+                var SoftOptName = SelectedItem[0].ToString();
 
-                ParameterValues Soft = new ParameterValues(_address, _database, SoftOMame);
-                Soft.ShowDialog();
+                ParameterValues parameterValues = new ParameterValues(_address, _database, SoftOptName);
+                parameterValues.ShowDialog();
             }
             catch(Exception ex)
             {
