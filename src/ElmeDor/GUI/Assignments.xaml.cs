@@ -233,7 +233,7 @@ namespace ElmeDor.GUI
             }
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void AddBTN_Click(object sender, RoutedEventArgs e)
         {
             var addEditWindow = new AddEditAssignment(Path.Combine(databaseFolder, "Parameters.sqlite3"));
             if (addEditWindow.ShowDialog() == true)

@@ -25,20 +25,19 @@ namespace ElmeDor.GUI
         {
             InitializeComponent();
 
-            // This local shadows the field; the field is only assigned further down, once a usable
-            // folder is known.
-            var _addressOfBases = Properties.Settings.Default.PathToDatabases;
+            // The field is only assigned further down, once a usable folder is known.
+            var addressOfBases = Properties.Settings.Default.PathToDatabases;
 
-            if (_addressOfBases == "" || _addressOfBases == @"C:\\" || !Directory.Exists(_addressOfBases))
+            if (addressOfBases == "" || addressOfBases == @"C:\\" || !Directory.Exists(addressOfBases))
             {
-                var v = new BetterFolderBrowser();
+                var browser = new BetterFolderBrowser();
 
-                if (v.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                if (browser.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    ElmeDor.Properties.Settings.Default.PathToDatabases = v.SelectedPath;
+                    ElmeDor.Properties.Settings.Default.PathToDatabases = browser.SelectedPath;
                     ElmeDor.Properties.Settings.Default.Save();
 
-                    _addressOfBases = v.SelectedPath;
+                    addressOfBases = browser.SelectedPath;
                 }
                 else
                 {
@@ -48,8 +47,8 @@ namespace ElmeDor.GUI
                 }
             }
 
-            this._addressOfBases = _addressOfBases;
-            _manufacturers = GetFilesFromFolder(this._addressOfBases);
+            _addressOfBases = addressOfBases;
+            _manufacturers = GetFilesFromFolder(_addressOfBases);
             ManufacturerCombobox.ItemsSource = _manufacturers.Select(x => Path.GetFileNameWithoutExtension(x)).ToList();
         }
 
@@ -57,17 +56,17 @@ namespace ElmeDor.GUI
         {
             InitializeComponent();
 
-            var _addressOfBases = Properties.Settings.Default.PathToDatabases;
-            if (_addressOfBases == "" || _addressOfBases == @"C:\\" || !Directory.Exists(_addressOfBases))
+            var addressOfBases = Properties.Settings.Default.PathToDatabases;
+            if (addressOfBases == "" || addressOfBases == @"C:\\" || !Directory.Exists(addressOfBases))
             {
-                var v = new BetterFolderBrowser();
+                var browser = new BetterFolderBrowser();
 
-                if (v.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                if (browser.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    ElmeDor.Properties.Settings.Default.PathToDatabases = v.SelectedPath;
+                    ElmeDor.Properties.Settings.Default.PathToDatabases = browser.SelectedPath;
                     ElmeDor.Properties.Settings.Default.Save();
 
-                    _addressOfBases = v.SelectedPath;
+                    addressOfBases = browser.SelectedPath;
                 }
                 else
                 {
@@ -75,9 +74,9 @@ namespace ElmeDor.GUI
                 }
 
             }
-            this._addressOfBases = _addressOfBases;
+            _addressOfBases = addressOfBases;
 
-            _manufacturers = GetFilesFromFolder(this._addressOfBases);
+            _manufacturers = GetFilesFromFolder(_addressOfBases);
             ManufacturerCombobox.ItemsSource = _manufacturers.Select(x => Path.GetFileNameWithoutExtension(x)).ToList();
             ManufacturerCombobox.SelectedItem = manufacturer;
             // The model list is filled by the manufacturer SelectionChanged handler, so this runs
@@ -118,15 +117,13 @@ namespace ElmeDor.GUI
         {
             try
             {
-                var query = $"SELECT Model from Full_Table";
+                var query = "SELECT Model from Full_Table";
                 var connection = $"Data Source = {_addressOfBases}\\{ManufacturerCombobox.SelectedItem.ToString()}.xml;Version=3";
 
-                string dbRespons = "Model";
-                _models = SQLite.SQLiteMethods.ReturnList(connection, query, dbRespons);
+                _models = SQLite.SQLiteMethods.ReturnList(connection, query, "Model");
             }
-            catch (Exception except)
+            catch (Exception)
             {
-                string exc = except.Message;
                 // On any failure, including no manufacturer selected, the model list is emptied
                 // rather than left showing the previous manufacturer's models.
                 _models = new List<string>();
@@ -197,9 +194,9 @@ namespace ElmeDor.GUI
         private List<string> GetFilesFromFolder(string folder)
         {
             List<string> files = new List<string>();
-            string[] f = Directory.GetFiles(folder);
+            string[] paths = Directory.GetFiles(folder);
 
-            foreach (var file in f)
+            foreach (var file in paths)
             {
                 if (Path.GetFileName(file).StartsWith("."))
                 {

@@ -103,7 +103,7 @@ namespace ElmeDor.GUI
             ManufacturerAliasesDatagrid.ItemsSource = filtered;
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void AddBTN_Click(object sender, RoutedEventArgs e)
         {
             AddEditManufacturerAlias dialog = new AddEditManufacturerAlias(Path.Combine(databaseFolder, "Parameters.sqlite3"));
             // Reloads only when the dialog returns true. Cancelling leaves the grid as it is.

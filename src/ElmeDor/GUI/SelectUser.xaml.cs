@@ -107,9 +107,9 @@ namespace ElmeDor.GUI
             }
             else if(AccessComboBox.SelectedItem.ToString() == "Manufacturer Aliases")
             {
-                ManufacturerAliases man = new ManufacturerAliases();
+                ManufacturerAliases manufacturerAliases = new ManufacturerAliases();
                 Close();
-                man.ShowDialog();
+                manufacturerAliases.ShowDialog();
             }
         }
 
