@@ -39,12 +39,12 @@ namespace ElmeDor.GUI
         private List<string> GetManufacturers()
         {
             List<string> list = new List<string>();
-            string kitsDirectory = Properties.Settings.Default.PathToDatabases;
+            string databasesDirectory = Properties.Settings.Default.PathToDatabases;
 
             // Only *.xml files are listed, so the Parameters.sqlite3 filter never matches
             // anything. Names are returned without the extension, for example "Kramer.xml" becomes
             // "Kramer".
-            List<string> filesList = Directory.GetFiles(kitsDirectory, "*.xml")
+            List<string> filesList = Directory.GetFiles(databasesDirectory, "*.xml")
                 .Where(f => Path.GetFileName(f) != "Parameters.sqlite3")
                 .Select(f => Path.GetFileNameWithoutExtension(f))
                 .ToList();
@@ -97,7 +97,7 @@ WHERE Name1 = @Name1 AND Name2 = @Name2;";
 
                     if (existingCount != null && existingCount > 0 && existFlag && (originalDatabase != manufacturerSelected || originalAlias != alias))
                     {
-                        var result = MessageBox.Show("This entry already exists", "Information", MessageBoxButton.OK, MessageBoxImage.Warning);
+                        MessageBox.Show("This entry already exists", "Information", MessageBoxButton.OK, MessageBoxImage.Warning);
                         return;
                     }
 
@@ -118,14 +118,14 @@ WHERE Name1 = @Name1 AND Name2 = @Name2;";
 UPDATE ManufacturerAliases 
 SET Name1 = @Name1, Name2 = @Name2
 WHERE Name1 = @OldDatabase and Name2 = @OldAlias;";
-                        using (var insertCommand = new SQLiteCommand(updateQuery, connection))
+                        using (var updateCommand = new SQLiteCommand(updateQuery, connection))
                         {
-                            insertCommand.Parameters.AddWithValue("@Name1", manufacturerSelected);
-                            insertCommand.Parameters.AddWithValue("@Name2", alias);
-                            insertCommand.Parameters.AddWithValue("@OldDatabase", originalDatabase);
-                            insertCommand.Parameters.AddWithValue("@OldAlias", originalAlias);
+                            updateCommand.Parameters.AddWithValue("@Name1", manufacturerSelected);
+                            updateCommand.Parameters.AddWithValue("@Name2", alias);
+                            updateCommand.Parameters.AddWithValue("@OldDatabase", originalDatabase);
+                            updateCommand.Parameters.AddWithValue("@OldAlias", originalAlias);
 
-                            insertCommand.ExecuteNonQuery();
+                            updateCommand.ExecuteNonQuery();
                         }
                     }
                     else
@@ -138,7 +138,7 @@ VALUES (@Name1, @Name2, @UseAsDefaultExport);";
                             insertCommand.Parameters.AddWithValue("@Name1", manufacturerSelected);
                             insertCommand.Parameters.AddWithValue("@Name2", alias);
                             // New aliases always start with UseAsDefaultExport set to "0".
-                            insertCommand.Parameters.AddWithValue("@UseAsDefaultExport", 0.ToString());
+                            insertCommand.Parameters.AddWithValue("@UseAsDefaultExport", "0");
 
                             insertCommand.ExecuteNonQuery();
                         }

@@ -35,14 +35,11 @@ namespace ElmeDor.GUI
 
             if (hard)
             {
-                // Get all hard devices!!!
-                var query = $"SELECT Model from Full_Table WHERE Options_Hard='Yes' ORDER BY Model";
+                // Get all hard devices
+                var query = "SELECT Model from Full_Table WHERE Options_Hard='Yes' ORDER BY Model";
                 var connection = $"Data Source={_address}\\{_manufacturer}.xml; Version = 3";
 
-                string dbRespons = "Model";
-                List<string> models = new List<string>();
-
-                models = SQLite.SQLiteMethods.ReturnList(connection, query, dbRespons);
+                List<string> models = SQLite.SQLiteMethods.ReturnList(connection, query, "Model");
 
                 DevicesListView.ItemsSource = models;
                 _devices = models;
@@ -64,13 +61,10 @@ namespace ElmeDor.GUI
             else
             {
                 // Soft options use the Options column, not Options_Hard.
-                var query = $"SELECT Model from Full_Table WHERE Options='Yes' ORDER BY Model";
+                var query = "SELECT Model from Full_Table WHERE Options='Yes' ORDER BY Model";
                 var connection = $"Data Source={_address}\\{_manufacturer}.xml; Version = 3";
 
-                string dbRespons = "Model";
-                List<string> models = new List<string>();
-
-                models = SQLite.SQLiteMethods.ReturnList(connection, query, dbRespons);
+                List<string> models = SQLite.SQLiteMethods.ReturnList(connection, query, "Model");
 
                 DevicesListView.ItemsSource = models;
                 _devices = models;
@@ -97,10 +91,7 @@ namespace ElmeDor.GUI
                 // With no selected row the menu item does nothing; any other failure is shown.
                 if (DevicesListView.SelectedItem == null) return;
                 OptionsList optionList = new OptionsList(true, _address, _manufacturer, DevicesListView.SelectedItem.ToString(), _oldModel, _table);
-                if(optionList.ShowDialog() == true)
-                {
-
-                }
+                optionList.ShowDialog();
             }
             catch (System.Exception ex)
             {
@@ -114,10 +105,7 @@ namespace ElmeDor.GUI
             {
                 if (DevicesListView.SelectedItem == null) return;
                 OptionsList optionList = new OptionsList(false, _address, _manufacturer, DevicesListView.SelectedItem.ToString(), _oldModel, _table);
-                if (optionList.ShowDialog() == true)
-                {
-
-                }
+                optionList.ShowDialog();
             }
             catch (System.Exception ex)
             {
@@ -137,7 +125,6 @@ namespace ElmeDor.GUI
             }
             else
             {
-                var whole = _devices.Select(x => x.ToUpper()).ToList();
                 // Matching is a case-insensitive substring test; "ab" matches "XAB-1".
                 DevicesListView.ItemsSource = _devices.Where(x => x.ToUpper().Contains(SearchTextBox.Text.ToUpper())).ToList();
             }

@@ -60,7 +60,7 @@ namespace ElmeDor.GUI
         private void LoadManufacturerAliases(string path)
         {
             string connectionString = $"Data Source={path};";
-            List<ManufacturerAlias> ret = new List<ManufacturerAlias>();
+            List<ManufacturerAlias> aliases = new List<ManufacturerAlias>();
             using (SQLiteConnection conn = new SQLiteConnection(connectionString))
             {
                 conn.Open();
@@ -74,7 +74,7 @@ namespace ElmeDor.GUI
 
                         // Convert.ToBoolean maps the stored integer: 0 gives false and any other
                         // number gives true. The table this class creates accepts only 0 or 1.
-                        ret.Add(new ManufacturerAlias
+                        aliases.Add(new ManufacturerAlias
                         {
                             Name1 = reader["Name1"].ToString(),
                             Name2 = reader["Name2"].ToString(),
@@ -86,8 +86,8 @@ namespace ElmeDor.GUI
             // allAliases gets its own list, so filtering never shrinks the search source. The
             // alias objects are shared, so checkbox changes made in the grid still show in later
             // searches.
-            allAliases = new List<ManufacturerAlias>(ret);
-            ManufacturerAliasesDatagrid.ItemsSource = ret;
+            allAliases = new List<ManufacturerAlias>(aliases);
+            ManufacturerAliasesDatagrid.ItemsSource = aliases;
         }
         private void SearchTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
@@ -317,7 +317,7 @@ namespace ElmeDor.GUI
                 using (var transaction = conn.BeginTransaction())
                 using (var cmd = conn.CreateCommand())
                 {
-                    if (isChecked==true)
+                    if (isChecked)
                     {
                         cmd.CommandText = "UPDATE ManufacturerAliases SET UseAsDefaultExport = 0 WHERE Name1 = @name1";
                         cmd.Parameters.AddWithValue("@name1", selected.Name1);

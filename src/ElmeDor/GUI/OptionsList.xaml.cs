@@ -22,7 +22,6 @@ namespace ElmeDor.GUI
         private string _model = "";
         private string _oldModel = "";
         private string _table = "";
-        List<string> selectedOptions = new List<string>();
         /// <summary>
         /// hard selects Options_Hard instead of Options. The list shows the options of model, and
         /// Submit copies the chosen ones to oldModel. The {address}\{manufacturer}.xml file is
@@ -173,10 +172,10 @@ namespace ElmeDor.GUI
     {
         public bool Selected { get; set; }
         public string OptName { get; set; }
-        public Option(bool sel, string str)
+        public Option(bool selected, string optName)
         {
-            Selected = sel;
-            OptName = str;
+            Selected = selected;
+            OptName = optName;
         }
     }
 }

@@ -31,13 +31,13 @@ namespace ElmeDor.GUI
             // value.
             List<string> baseParameters = SoftDatabase.ReturnList("Data Source="+addressOfBases + "\\Parameters.sqlite3", "SELECT * FROM Parameters", "parameter");
             int i = 0;
-            foreach(string paramerter in baseParameters)
+            foreach(string parameter in baseParameters)
             {
                 // A Canvas does not size itself to its children, so its height is grown by hand to
                 // let the ScrollViewer scroll. Five parameters give 150, with rows at 0, 30, 60,
                 // 90 and 120.
                 MainCanvas.Height += 30;
-                Value value = new Value(paramerter, FindValue(paramerter, parameters));
+                Value value = new Value(parameter, FindValue(parameter, parameters));
                 MainCanvas.Children.Add(value);
                 Canvas.SetLeft(value, 20);
                 Canvas.SetTop(value, i * 30);
@@ -94,22 +94,22 @@ namespace ElmeDor.GUI
         {
             string result = "0";
 
-            ZenvaVan.Parameter device = null;
+            ZenvaVan.Parameter stored = null;
 
             if (parameters.Count > 0)
             {
-                List<ZenvaVan.Parameter> temporary = parameters.Where(x => x.ParameterForeign == parameter).ToList();
+                List<ZenvaVan.Parameter> found = parameters.Where(x => x.ParameterForeign == parameter).ToList();
 
-                if(temporary.Count > 0)
+                if(found.Count > 0)
                 {
-                    device = temporary.First();
+                    stored = found.First();
                 }
             }
 
-            if(device != null) 
+            if(stored != null) 
             {
                 // A stored row's Value replaces the "0" default.
-                result = device.Value;
+                result = stored.Value;
             }
 
             return result;

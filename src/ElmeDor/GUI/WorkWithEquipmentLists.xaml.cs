@@ -41,7 +41,7 @@ namespace ElmeDor.GUI
             nkvm = new NewKitsVM();
             KitsDataGrid.DataContext = nkvm;
 
-            string addresOfBases;
+            string addressOfBases;
             // The setting compares against a literal with two backslashes. Only that exact stored
             // value triggers first-run setup.
             if (Properties.Settings.Default.PathToDatabases == @"C:\\")
@@ -77,10 +77,10 @@ namespace ElmeDor.GUI
                     Properties.Settings.Default.Save();
                 }
             }
-            addresOfBases = Properties.Settings.Default.PathToDatabases;
+            addressOfBases = Properties.Settings.Default.PathToDatabases;
             // If the folder picker is cancelled, the constructor returns early, leaving
             // _addressOfBases at its default and the title unset. The unset marker is no folder.
-            if (addresOfBases == "" || addresOfBases == @"C:\\" || !Directory.Exists(addresOfBases))
+            if (addressOfBases == "" || addressOfBases == @"C:\\" || !Directory.Exists(addressOfBases))
             {
                 WK.Libraries.BetterFolderBrowserNS.BetterFolderBrowser bfb = new WK.Libraries.BetterFolderBrowserNS.BetterFolderBrowser();
                 if (bfb.ShowDialog() == System.Windows.Forms.DialogResult.OK)
@@ -88,7 +88,7 @@ namespace ElmeDor.GUI
                     Properties.Settings.Default.PathToDatabases = bfb.SelectedPath;
                     Properties.Settings.Default.Save();
                     _addressOfBases = bfb.SelectedPath;
-                    addresOfBases = bfb.SelectedPath;
+                    addressOfBases = bfb.SelectedPath;
                 }
                 else
                 {
@@ -96,8 +96,8 @@ namespace ElmeDor.GUI
                 }
             }
 
-            _addressOfBases = addresOfBases;
-            MW.Title = StaticProperties.Version + addresOfBases + "                    Mode: Equipment Lists";
+            _addressOfBases = addressOfBases;
+            MW.Title = StaticProperties.Version + addressOfBases + "                    Mode: Equipment Lists";
         }
 
         #endregion
@@ -304,14 +304,14 @@ namespace ElmeDor.GUI
             sfd.InitialDirectory = @"C:\";
             if ((bool)sfd.ShowDialog())
             {
-                List<string> pairs = new List<string>();
-                pairs.Add("Manufacturer");
-                pairs.Add("Model");
-                pairs.Add("Quantity");
+                List<string> equipmentHeaders = new List<string>();
+                equipmentHeaders.Add("Manufacturer");
+                equipmentHeaders.Add("Model");
+                equipmentHeaders.Add("Quantity");
 
-                List<string> pairs2 = new List<string>();
-                pairs2.Add("Kit");
-                pairs2.Add("Quantity");
+                List<string> kitHeaders = new List<string>();
+                kitHeaders.Add("Kit");
+                kitHeaders.Add("Quantity");
 
                 using (SLDocument sl = new SLDocument())
                 {
@@ -331,7 +331,7 @@ namespace ElmeDor.GUI
                     kitNameStyle.Border.TopBorder.BorderStyle = BorderStyleValues.Thin;
                     kitNameStyle.Border.BottomBorder.BorderStyle = BorderStyleValues.Thin;
 
-                    foreach (var item in pairs)
+                    foreach (var item in equipmentHeaders)
                     {
                         sl.SetCellValue(1, cell, item);
                         sl.SetCellStyle(1, cell, headerStyle);
@@ -471,7 +471,7 @@ namespace ElmeDor.GUI
                     cell = 1;
                     row = 2;
 
-                    foreach (var item in pairs2)
+                    foreach (var item in kitHeaders)
                     {
                         sl.SetCellValue(1, cell, item);
                         sl.SetCellStyle(1, cell, headerStyle);
@@ -520,12 +520,10 @@ namespace ElmeDor.GUI
             ofd.DefaultExt = ".xlsx";
             ofd.Filter = "Excel documents (.xlsx)|*.xlsx";
             Nullable<bool> result = ofd.ShowDialog();
-            string source = "";
             if (result == true)
             {
-                source = ofd.FileName;
-                elvm.ImportItemsFromExcel(source);
-                nkvm.ImportItemsFromExcel(source);
+                elvm.ImportItemsFromExcel(ofd.FileName);
+                nkvm.ImportItemsFromExcel(ofd.FileName);
             }
 
         }
