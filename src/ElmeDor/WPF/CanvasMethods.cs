@@ -24,7 +24,7 @@ namespace ElmeDor.WPF
             canvas.Height = quantity * 30;
             for (int i = 0; i < quantity; i++)
             {
-                UC uc = new UC(Layers.Layers.GetLayers().Keys.ToList());
+                ConnectorRow uc = new ConnectorRow(Layers.Layers.GetLayers().Keys.ToList());
                 uc.Uid = i.ToString();
                 canvas.Children.Add(uc);
                 Canvas.SetLeft(uc, 20);
@@ -35,7 +35,7 @@ namespace ElmeDor.WPF
             {
                 foreach (var item in canvas.Children)
                 {
-                    UC uc = item as UC;
+                    ConnectorRow uc = item as ConnectorRow;
                     if (uc != null)
                     {
                         // Each row is kept 20 px narrower than the canvas so it matches the left
@@ -54,7 +54,7 @@ namespace ElmeDor.WPF
         public static void AddUCtoCanvas(Canvas canvas)
         {
             canvas.Height += 30;
-            UC uc = new UC(Layers.Layers.GetLayers().Keys.ToList());
+            ConnectorRow uc = new ConnectorRow(Layers.Layers.GetLayers().Keys.ToList());
             canvas.Children.Add(uc);
             Canvas.SetLeft(uc, 20);
             // The count is read after the add, so the new row lands one pitch below the last one.
@@ -72,7 +72,7 @@ namespace ElmeDor.WPF
             foreach (Additional.Connector item in list)
             {
                 string layer = item.Layer;
-                UC uc = (UC)canvas.Children[index];
+                ConnectorRow uc = (ConnectorRow)canvas.Children[index];
                 int layerNumber = Layers.Layers.GetLayerNumber(layer);
                 
                 // Empty rows keep their values but hide the editable fields.
@@ -122,7 +122,7 @@ namespace ElmeDor.WPF
                 try
                 {
                     string layer = item.Layer;
-                    UC uc = (UC)canvas.Children[item.Index];
+                    ConnectorRow uc = (ConnectorRow)canvas.Children[item.Index];
                     uc.StateTextBox.IsChecked = item.Visible;
                     uc.EmptyTextBox.IsChecked = item.IsEmpty;
                     // Only hidden items set the reduced opacity and the disabled move control.
@@ -172,9 +172,9 @@ namespace ElmeDor.WPF
 
         public static void CanvasClean(Canvas canvas)
         {
-            // Each child is cast to UC, so any other child type throws here. The empty flag and
+            // Each child is cast to ConnectorRow, so any other child type throws here. The empty flag and
             // field visibility are not reset.
-            foreach (UC item in canvas.Children)
+            foreach (ConnectorRow item in canvas.Children)
             {
                 item.QuantityTextBox.Text = "";
                 item.ConnTextBox.Text = "";
@@ -191,7 +191,7 @@ namespace ElmeDor.WPF
             List<Additional.Connector> list = new List<Additional.Connector>();
             double connY = -30;
             int connIndex = -1;
-            foreach (UC item in canvas.Children)
+            foreach (ConnectorRow item in canvas.Children)
             {
                 connIndex++;
                 try
@@ -253,7 +253,7 @@ namespace ElmeDor.WPF
             List<Additional.Connector> list = new List<Additional.Connector>();
             double connY = -30;
             int connIndex = -1;
-            foreach (UC item in canvas.Children)
+            foreach (ConnectorRow item in canvas.Children)
             {
                 connIndex++;
                 try

@@ -16,9 +16,9 @@ using System.Windows.Media;
 namespace ElmeDor.UserControls
 {
     /// <summary>
-    /// Логика взаимодействия для uc.xaml
+    /// Логика взаимодействия для ConnectorRow.xaml
     /// </summary>
-    public partial class UC : UserControl
+    public partial class ConnectorRow : UserControl
     {
         /// <summary>
         /// Row for one connector on the device's input or output canvas, with a grip for dragging,
@@ -33,14 +33,13 @@ namespace ElmeDor.UserControls
         /// Quantity may be a number or a range such as "3" or "1-4".
         /// </summary>
         private string quantityRegex = @"(\d+)(-)?(\d+)?";
-        double sdf2;
-        public UC(List<string> Layers)
+        public ConnectorRow(List<string> Layers)
         {
             InitializeComponent();
             LayerComboBox.ItemsSource = Layers;
             // Paste is blocked, so every character of the quantity goes through the digit-and-dash
             // filter below.
-            QuantityTextBox.CommandBindings.Add(new CommandBinding(ApplicationCommands.Paste, Foo));
+            QuantityTextBox.CommandBindings.Add(new CommandBinding(ApplicationCommands.Paste, IgnorePaste));
         }
         private void QuantityTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
@@ -98,10 +97,10 @@ namespace ElmeDor.UserControls
             }
         }
         /// <summary>
-        /// Walks up a fixed tree: UC, then Canvas, ScrollViewer, Grid, Grid, then the owning
+        /// Walks up a fixed tree: ConnectorRow, then Canvas, ScrollViewer, Grid, Grid, then the owning
         /// window. Any other layout throws, and the empty catch turns that into no refresh at all.
         /// </summary>
-        private void UpdateBlock(UC uc)
+        private void UpdateBlock(ConnectorRow uc)
         {
             try
             {
@@ -134,7 +133,7 @@ namespace ElmeDor.UserControls
             e.Handled = System.Text.RegularExpressions.Regex.IsMatch(e.Text, "[^0-9-]+");
         }
 
-        private void Foo(object sender, ExecutedRoutedEventArgs e)
+        private void IgnorePaste(object sender, ExecutedRoutedEventArgs e)
         {
             e.Handled = true;
         }
@@ -306,10 +305,10 @@ namespace ElmeDor.UserControls
                         // Sorting by Y only changes the order; the same set of Index values is
                         // given out again in ascending order, so numbering keeps its gaps and its
                         // start.
-                        List<int> tt = connectors.Select(x => (x.Index)).OrderBy(x => x).ToList();
-                        for (int i = 0; i < tt.Count; i++)
+                        List<int> indexes = connectors.Select(x => x.Index).OrderBy(x => x).ToList();
+                        for (int i = 0; i < indexes.Count; i++)
                         {
-                            connectors.ElementAt(i).Index = tt.ElementAt(i);
+                            connectors.ElementAt(i).Index = indexes.ElementAt(i);
                         }
                         clickPositionEnd.Y = 0;
                         CanvasMethods.CanvasAddConnector(connectors, canvas,true);
@@ -361,7 +360,7 @@ namespace ElmeDor.UserControls
                     int index = ((Canvas)this.Parent).Children.IndexOf(this);
                     // The row's connector is removed from this side, and the rest are numbered
                     // 0..n-1 with no gaps.
-                    Connector moveconnect = connectors[index];
+                    Connector movedConnector = connectors[index];
                     connectors.RemoveAt(index);
                     for (int i = 0; i < connectors.Count; i++)
                     {
@@ -373,26 +372,26 @@ namespace ElmeDor.UserControls
                     {
 
                         ZenvaVan.CreateDevice _CreateDevice = (ZenvaVan.CreateDevice)grid2.Parent;
-                        Canvas canvasto;
+                        Canvas targetCanvas;
                         // The target is the other canvas: rows from "Canvas_IN" go to Canvas_OUT,
                         // and rows from any other canvas go to Canvas_IN.
-                        if (canvas.Name == "Canvas_IN") { canvasto = _CreateDevice.Canvas_OUT; } else canvasto = _CreateDevice.Canvas_IN;
+                        if (canvas.Name == "Canvas_IN") { targetCanvas = _CreateDevice.Canvas_OUT; } else targetCanvas = _CreateDevice.Canvas_IN;
                         // Read without the second argument, unlike the source side, which passes
                         // true.
-                        List<Connector> connectors1 = CanvasMethods.GetConnectorsFromCanvas(canvasto);
-                        connectors1.Add(moveconnect);
-                        for (int i = 0; i < connectors1.Count; i++)
+                        List<Connector> targetConnectors = CanvasMethods.GetConnectorsFromCanvas(targetCanvas);
+                        targetConnectors.Add(movedConnector);
+                        for (int i = 0; i < targetConnectors.Count; i++)
                         {
-                            connectors1.ElementAt(i).Index = i;
+                            targetConnectors.ElementAt(i).Index = i;
                         }
-                        CanvasMethods.CanvasClean(canvasto);
+                        CanvasMethods.CanvasClean(targetCanvas);
                         // One more row control is added if the target has fewer rows than
                         // connectors now that one has been added.
-                        if (canvasto.Children.Count < connectors1.Count)
+                        if (targetCanvas.Children.Count < targetConnectors.Count)
                         {
-                            CanvasMethods.AddUCtoCanvas(canvasto);
+                            CanvasMethods.AddUCtoCanvas(targetCanvas);
                         }
-                        CanvasMethods.CanvasAddConnector(connectors1, canvasto, true);
+                        CanvasMethods.CanvasAddConnector(targetConnectors, targetCanvas, true);
                         _CreateDevice.RefreshBlock();
                        
                         StaticProperties.GlobalCanvasChange = false;
@@ -400,20 +399,20 @@ namespace ElmeDor.UserControls
                     else
                     {
                         HardOptions _HardOptions = (HardOptions)grid2.Parent;
-                        Canvas canvasto;
-                        if (canvas.Name == "Canvas_IN") { canvasto = _HardOptions.Canvas_OUT; } else canvasto = _HardOptions.Canvas_IN;
-                        List<Connector> connectors1 = CanvasMethods.GetConnectorsFromCanvas(canvasto);
-                        connectors1.Add(moveconnect);
-                        for (int i = 0; i < connectors1.Count; i++)
+                        Canvas targetCanvas;
+                        if (canvas.Name == "Canvas_IN") { targetCanvas = _HardOptions.Canvas_OUT; } else targetCanvas = _HardOptions.Canvas_IN;
+                        List<Connector> targetConnectors = CanvasMethods.GetConnectorsFromCanvas(targetCanvas);
+                        targetConnectors.Add(movedConnector);
+                        for (int i = 0; i < targetConnectors.Count; i++)
                         {
-                            connectors1.ElementAt(i).Index = i;
+                            targetConnectors.ElementAt(i).Index = i;
                         }
-                        CanvasMethods.CanvasClean(canvasto);
-                        if (canvasto.Children.Count < connectors1.Count)
+                        CanvasMethods.CanvasClean(targetCanvas);
+                        if (targetCanvas.Children.Count < targetConnectors.Count)
                         {
-                            CanvasMethods.AddUCtoCanvas(canvasto);
+                            CanvasMethods.AddUCtoCanvas(targetCanvas);
                         }
-                        CanvasMethods.CanvasAddConnector(connectors1, canvasto, true);
+                        CanvasMethods.CanvasAddConnector(targetConnectors, targetCanvas, true);
                         _HardOptions.RefreshBlock();
                         StaticProperties.GlobalCanvasChange = false;
                     }
@@ -429,7 +428,7 @@ namespace ElmeDor.UserControls
             }
         }
 
-        private void EmptyTextBox_Click_1(object sender, RoutedEventArgs e)
+        private void EmptyTextBox_Click(object sender, RoutedEventArgs e)
         {
 
             if (EmptyTextBox.IsChecked==true)

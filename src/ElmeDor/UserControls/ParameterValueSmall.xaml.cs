@@ -5,7 +5,7 @@ using System.Windows.Controls.Primitives;
 namespace ElmeDor.UserControls
 {
     /// <summary>
-    /// Логика взаимодействия для parametervauesmall.xaml
+    /// Логика взаимодействия для ParameterValueSmall.xaml
     /// </summary>
     public partial class ParameterValueSmall : UserControl
     {

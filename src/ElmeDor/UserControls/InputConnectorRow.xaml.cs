@@ -11,21 +11,21 @@ using System.Windows.Media;
 namespace ElmeDor.UserControls
 {
     /// <summary>
-    /// Логика взаимодействия для uc1.xaml
+    /// Логика взаимодействия для InputConnectorRow.xaml
     /// </summary>
-    public partial class UC1 : UserControl
+    public partial class InputConnectorRow : UserControl
     {
         /// <summary>
         /// Builds one input-side connector row; the layer list is shown as is, so it is the caller
         /// that decides which layers can be picked.
         /// </summary>
-        public UC1(List<string> Layers)
+        public InputConnectorRow(List<string> Layers)
         {
             InitializeComponent();
             LayerIN_ComboBox.ItemsSource = Layers;
             // A handled Paste binding blocks pasting into the quantity box, so typed digits are
             // the only way text gets in.
-            QuantityIN_TextBox.CommandBindings.Add(new CommandBinding(ApplicationCommands.Paste, Foo));
+            QuantityIN_TextBox.CommandBindings.Add(new CommandBinding(ApplicationCommands.Paste, IgnorePaste));
         }
 
         private void QuantityIN_TextBox_TextChanged(object sender, TextChangedEventArgs e)
@@ -91,7 +91,7 @@ namespace ElmeDor.UserControls
         /// <summary>
         /// Handling the command with no action is what turns the paste off.
         /// </summary>
-        private void Foo(object sender, ExecutedRoutedEventArgs e)
+        private void IgnorePaste(object sender, ExecutedRoutedEventArgs e)
         {
             e.Handled = true;
         }
