@@ -30,7 +30,6 @@ namespace ElmeDor.WPF
                 Canvas.SetLeft(uc, 20);
                 Canvas.SetTop(uc, i * 30);
             }
-            double canvasActualWidth = canvas.ActualWidth;
             canvas.SizeChanged += (s, e) =>
             {
                 foreach (var item in canvas.Children)
@@ -43,8 +42,7 @@ namespace ElmeDor.WPF
                         // the width from going to zero or below.
                         if (canvas.ActualWidth > 20)
                         {
-                            uc.Width = canvas.ActualWidth;
-                            uc.Width = uc.Width - 20;
+                            uc.Width = canvas.ActualWidth - 20;
                         }
                     }
                 }
@@ -248,7 +246,7 @@ namespace ElmeDor.WPF
         /// Every row gives an entry, so Index and ConnectorY follow the canvas position. For
         /// example, row 2 gets Y 60. Blank texts stay unset here rather than becoming a space.
         /// </summary>
-        public static List<Additional.Connector> GetConnectorsFromCanvas(Canvas canvas, bool something)
+        public static List<Additional.Connector> GetConnectorsFromCanvas(Canvas canvas, bool everyRow)
         {
             List<Additional.Connector> list = new List<Additional.Connector>();
             double connY = -30;
