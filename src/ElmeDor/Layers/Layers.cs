@@ -39,17 +39,17 @@ namespace ElmeDor.Layers
             {
                 File.Create(_layersPath).Close();
             }
-            string[] text = File.ReadAllLines(_layersPath);
+            string[] lines = File.ReadAllLines(_layersPath);
             
-            foreach (string str in text)
+            foreach (string line in lines)
             {
 
                 try
                 {
-                    if (str == "") continue;
-                    if (!layers.ContainsKey(str))
+                    if (line == "") continue;
+                    if (!layers.ContainsKey(line))
                     {
-                        layers.Add(str, str);
+                        layers.Add(line, line);
                     }
                 }
                 catch { }
@@ -80,47 +80,47 @@ namespace ElmeDor.Layers
         /// line equal to a built-in code, such as "VideoD", gets that built-in number. A name not
         /// found falls back to 0.
         /// </summary>
-        public static int GetLayerNumber(string lay)
+        public static int GetLayerNumber(string layerName)
         {
 
             Dictionary<string, string> layers = GetLayers();
-            if (!layers.ContainsKey(lay))
+            if (!layers.ContainsKey(layerName))
             {
-                CreateLayer(lay);
+                CreateLayer(layerName);
                 layers = GetLayers();
             }
-            string v = "";
-            layers.TryGetValue(lay, out v);
-            // v can only be null here if TryGetValue found no key.
-            if (v == null) return -1;
+            string code = "";
+            layers.TryGetValue(layerName, out code);
+            // code can only be null here if TryGetValue found no key.
+            if (code == null) return -1;
 
-            else if (v.Equals("VideoD")) return 0;
+            else if (code.Equals("VideoD")) return 0;
 
-            else if (v.Equals("VideoA")) return 1;
+            else if (code.Equals("VideoA")) return 1;
 
-            else if (v.Equals("AudioD")) return 2;
+            else if (code.Equals("AudioD")) return 2;
 
-            else if (v.Equals("AudioA")) return 3;
+            else if (code.Equals("AudioA")) return 3;
 
-            else if (v.Equals("LAN")) return 4;
+            else if (code.Equals("LAN")) return 4;
 
-            else if (v.Equals("CTRL")) return 5;
+            else if (code.Equals("CTRL")) return 5;
 
-            else if (v.Equals("Sync")) return 6;
+            else if (code.Equals("Sync")) return 6;
 
-            else if (v.Equals("PWR")) return 7;
+            else if (code.Equals("PWR")) return 7;
 
-            else if (v.Equals("Fibre")) return 8;
+            else if (code.Equals("Fibre")) return 8;
 
-            else if (v.Equals("Data")) return 9;
+            else if (code.Equals("Data")) return 9;
 
-            else if (v.Equals("PoE")) return 10;
+            else if (code.Equals("PoE")) return 10;
 
-            else if (v.Equals("RF")) return 11;
+            else if (code.Equals("RF")) return 11;
 
-            else if (v.Equals("Hybrid")) return 12;
+            else if (code.Equals("Hybrid")) return 12;
 
-            else if (v.Equals("Intercom")) return 13;
+            else if (code.Equals("Intercom")) return 13;
             
 
             else
@@ -132,7 +132,7 @@ namespace ElmeDor.Layers
                 {
                     try
                     {
-                        if (v.Equals(list[i-14]))
+                        if (code.Equals(list[i-14]))
                         {
                             return i;
                         }

@@ -65,7 +65,7 @@ namespace ElmeDor.LayersGUI
             }
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void AddBTN_Click(object sender, RoutedEventArgs e)
         {
             AddUCtoCanvas(MainCanvas);
         }
@@ -143,9 +143,9 @@ namespace ElmeDor.LayersGUI
             MessageBoxResult result = MessageBox.Show("Do you want to change mode of the AVCAD Database Manager?", "Information", MessageBoxButton.YesNo);
             if (result == MessageBoxResult.Yes)
             {
-                SelectUser user = new SelectUser();
+                SelectUser selectUser = new SelectUser();
                 this.Close();
-                user.ShowDialog();
+                selectUser.ShowDialog();
             }
         }
 
@@ -158,7 +158,7 @@ namespace ElmeDor.LayersGUI
             try
             {
                 System.Windows.Forms.SaveFileDialog save = new System.Windows.Forms.SaveFileDialog();
-                save.FileName = $"Layers.txt";
+                save.FileName = "Layers.txt";
                 save.Filter = "TXT Files (*.txt)|*.txt";
                 if (save.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
@@ -182,7 +182,7 @@ namespace ElmeDor.LayersGUI
             try
             {
                 System.Windows.Forms.OpenFileDialog open = new System.Windows.Forms.OpenFileDialog();
-                open.FileName = $"Layers.txt";
+                open.FileName = "Layers.txt";
                 open.Filter = "TXT Files (*.txt)|*.txt";
                 if (open.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
@@ -195,11 +195,11 @@ namespace ElmeDor.LayersGUI
                     // order and only new lines are appended. Except is set-based, so repeats
                     // inside the imported file also collapse. Example: shared "A","B" plus import
                     // "B","C","C" gives "A","B","C".
-                    List<string> lay1list = File.ReadAllLines(open.FileName).ToList();
-                    List<string> lay2list = File.ReadAllLines(_layersPath).ToList();
-                    List<string> lay3list = lay1list.Except(lay2list).ToList();
-                    lay2list.AddRange(lay3list);
-                    File.WriteAllLines(_layersPath, lay2list);
+                    List<string> importedLayers = File.ReadAllLines(open.FileName).ToList();
+                    List<string> sharedLayers = File.ReadAllLines(_layersPath).ToList();
+                    List<string> newLayers = importedLayers.Except(sharedLayers).ToList();
+                    sharedLayers.AddRange(newLayers);
+                    File.WriteAllLines(_layersPath, sharedLayers);
 
                     string[] text = File.ReadAllLines(_layersPath);
                     MainCanvas.Children.Clear();
