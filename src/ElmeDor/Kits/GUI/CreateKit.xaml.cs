@@ -41,18 +41,18 @@ namespace ElmeDor.Kits.GUI
             if (!string.IsNullOrEmpty(kitTitle) && !string.IsNullOrEmpty(kitVersion))
             {
                 KitsVM kits = new KitsVM();
-                bool equ = false;
+                bool exists = false;
                 foreach (Kit k in kits.KitsItems)
                 {
                     if (k.KitTitle == kitTitle && k.KitVersion == kitVersion)
                     {
-                        equ = true;
+                        exists = true;
                     }
                 }
-                if (!equ)
+                if (!exists)
                 {
-                    string GetDestinationForLogs = ElmeDor.Properties.Settings.Default.PathToDatabases;
-                    SoftDatabase.RunQuery("Data Source=" + GetDestinationForLogs + "\\Parameters.sqlite3", $"INSERT INTO Kits(kit_title,kit_version) VALUES('{kitTitle.Replace("'", "''")}','{kitVersion.Replace("'", "''")}');");
+                    string addressOfBases = ElmeDor.Properties.Settings.Default.PathToDatabases;
+                    SoftDatabase.RunQuery("Data Source=" + addressOfBases + "\\Parameters.sqlite3", $"INSERT INTO Kits(kit_title,kit_version) VALUES('{kitTitle.Replace("'", "''")}','{kitVersion.Replace("'", "''")}');");
                     // These are stored only on success, so ReturnKitTitle and ReturnKitVersion
                     // stay empty unless DialogResult is true.
                     _kitTitle = kitTitle;

@@ -17,7 +17,7 @@ namespace ElmeDor.Kits.GUI
         private bool _edit = false;
         private string _addressOfBases = "";
         private bool _showAgain = false;
-        private KitAdditional _kd;
+        private KitAdditional _additional;
         private Kit _kit;
 
         /// <summary>
@@ -26,26 +26,24 @@ namespace ElmeDor.Kits.GUI
         public CreateKitAdditional(Kit kit)
         {
             InitializeComponent();
-            string GetDestinationForLogs = ElmeDor.Properties.Settings.Default.PathToDatabases;
-            _addressOfBases = GetDestinationForLogs;
+            _addressOfBases = ElmeDor.Properties.Settings.Default.PathToDatabases;
             _edit = false;
             _kit = kit;
             QuantityTextBox.Text = "1";
         }
 
         /// <summary>
-        /// Edit mode keeps _kit unset; Submit then updates the row by _kd.ID instead of inserting,
+        /// Edit mode keeps _kit unset; Submit then updates the row by _additional.ID instead of inserting,
         /// and "Submit and add", which needs the kit, is not offered.
         /// </summary>
-        public CreateKitAdditional(KitAdditional kd)
+        public CreateKitAdditional(KitAdditional additional)
         {
             InitializeComponent();
-            _kd = kd;
-            string GetDestinationForLogs = ElmeDor.Properties.Settings.Default.PathToDatabases;
-            _addressOfBases = GetDestinationForLogs;
+            _additional = additional;
+            _addressOfBases = ElmeDor.Properties.Settings.Default.PathToDatabases;
             _edit = true;
-            AdditionalTextBox.Text = kd.Description;
-            QuantityTextBox.Text = kd.Quantity;
+            AdditionalTextBox.Text = additional.Description;
+            QuantityTextBox.Text = additional.Quantity;
             SubmitAndAddBTN.Visibility = Visibility.Hidden;
         }
 
@@ -62,7 +60,7 @@ namespace ElmeDor.Kits.GUI
             else
             {
                 
-                SoftDatabase.RunQuery("Data Source=" + _addressOfBases + "\\Parameters.sqlite3", $"UPDATE KitsAdditional SET description = '{AdditionalTextBox.Text.Replace("'", "''")}', quantity = '{QuantityTextBox.Text.Replace("'", "''")}' WHERE id = '{_kd.ID}'");
+                SoftDatabase.RunQuery("Data Source=" + _addressOfBases + "\\Parameters.sqlite3", $"UPDATE KitsAdditional SET description = '{AdditionalTextBox.Text.Replace("'", "''")}', quantity = '{QuantityTextBox.Text.Replace("'", "''")}' WHERE id = '{_additional.ID}'");
                 this.DialogResult = true;
                 this.Close();
             }

@@ -40,8 +40,7 @@ namespace ElmeDor.Kits.GUI
         public CreateKitDevice(Kit kit)
         {
             InitializeComponent();
-            var folder = Properties.Settings.Default.PathToDatabases;
-            _addressOfBases = folder;
+            _addressOfBases = Properties.Settings.Default.PathToDatabases;
             _edit = false;
             _kit = kit;
             var manufacturers = GetFilesFromFolder(_addressOfBases);
@@ -62,8 +61,7 @@ namespace ElmeDor.Kits.GUI
         {
             InitializeComponent();
             _kd = kd;
-            var folder = Properties.Settings.Default.PathToDatabases;
-            _addressOfBases = folder;
+            _addressOfBases = Properties.Settings.Default.PathToDatabases;
             _edit = true;
             var manufacturers = GetFilesFromFolder(_addressOfBases);
             ManufacturerCombobox.ItemsSource = manufacturers.Select(x => Path.GetFileNameWithoutExtension(x)).ToList();
@@ -144,7 +142,7 @@ namespace ElmeDor.Kits.GUI
                         string.Format("INSERT INTO KitsDevices(manufacturer,model,quantity,kit_id) VALUES('{0}','{1}','{2}','{3}');", EscapeSql(ManufacturerCombobox.SelectedItem.ToString()),
                             EscapeSql(ModelCombobox.SelectedItem.ToString()), EscapeSql(QuantityTextBox.Text), _kit.ID));
                 }
-                catch (Exception exception)
+                catch (Exception)
                 {
                     // A missing maker or model selection throws on SelectedItem.ToString() and
                     // ends up here, as does a failing query.
@@ -163,7 +161,7 @@ namespace ElmeDor.Kits.GUI
                             EscapeSql(ManufacturerCombobox.SelectedItem.ToString()),
                             EscapeSql(ModelCombobox.SelectedItem.ToString()), EscapeSql(QuantityTextBox.Text), _kd.ID));
                 }
-                catch (Exception exception)
+                catch (Exception)
                 {
                     MessageBox.Show("Please, insert correct values!");
                     return;
@@ -208,7 +206,7 @@ namespace ElmeDor.Kits.GUI
                     string.Format("INSERT INTO KitsDevices(manufacturer,model,quantity,kit_id) VALUES('{0}','{1}','{2}','{3}');", EscapeSql(ManufacturerCombobox.SelectedItem.ToString()),
                         EscapeSql(ModelCombobox.SelectedItem.ToString()), EscapeSql(QuantityTextBox.Text), _kit.ID));
             }
-            catch (Exception exception)
+            catch (Exception)
             {
                 MessageBox.Show("Please, insert correct values!");
                 return;

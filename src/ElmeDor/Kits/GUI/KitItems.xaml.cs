@@ -23,11 +23,9 @@ namespace ElmeDor.Kits.GUI
             // Window title is the kit title and version joined by a hyphen.
             Title = $"{kit.KitTitle}-{kit.KitVersion}";
             _kit = kit;
-            var folder = Properties.Settings.Default.PathToDatabases;
-            _addressOfBases = folder;
-            _addressOfBases = folder;
+            _addressOfBases = Properties.Settings.Default.PathToDatabases;
             //create a new tables in Parameters.slite3 if they don't exist
-            if (!File.Exists(string.Format(_addressOfBases + "\\Parameters.sqlite3")))
+            if (!File.Exists(_addressOfBases + "\\Parameters.sqlite3"))
             {
                 // CreateFile makes an empty file; the tables come from the next statements.
                 SQLiteConnection.CreateFile(_addressOfBases + "\\Parameters.sqlite3");
@@ -63,11 +61,9 @@ namespace ElmeDor.Kits.GUI
             var menu = new ContextMenu();
             DevicesDataGrid.ContextMenu = menu;
             AdditionalDataGrid.ContextMenu = menu;
-            var folder = Properties.Settings.Default.PathToDatabases;
-            _addressOfBases = folder;
-            _addressOfBases = folder;
+            _addressOfBases = Properties.Settings.Default.PathToDatabases;
             //create a new tables in Parameters.slite3 if they don't exist
-            if (!File.Exists(string.Format(_addressOfBases + "\\Parameters.sqlite3")))
+            if (!File.Exists(_addressOfBases + "\\Parameters.sqlite3"))
             {
                 SQLiteConnection.CreateFile(_addressOfBases + "\\Parameters.sqlite3");
             }
@@ -101,8 +97,8 @@ namespace ElmeDor.Kits.GUI
             // Each window is shown only once, so a fresh CreateKitDevice is built on every pass.
             while (window.ShowDialog() == true && window.GetShowAgain())
             {
-                var device = SoftDatabase.ReturnKitsDevices("Data Source=" + _addressOfBases + "\\Parameters.sqlite3", string.Format("SELECT * FROM KitsDevices WHERE kit_id='{0}'", _kit.ID));
-                DevicesDataGrid.ItemsSource = device;
+                var devices = SoftDatabase.ReturnKitsDevices("Data Source=" + _addressOfBases + "\\Parameters.sqlite3", string.Format("SELECT * FROM KitsDevices WHERE kit_id='{0}'", _kit.ID));
+                DevicesDataGrid.ItemsSource = devices;
                 window = new CreateKitDevice(_kit);
             }
             // Reached after a plain submit or a cancel, so the grid is reloaded once more; a
@@ -186,9 +182,9 @@ namespace ElmeDor.Kits.GUI
             // Same repeat-add loop as for devices, using the extra-items dialog.
             while (window.ShowDialog() == true && window.GetShowAgain())
             {
-                var device = SoftDatabase.ReturnKitsAdditional("Data Source=" + _addressOfBases + "\\Parameters.sqlite3",
+                var additional = SoftDatabase.ReturnKitsAdditional("Data Source=" + _addressOfBases + "\\Parameters.sqlite3",
                     string.Format("SELECT * FROM KitsAdditional WHERE kit_id='{0}'", _kit.ID));
-                AdditionalDataGrid.ItemsSource = device;
+                AdditionalDataGrid.ItemsSource = additional;
                 window = new CreateKitAdditional(_kit);
             }
             if (!window.GetShowAgain())

@@ -66,17 +66,17 @@ namespace ElmeDor.Kits.GUI
                     Properties.Settings.Default.Save();
                 }
             }
-            string tempPath = Properties.Settings.Default.PathToDatabases; // to use when path is short
+            string path = Properties.Settings.Default.PathToDatabases;
             // An empty, unset (the drive-root marker) or missing path opens a folder picker. The
             // chosen folder is saved so later windows, such as SelectKit, read the same setting.
-            if (tempPath == "" || tempPath == @"C:\\" || !Directory.Exists(tempPath))
+            if (path == "" || path == @"C:\\" || !Directory.Exists(path))
             {
-                BetterFolderBrowser bfb = new BetterFolderBrowser(); // to use when path is short
+                BetterFolderBrowser bfb = new BetterFolderBrowser();
                 if (bfb.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     Properties.Settings.Default.PathToDatabases = bfb.SelectedPath;
                     Properties.Settings.Default.Save();
-                    tempPath = bfb.SelectedPath;
+                    path = bfb.SelectedPath;
                 }
                 else
                 {
@@ -86,7 +86,7 @@ namespace ElmeDor.Kits.GUI
                     return;
                 }
             }
-            _addressOfBases = tempPath;// to use when path is short
+            _addressOfBases = path;
             try
             {
                 if (!File.Exists($@"{_addressOfBases}\Parameters.sqlite3"))
@@ -143,10 +143,10 @@ namespace ElmeDor.Kits.GUI
                 "Information", MessageBoxButton.YesNo);
             if (mbr == MessageBoxResult.Yes)
             {
-                SelectUser selectU = new SelectUser();
+                SelectUser selectUser = new SelectUser();
                 // This window closes before the mode selector is shown modally.
                 this.Close();
-                selectU.ShowDialog();
+                selectUser.ShowDialog();
             }
         }
 
@@ -221,9 +221,9 @@ namespace ElmeDor.Kits.GUI
                    
                     // The items are read by the source kit's ID and re-inserted under lastKitID.
                     // kit_id is stored as text in both tables.
-                    List<KitDevice> kitDB = SoftDatabase.ReturnKitsDevices($@"Data Source={_addressOfBases}\Parameters.sqlite3", $"SELECT * FROM KitsDevices WHERE kit_id='{selectedKit.ID}'");
+                    List<KitDevice> kitDevices = SoftDatabase.ReturnKitsDevices($@"Data Source={_addressOfBases}\Parameters.sqlite3", $"SELECT * FROM KitsDevices WHERE kit_id='{selectedKit.ID}'");
                     List<KitAdditional> kitAdditional = SoftDatabase.ReturnKitsAdditional($@"Data Source={_addressOfBases}\Parameters.sqlite3", $"SELECT * FROM KitsAdditional WHERE kit_id='{selectedKit.ID}'");
-                    foreach (KitDevice kd in kitDB)
+                    foreach (KitDevice kd in kitDevices)
                     {
                         SoftDatabase.RunQuery($@"Data Source={_addressOfBases}\Parameters.sqlite3", $"INSERT INTO KitsDevices(manufacturer,model,quantity,kit_id) VALUES('{Escape(kd.Manufacturer)}','{Escape(kd.Model)}','{Escape(kd.Quantity)}','{Escape(lastKitID)}');");
                     }
@@ -273,12 +273,12 @@ namespace ElmeDor.Kits.GUI
                                                         kit_id VARCHAR(250),
 		                                                description VARCHAR(250),
                                                         quantity VARCHAR(250))");
-                    List<KitDevice> kitDB = SoftDatabase.ReturnKitsDevices($@"Data Source={_addressOfBases}\Parameters.sqlite3", $"SELECT * FROM KitsDevices WHERE kit_id='{selectedKit.ID}'");
+                    List<KitDevice> kitDevices = SoftDatabase.ReturnKitsDevices($@"Data Source={_addressOfBases}\Parameters.sqlite3", $"SELECT * FROM KitsDevices WHERE kit_id='{selectedKit.ID}'");
                     List<KitAdditional> kitAdditional = SoftDatabase.ReturnKitsAdditional($@"Data Source={_addressOfBases}\Parameters.sqlite3", $"SELECT * FROM KitsAdditional WHERE kit_id='{selectedKit.ID}'");
                     // The child rows are deleted one by one by their own ID, before the parent
                     // Kits row. There is no transaction, so a failure partway leaves partial
                     // deletes behind.
-                    foreach (KitDevice kd in kitDB)
+                    foreach (KitDevice kd in kitDevices)
                     {
                         SoftDatabase.RunQuery($@"Data Source={_addressOfBases}\Parameters.sqlite3", $"DELETE FROM KitsDevices WHERE id='{kd.ID}'");
                     }

@@ -10,7 +10,6 @@ using System.Windows.Input;
 using System.Data;
 using System.Data.SQLite;
 using WK.Libraries.BetterFolderBrowserNS;
-using ElmeDor.Classes;
 
 namespace ElmeDor.Kits.GUI
 {
@@ -35,7 +34,7 @@ namespace ElmeDor.Kits.GUI
             InitializeComponent();
             // The path comes straight from settings with no existence check. Kits normally
             // validates this path first.
-            string path = Properties.Settings.Default.PathToDatabases; // to use when path is short
+            string path = Properties.Settings.Default.PathToDatabases;
             _addressOfBases = path;
             SoftDatabase.RunQuery($@"Data Source={_addressOfBases}\Parameters.sqlite3",
                 @"CREATE TABLE IF NOT EXISTS Kits ( id INTEGER PRIMARY KEY AUTOINCREMENT,
@@ -55,7 +54,7 @@ namespace ElmeDor.Kits.GUI
         public SelectKit(KitQuantity kq)
         {
             InitializeComponent();
-            string path = Properties.Settings.Default.PathToDatabases; // to use when path is short
+            string path = Properties.Settings.Default.PathToDatabases;
             _addressOfBases = path;
             SoftDatabase.RunQuery($@"Data Source={_addressOfBases}\Parameters.sqlite3",
                 @"CREATE TABLE IF NOT EXISTS Kits ( id INTEGER PRIMARY KEY AUTOINCREMENT,

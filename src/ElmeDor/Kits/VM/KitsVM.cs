@@ -44,19 +44,19 @@ namespace ElmeDor.Kits.VM
         /// </summary>
         public static ObservableCollection<Kit> GetKits()
         {
-            ObservableCollection<Kit> waiting = new ObservableCollection<Kit>();
-            string GetDestinationForLogs = ElmeDor.Properties.Settings.Default.PathToDatabases;
-            List<Kit> kits = SoftDatabase.ReturnKits("Data Source=" + GetDestinationForLogs + "\\Parameters.sqlite3", $"SELECT * FROM Kits");
-            foreach (Kit cable in kits)
+            ObservableCollection<Kit> result = new ObservableCollection<Kit>();
+            string addressOfBases = ElmeDor.Properties.Settings.Default.PathToDatabases;
+            List<Kit> kits = SoftDatabase.ReturnKits("Data Source=" + addressOfBases + "\\Parameters.sqlite3", "SELECT * FROM Kits");
+            foreach (Kit kit in kits)
             {
-                Kit w = new Kit();
-                w.ID = cable.ID;
-                w.KitTitle = cable.KitTitle;
-                w.KitVersion = cable.KitVersion;
+                Kit copy = new Kit();
+                copy.ID = kit.ID;
+                copy.KitTitle = kit.KitTitle;
+                copy.KitVersion = kit.KitVersion;
                 
-                waiting.Add(w);
+                result.Add(copy);
             }
-            return waiting;
+            return result;
         }
 
         /// <summary>
@@ -66,20 +66,20 @@ namespace ElmeDor.Kits.VM
         /// </summary>
         public static ObservableCollection<Kit> GetKits(string pattern)
         {
-            ObservableCollection<Kit> waiting = new ObservableCollection<Kit>();
-            string GetDestinationForLogs = ElmeDor.Properties.Settings.Default.PathToDatabases;
+            ObservableCollection<Kit> result = new ObservableCollection<Kit>();
+            string addressOfBases = ElmeDor.Properties.Settings.Default.PathToDatabases;
             string safePattern = (pattern ?? "").Replace("'", "''");
-            List<Kit> kits = SoftDatabase.ReturnKits("Data Source=" + GetDestinationForLogs + "\\Parameters.sqlite3", $"SELECT * FROM Kits WHERE kit_title LIKE '%{safePattern}%' OR kit_version LIKE '%{safePattern}%'");
-            foreach (Kit cable in kits)
+            List<Kit> kits = SoftDatabase.ReturnKits("Data Source=" + addressOfBases + "\\Parameters.sqlite3", $"SELECT * FROM Kits WHERE kit_title LIKE '%{safePattern}%' OR kit_version LIKE '%{safePattern}%'");
+            foreach (Kit kit in kits)
             {
-                Kit w = new Kit();
-                w.ID = cable.ID;
-                w.KitTitle = cable.KitTitle;
-                w.KitVersion = cable.KitVersion;
+                Kit copy = new Kit();
+                copy.ID = kit.ID;
+                copy.KitTitle = kit.KitTitle;
+                copy.KitVersion = kit.KitVersion;
                 
-                waiting.Add(w);
+                result.Add(copy);
             }
-            return waiting;
+            return result;
         }
     }
 }
