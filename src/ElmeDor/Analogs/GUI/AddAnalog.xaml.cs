@@ -23,7 +23,7 @@ namespace ElmeDor.Analogs.GUI
         /// Holds the pair being edited; its four original values form the WHERE clause of the
         /// UPDATE, so it must not be changed while the window is open.
         /// </summary>
-        private Analog _an;
+        private Analog _analog;
         private List<string> _models = new List<string>();
         private List<string> _manufacturers = new List<string>();
         private bool _edit = false;
@@ -62,7 +62,7 @@ namespace ElmeDor.Analogs.GUI
         /// Edit mode. Each manufacturer is selected before its models are loaded, because the model
         /// list comes from that manufacturer's file.
         /// </summary>
-        public AddAnalog(Analog an)
+        public AddAnalog(Analog analog)
         {
             InitializeComponent();
             string path = Settings.Default.PathToDatabases;
@@ -80,18 +80,18 @@ namespace ElmeDor.Analogs.GUI
             }
             _addressOfBases = path;
             _edit = true;
-            _an = an;
+            _analog = analog;
             var files = GetFilesFromFolder(_addressOfBases);
             Manufacturer1Combobox.ItemsSource = files.Select(x => Path.GetFileNameWithoutExtension(x)).ToList();
             Manufacturer2Combobox.ItemsSource = files.Select(x => Path.GetFileNameWithoutExtension(x)).ToList();
-            Manufacturer1Combobox.SelectedItem = an.Manufacturer1;
+            Manufacturer1Combobox.SelectedItem = analog.Manufacturer1;
             // Setting SelectedItem may already have raised SelectionChanged and loaded the models;
             // this call reloads them so the model list is in place before the model is selected.
             GetModelsFromDatabase(Manufacturer1Combobox, Model1Combobox);
-            Model1Combobox.SelectedItem = an.Model1;
-            Manufacturer2Combobox.SelectedItem = an.Manufacturer2;
+            Model1Combobox.SelectedItem = analog.Model1;
+            Manufacturer2Combobox.SelectedItem = analog.Manufacturer2;
             GetModelsFromDatabase(Manufacturer2Combobox, Model2Combobox);
-            Model2Combobox.SelectedItem = an.Model2; 
+            Model2Combobox.SelectedItem = analog.Model2; 
         }
 
         /// <summary>
@@ -118,9 +118,8 @@ namespace ElmeDor.Analogs.GUI
                 _models = SQLiteMethods.ReturnList(cs, query, column);
                 models.ItemsSource = _models;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string exMss = ex.Message;
                 // A new list is made, so the list the other combo box shows is left as it was.
                 _models = new List<string>();
                 models.ItemsSource = _models;
@@ -244,10 +243,10 @@ namespace ElmeDor.Analogs.GUI
                                            Escape(Model1Combobox.SelectedItem.ToString()),
                                            Escape(Manufacturer2Combobox.SelectedItem.ToString()),
                                            Escape(Model2Combobox.SelectedItem.ToString()),
-                                           Escape(_an.Manufacturer1),
-                                           Escape(_an.Model1),
-                                           Escape(_an.Manufacturer2),
-                                           Escape(_an.Model2)
+                                           Escape(_analog.Manufacturer1),
+                                           Escape(_analog.Model1),
+                                           Escape(_analog.Manufacturer2),
+                                           Escape(_analog.Model2)
                             }));
                     }
                     catch (Exception)

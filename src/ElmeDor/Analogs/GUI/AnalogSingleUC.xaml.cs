@@ -57,12 +57,12 @@ namespace ElmeDor.Analogs.GUI
         /// Spreadsheet mode: Select stores the choice in settings rather than the database, so the
         /// caller can read it after the window closes.
         /// </summary>
-        public AnalogSingleUC(string manufacturer, string model, ExcelItem kd)
+        public AnalogSingleUC(string manufacturer, string model, ExcelItem ei)
         {
             InitializeComponent();
             Manufacturer.Text = manufacturer;
             Model.Text = model;
-            _ei = kd;
+            _ei = ei;
             string path = Settings.Default.PathToDatabases;
             if (path == "" || path == @"C:\\" || !System.IO.Directory.Exists(path))
             {
@@ -107,11 +107,11 @@ namespace ElmeDor.Analogs.GUI
                     // Finds the hosting window through a fixed chain: Canvas, ScrollViewer,
                     // StackPanel, Grid, Window. Any other layout makes one of these casts null,
                     // and the next line throws.
-                    var controlParent = this.Parent as Canvas;
-                    var parent2 = controlParent.Parent as ScrollViewer;
-                    var parent3 = parent2.Parent as StackPanel;
-                    var parent4 = parent3.Parent as Grid;
-                    var win = parent4.Parent as Window;
+                    var canvas = this.Parent as Canvas;
+                    var scrollViewer = canvas.Parent as ScrollViewer;
+                    var stackPanel = scrollViewer.Parent as StackPanel;
+                    var grid = stackPanel.Parent as Grid;
+                    var win = grid.Parent as Window;
                     win.Close();
                 }
             }
@@ -122,11 +122,11 @@ namespace ElmeDor.Analogs.GUI
                 Settings.Default.AnalogDeviceManufacturer = Manufacturer.Text;
                 Settings.Default.AnalogDeviceModel = Model.Text;
                 Settings.Default.Save();
-                var controlParent = this.Parent as Canvas;
-                var parent2 = controlParent.Parent as ScrollViewer;
-                var parent3 = parent2.Parent as StackPanel;
-                var parent4 = parent3.Parent as Grid;
-                var win = parent4.Parent as Window;
+                var canvas = this.Parent as Canvas;
+                var scrollViewer = canvas.Parent as ScrollViewer;
+                var stackPanel = scrollViewer.Parent as StackPanel;
+                var grid = stackPanel.Parent as Grid;
+                var win = grid.Parent as Window;
                 win.Close();
             }
         }

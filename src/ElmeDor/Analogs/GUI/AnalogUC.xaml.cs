@@ -24,13 +24,13 @@ namespace ElmeDor.Analogs.GUI
         /// One row of the pair list. The folder path is needed only to build the connection string
         /// for the delete and the reload.
         /// </summary>
-        public AnalogUC(Analog an)
+        public AnalogUC(Analog analog)
         {
             InitializeComponent();
-            Manufacturer1.Text = an.Manufacturer1;
-            Model1.Text = an.Model1;
-            Manufacturer2.Text = an.Manufacturer2;
-            Model2.Text = an.Model2;
+            Manufacturer1.Text = analog.Manufacturer1;
+            Model1.Text = analog.Model1;
+            Manufacturer2.Text = analog.Manufacturer2;
+            Model2.Text = analog.Model2;
             string path = Settings.Default.PathToDatabases;
             if (path == "" || path == @"C:\\" || !System.IO.Directory.Exists(path))
             {
@@ -71,9 +71,8 @@ namespace ElmeDor.Analogs.GUI
                 models.ItemsSource = _models;
                 models.SelectedItem = model;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string exMss = ex.Message;
                 _models.Clear();
                 models.ItemsSource = _models;
             }
@@ -113,19 +112,15 @@ namespace ElmeDor.Analogs.GUI
             MessageBoxResult result = MessageBox.Show("Do you want to delete this item?", "Information", MessageBoxButton.YesNo);
             if (result == MessageBoxResult.Yes)
             {
-                var m1 = Manufacturer1.Text;
-                var m2 = Manufacturer2.Text;
-                var mod1 = Model1.Text;
-                var mod2 = Model2.Text;
                 // All four fields must match exactly. Rows holding the same pair in the opposite
                 // order are not deleted.
                 SoftDatabase.RunQuery($@"Data Source={_addressOfBases}\Parameters.sqlite3", string.Format("DELETE from Analogs WHERE manufacturer1='{0}' AND model1 = '{1}' AND manufacturer2 = '{2}' AND model2 = '{3}'",
                                                                                                                         new string[4]
                                                                                                                         {
-                                                                                                                             Escape(m1),
-                                                                                                                            Escape(mod1),
-                                                                                                                            Escape(m2),
-                                                                                                                            Escape(mod2)
+                                                                                                                             Escape(Manufacturer1.Text),
+                                                                                                                            Escape(Model1.Text),
+                                                                                                                            Escape(Manufacturer2.Text),
+                                                                                                                            Escape(Model2.Text)
                                                                                                                         }));
             }
             var list = SoftDatabase.ReturnAnalogs($@"Data Source={_addressOfBases}\Parameters.sqlite3", "SELECT * FROM Analogs");
@@ -165,17 +160,13 @@ namespace ElmeDor.Analogs.GUI
         /// </summary>
         private void EditBTN_Click(object sender, RoutedEventArgs e)
         {
-            var m1 = Manufacturer1.Text;
-            var m2 = Manufacturer2.Text;
-            var mod1 = Model1.Text;
-            var mod2 = Model2.Text;
-            Analog an = new Analog();
-            an.Manufacturer1 = m1;
-            an.Model1 = mod1;
-            an.Manufacturer2 = m2;
-            an.Model2 = mod2;
-            AddAnalog analogs = new AddAnalog(an);
-            analogs.ShowDialog();
+            Analog analog = new Analog();
+            analog.Manufacturer1 = Manufacturer1.Text;
+            analog.Model1 = Model1.Text;
+            analog.Manufacturer2 = Manufacturer2.Text;
+            analog.Model2 = Model2.Text;
+            AddAnalog addAnalog = new AddAnalog(analog);
+            addAnalog.ShowDialog();
             var list = SoftDatabase.ReturnAnalogs($@"Data Source={_addressOfBases}\Parameters.sqlite3", "SELECT * FROM Analogs");
             var canvas = this.Parent as Canvas;
             canvas.Children.Clear();

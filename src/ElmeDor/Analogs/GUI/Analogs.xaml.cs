@@ -64,9 +64,9 @@ namespace ElmeDor.Analogs.GUI
             MessageBoxResult result = MessageBox.Show("Do you want to change mode?", "Information", MessageBoxButton.YesNo);
             if (result == MessageBoxResult.Yes)
             {
-                SelectUser user = new SelectUser();
+                SelectUser selectUser = new SelectUser();
                 this.Close();
-                user.ShowDialog();
+                selectUser.ShowDialog();
             }
         }
     }
