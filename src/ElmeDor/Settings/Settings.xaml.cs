@@ -13,15 +13,15 @@ namespace ElmeDor.Settings
             // third server button.
             if (Properties.Settings.Default.PremiumServer == "YANDEX")
             {
-                Server1Rbtn.IsChecked = true;
+                YandexRbtn.IsChecked = true;
             }
             else if (Properties.Settings.Default.PremiumServer == "DROPBOX")
             {
-                Server2Rbtn.IsChecked = true;
+                DropboxRbtn.IsChecked = true;
             }
             else
             {
-                Server3Rbtn.IsChecked = true;
+                NextcloudRbtn.IsChecked = true;
             }
         }
 
@@ -39,27 +39,27 @@ namespace ElmeDor.Settings
         /// Setting IsChecked in the constructor fires this handler, so opening the window re-saves
         /// the already stored server.
         /// </summary>
-        private void Server1Rbtn_Checked(object sender, RoutedEventArgs e)
+        private void YandexRbtn_Checked(object sender, RoutedEventArgs e)
         {
-            if (Server1Rbtn.IsChecked == true)
+            if (YandexRbtn.IsChecked == true)
             {
                 Properties.Settings.Default.PremiumServer = "YANDEX";
                 Properties.Settings.Default.Save();
             }
         }
 
-        private void Server2Rbtn_Checked(object sender, RoutedEventArgs e)
+        private void DropboxRbtn_Checked(object sender, RoutedEventArgs e)
         {
-            if (Server2Rbtn.IsChecked == true)
+            if (DropboxRbtn.IsChecked == true)
             {
                 Properties.Settings.Default.PremiumServer = "DROPBOX";
                 Properties.Settings.Default.Save();
             }
         }
 
-        private void Server3Rbtn_Checked(object sender, RoutedEventArgs e)
+        private void NextcloudRbtn_Checked(object sender, RoutedEventArgs e)
         {
-            if (Server3Rbtn.IsChecked == true)
+            if (NextcloudRbtn.IsChecked == true)
             {
                 Properties.Settings.Default.PremiumServer = "NEXTCLOUD";
                 Properties.Settings.Default.Save();
