@@ -870,10 +870,10 @@ namespace ZenvaVan
             tableList.Clear();
 
 
-            using (SQLiteConnection syncOptions = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml;Version=3"))
+            using (SQLiteConnection connection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml;Version=3"))
             {
-                syncOptions.Open();
-                using (SQLiteCommand cmd = syncOptions.CreateCommand())
+                connection.Open();
+                using (SQLiteCommand cmd = connection.CreateCommand())
                 {
                     cmd.CommandText = "DROP TABLE Options";
                     cmd.CommandType = CommandType.Text;
@@ -901,7 +901,7 @@ namespace ZenvaVan
                     cmd.CommandType = CommandType.Text;
                     cmd.ExecuteNonQuery();
 
-                    syncOptions.Close();
+                    connection.Close();
                 }
             }
 
@@ -937,10 +937,10 @@ namespace ZenvaVan
             tableList.Clear();
 
 
-            using (SQLiteConnection syncOptions = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml;Version=3"))
+            using (SQLiteConnection connection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml;Version=3"))
             {
-                syncOptions.Open();
-                using (SQLiteCommand cmd = syncOptions.CreateCommand())
+                connection.Open();
+                using (SQLiteCommand cmd = connection.CreateCommand())
                 {
                     cmd.CommandText = "DROP TABLE Options_Hard";
                     cmd.CommandType = CommandType.Text;
@@ -977,7 +977,7 @@ namespace ZenvaVan
                     cmd.CommandType = CommandType.Text;
                     cmd.ExecuteNonQuery();
 
-                    syncOptions.Close();
+                    connection.Close();
                 }
             }
 
@@ -988,10 +988,10 @@ namespace ZenvaVan
 
         private void RemoveOptionsPrimaryKey()
         {
-            using (SQLiteConnection syncOptions = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml;Version=3"))
+            using (SQLiteConnection connection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml;Version=3"))
             {
-                syncOptions.Open();
-                using (SQLiteCommand cmd = syncOptions.CreateCommand())
+                connection.Open();
+                using (SQLiteCommand cmd = connection.CreateCommand())
                 {
                     cmd.CommandText = @"PRAGMA foreign_keys = 0";
                     cmd.CommandType = CommandType.Text;
@@ -1041,17 +1041,17 @@ namespace ZenvaVan
                     cmd.CommandText = @"PRAGMA foreign_keys = 1";
                     cmd.CommandType = CommandType.Text;
                     cmd.ExecuteNonQuery();
-                    syncOptions.Close();
+                    connection.Close();
                 }
             }
         }
 
         private void RemoveHardOptionsPrimaryKey()
         {
-            using (SQLiteConnection syncOptions = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml;Version=3"))
+            using (SQLiteConnection connection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml;Version=3"))
             {
-                syncOptions.Open();
-                using (SQLiteCommand cmd = syncOptions.CreateCommand())
+                connection.Open();
+                using (SQLiteCommand cmd = connection.CreateCommand())
                 {
                     cmd.CommandText = @"PRAGMA foreign_keys = 0";
                     cmd.CommandType = CommandType.Text;
@@ -1095,7 +1095,7 @@ namespace ZenvaVan
                     cmd.CommandText = @"PRAGMA foreign_keys = 1";
                     cmd.CommandType = CommandType.Text;
                     cmd.ExecuteNonQuery();
-                    syncOptions.Close();
+                    connection.Close();
                 }
             }
         }
@@ -1106,10 +1106,10 @@ namespace ZenvaVan
 
         private void DropTableFromDest(string Database, string TableName)
         {
-            using (SQLiteConnection syncOptions = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml;Version=3"))
+            using (SQLiteConnection connection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml;Version=3"))
             {
-                syncOptions.Open();
-                using (SQLiteCommand cmd = syncOptions.CreateCommand())
+                connection.Open();
+                using (SQLiteCommand cmd = connection.CreateCommand())
                 {
                     cmd.CommandText = "DELETE FROM '" + TableName + "'";
                     cmd.CommandType = CommandType.Text;
@@ -1137,16 +1137,16 @@ namespace ZenvaVan
                     cmd.CommandType = CommandType.Text;
                     cmd.ExecuteNonQuery();
                 }
-                syncOptions.Close();
+                connection.Close();
             }
         }
 
         private void DropTableAndDeleteFromFull(string Database, string TableName)
         {
-            using (SQLiteConnection syncOptions = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml;Version=3"))
+            using (SQLiteConnection connection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml;Version=3"))
             {
-                syncOptions.Open();
-                using (SQLiteCommand cmd = syncOptions.CreateCommand())
+                connection.Open();
+                using (SQLiteCommand cmd = connection.CreateCommand())
                 {
                     cmd.CommandText = "DELETE FROM '" + TableName + "'";
                     cmd.CommandType = CommandType.Text;
@@ -1168,17 +1168,17 @@ namespace ZenvaVan
                     cmd.CommandType = CommandType.Text;
                     cmd.ExecuteNonQuery();
                 }
-                syncOptions.Close();
+                connection.Close();
             }
         }
 
         public void CreateTableFromAnotherDatabase(string DestinationString, string Database, string TableName)
         {
-            using (SQLiteConnection sync_Backup = new SQLiteConnection(DestinationString))
+            using (SQLiteConnection connection = new SQLiteConnection(DestinationString))
             {
-                sync_Backup.Open();
+                connection.Open();
 
-                using (var cmd = sync_Backup.CreateCommand())
+                using (var cmd = connection.CreateCommand())
                 {
 
                     cmd.CommandText = "ATTACH DATABASE '" + _addressOfBases + "\\" + Database + ".xml' as 'Source'";
@@ -1289,7 +1289,7 @@ namespace ZenvaVan
                     cmd.CommandType = CommandType.Text;
                     cmd.ExecuteNonQuery();
                 }
-                sync_Backup.Close();
+                connection.Close();
             }
         }
 
@@ -1336,7 +1336,7 @@ namespace ZenvaVan
                     File.Delete(@"C:\Users\Public\SharedLibrary\" + item + ".xml");  //Destination
                     File.Copy(_addressOfBases + "\\" + item + ".xml", @"C:\Users\Public\SharedLibrary\" + item + ".xml");
 
-                    string itemDuplicate = "";
+                    string sharedName = "";
 
                     string[] DestinationDatabases = Directory.GetFiles(@"C:\\Users\\Public\\SharedLibrary\\");
                     List<string> destinationNames = new List<string>();
@@ -1349,29 +1349,29 @@ namespace ZenvaVan
                     {
                         if (item.ToUpper().Equals(name.ToUpper()))
                         {
-                            itemDuplicate = name;
+                            sharedName = name;
                         }
                     }
-                    using (SQLiteConnection sync_Options = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + itemDuplicate + ".xml;Version=3"))
+                    using (SQLiteConnection connection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + sharedName + ".xml;Version=3"))
                     {
-                        sync_Options.Open();
-                        using (var cmd = sync_Options.CreateCommand())
+                        connection.Open();
+                        using (var cmd = connection.CreateCommand())
                         {
-                            List<string> SourceTables = GetTables("Data Source=C:\\Users\\Public\\SharedLibrary\\" + itemDuplicate + ".xml");
+                            List<string> SourceTables = GetTables("Data Source=C:\\Users\\Public\\SharedLibrary\\" + sharedName + ".xml");
                             foreach (var table in SourceTables)
                             {
                                 if (table != "sqlite_sequence")
                                 {
                                     cmd.CommandText = "UPDATE '" + table + "' SET Manufacturer = @manufacturer";
                                     cmd.Parameters.Clear();
-                                    cmd.Parameters.AddWithValue("@manufacturer", itemDuplicate);
+                                    cmd.Parameters.AddWithValue("@manufacturer", sharedName);
                                     cmd.CommandType = CommandType.Text;
                                     cmd.ExecuteNonQuery();
                                 }
                             }
                             SourceTables.Clear();
                         }
-                        sync_Options.Close();
+                        connection.Close();
                     }
                     System.Threading.Thread.Sleep(100);
                 }
@@ -1492,10 +1492,10 @@ namespace ZenvaVan
         }
         private void RecreateOptionTables()
         {
-            using (SQLiteConnection syncOptions = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml;Version=3"))
+            using (SQLiteConnection connection = new SQLiteConnection("Data Source=C:\\Users\\Public\\SharedLibrary\\" + Database + ".xml;Version=3"))
             {
-                syncOptions.Open();
-                using (SQLiteCommand cmd = syncOptions.CreateCommand())
+                connection.Open();
+                using (SQLiteCommand cmd = connection.CreateCommand())
                 {
                     cmd.CommandText = "DROP TABLE Options";
                     cmd.CommandType = CommandType.Text;
@@ -1531,7 +1531,7 @@ namespace ZenvaVan
 
                     cmd.CommandType = CommandType.Text;
                     cmd.ExecuteNonQuery();
-                    syncOptions.Close();
+                    connection.Close();
                 }
             }
         }
