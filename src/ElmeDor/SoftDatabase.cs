@@ -22,19 +22,19 @@ namespace ElmeDor
         {
             try
             {
-                using (SQLiteConnection CN = new SQLiteConnection(connection))
+                using (SQLiteConnection con = new SQLiteConnection(connection))
                 {
-                    CN.Open();
+                    con.Open();
 
-                    using (SQLiteCommand CM = CN.CreateCommand())
+                    using (SQLiteCommand cmd = con.CreateCommand())
                     {
-                        CM.CommandText = command;
-                        CM.CommandType = CommandType.Text;
+                        cmd.CommandText = command;
+                        cmd.CommandType = CommandType.Text;
 
-                        CM.ExecuteNonQuery();
+                        cmd.ExecuteNonQuery();
                     }
 
-                    CN.Close();
+                    con.Close();
                 }
             }
             catch (Exception)
@@ -49,22 +49,22 @@ namespace ElmeDor
         public static string ReturnValue(string connection, string command)
         {
             string ret;
-            using (SQLiteConnection CN = new SQLiteConnection(connection))
+            using (SQLiteConnection con = new SQLiteConnection(connection))
             {
                 // Opening the connection sits outside the try, so a connection failure propagates
                 // to the caller, unlike the query failure below.
-                CN.Open();
+                con.Open();
 
-                using (SQLiteCommand CM = CN.CreateCommand())
+                using (SQLiteCommand cmd = con.CreateCommand())
                 {
-                    CM.CommandText = command;
-                    CM.CommandType = CommandType.Text;
+                    cmd.CommandText = command;
+                    cmd.CommandType = CommandType.Text;
 
                     try
                     {
                         // ExecuteScalar gives null when there is no row, and the ToString on it
                         // throws, which the catch turns into an empty string.
-                        ret = CM.ExecuteScalar().ToString();
+                        ret = cmd.ExecuteScalar().ToString();
                     }
                     catch (Exception)
                     {
@@ -72,7 +72,7 @@ namespace ElmeDor
                     }
                 }
 
-                CN.Close();
+                con.Close();
             }
 
             return ret;
@@ -81,19 +81,19 @@ namespace ElmeDor
         private static string ReturnValue(string connection, string command, string id)
         {
             string ret;
-            using (SQLiteConnection CN = new SQLiteConnection(connection))
+            using (SQLiteConnection con = new SQLiteConnection(connection))
             {
-                CN.Open();
+                con.Open();
 
-                using (SQLiteCommand CM = CN.CreateCommand())
+                using (SQLiteCommand cmd = con.CreateCommand())
                 {
-                    CM.CommandText = command;
-                    CM.CommandType = CommandType.Text;
-                    CM.Parameters.AddWithValue("@id", id);
+                    cmd.CommandText = command;
+                    cmd.CommandType = CommandType.Text;
+                    cmd.Parameters.AddWithValue("@id", id);
 
                     try
                     {
-                        ret = CM.ExecuteScalar().ToString();
+                        ret = cmd.ExecuteScalar().ToString();
                     }
                     catch (Exception)
                     {
@@ -101,7 +101,7 @@ namespace ElmeDor
                     }
                 }
 
-                CN.Close();
+                con.Close();
             }
 
             return ret;
@@ -117,24 +117,24 @@ namespace ElmeDor
 
             try
             {
-                using (SQLiteConnection CN = new SQLiteConnection(connection))
+                using (SQLiteConnection con = new SQLiteConnection(connection))
                 {
-                    CN.Open();
+                    con.Open();
 
-                    using (SQLiteCommand CM = CN.CreateCommand())
+                    using (SQLiteCommand cmd = con.CreateCommand())
                     {
-                        CM.CommandText = command;
-                        CM.CommandType = CommandType.Text;
-                        using (SQLiteDataReader RD = CM.ExecuteReader())
-                        while (RD.Read())
+                        cmd.CommandText = command;
+                        cmd.CommandType = CommandType.Text;
+                        using (SQLiteDataReader reader = cmd.ExecuteReader())
+                        while (reader.Read())
                         {
                             // Convert.ToString turns a DBNull value into an empty string rather
                             // than throwing.
-                            ret.Add(Convert.ToString(RD[whatToParse]));
+                            ret.Add(Convert.ToString(reader[whatToParse]));
                         }
                     }
 
-                    CN.Close();
+                    con.Close();
                 }
 
                 return ret;
@@ -155,30 +155,30 @@ namespace ElmeDor
 
             try
             {
-                using (SQLiteConnection CN = new SQLiteConnection(connection))
+                using (SQLiteConnection con = new SQLiteConnection(connection))
                 {
-                    CN.Open();
+                    con.Open();
 
-                    using (SQLiteCommand CM = CN.CreateCommand())
+                    using (SQLiteCommand cmd = con.CreateCommand())
                     {
-                        CM.CommandText = command;
-                        CM.CommandType = CommandType.Text;
-                        using (SQLiteDataReader RD = CM.ExecuteReader())
-                        while (RD.Read())
+                        cmd.CommandText = command;
+                        cmd.CommandType = CommandType.Text;
+                        using (SQLiteDataReader reader = cmd.ExecuteReader())
+                        while (reader.Read())
                         {
                             Parameter p = new Parameter();
-                            p.Manufacturer = RD["manufacturer"].ToString();
-                            p.Model = RD["model"].ToString();
-                            p.Value = RD["value"].ToString();
+                            p.Manufacturer = reader["manufacturer"].ToString();
+                            p.Model = reader["model"].ToString();
+                            p.Value = reader["value"].ToString();
                             // Each row opens a second connection to look up the parameter name by
                             // id, so N rows cost N extra queries; an unknown id yields an empty
                             // name.
-                            p.ParameterForeign = ReturnValue(connection, "SELECT parameter FROM Parameters WHERE id=@id", RD["parameter"].ToString());
+                            p.ParameterForeign = ReturnValue(connection, "SELECT parameter FROM Parameters WHERE id=@id", reader["parameter"].ToString());
                             ret.Add(p);
                         }
                     }
 
-                    CN.Close();
+                    con.Close();
                 }
 
                 return ret;
@@ -199,27 +199,27 @@ namespace ElmeDor
 
             try
             {
-                using (SQLiteConnection CN = new SQLiteConnection(connection))
+                using (SQLiteConnection con = new SQLiteConnection(connection))
                 {
-                    CN.Open();
+                    con.Open();
 
-                    using (SQLiteCommand CM = CN.CreateCommand())
+                    using (SQLiteCommand cmd = con.CreateCommand())
                     {
-                        CM.CommandText = command;
-                        CM.CommandType = CommandType.Text;
-                        using (SQLiteDataReader RD = CM.ExecuteReader())
-                        while (RD.Read())
+                        cmd.CommandText = command;
+                        cmd.CommandType = CommandType.Text;
+                        using (SQLiteDataReader reader = cmd.ExecuteReader())
+                        while (reader.Read())
                         {
                             Analog a = new Analog();
-                            a.Manufacturer1 = RD["manufacturer1"].ToString();
-                            a.Model1 = RD["model1"].ToString();
-                            a.Manufacturer2 = RD["manufacturer2"].ToString();
-                            a.Model2 = RD["model2"].ToString();
+                            a.Manufacturer1 = reader["manufacturer1"].ToString();
+                            a.Model1 = reader["model1"].ToString();
+                            a.Manufacturer2 = reader["manufacturer2"].ToString();
+                            a.Model2 = reader["model2"].ToString();
                             ret.Add(a);
                         }
                     }
 
-                    CN.Close();
+                    con.Close();
                 }
 
                 return ret;
@@ -240,26 +240,26 @@ namespace ElmeDor
 
             try
             {
-                using (SQLiteConnection CN = new SQLiteConnection(connection))
+                using (SQLiteConnection con = new SQLiteConnection(connection))
                 {
-                    CN.Open();
+                    con.Open();
 
-                    using (SQLiteCommand CM = CN.CreateCommand())
+                    using (SQLiteCommand cmd = con.CreateCommand())
                     {
-                        CM.CommandText = command;
-                        CM.CommandType = CommandType.Text;
-                        using (SQLiteDataReader RD = CM.ExecuteReader())
-                        while (RD.Read())
+                        cmd.CommandText = command;
+                        cmd.CommandType = CommandType.Text;
+                        using (SQLiteDataReader reader = cmd.ExecuteReader())
+                        while (reader.Read())
                         {
                             Kit k = new Kit();
-                            k.ID = RD["id"].ToString();
-                            k.KitTitle = RD["kit_title"].ToString();
-                            k.KitVersion = RD["kit_version"].ToString();
+                            k.ID = reader["id"].ToString();
+                            k.KitTitle = reader["kit_title"].ToString();
+                            k.KitVersion = reader["kit_version"].ToString();
                             ret.Add(k);
                         }
                     }
 
-                    CN.Close();
+                    con.Close();
                 }
 
                 return ret;
@@ -280,28 +280,28 @@ namespace ElmeDor
 
             try
             {
-                using (SQLiteConnection CN = new SQLiteConnection(connection))
+                using (SQLiteConnection con = new SQLiteConnection(connection))
                 {
-                    CN.Open();
+                    con.Open();
 
-                    using (SQLiteCommand CM = CN.CreateCommand())
+                    using (SQLiteCommand cmd = con.CreateCommand())
                     {
-                        CM.CommandText = command;
-                        CM.CommandType = CommandType.Text;
-                        using (SQLiteDataReader RD = CM.ExecuteReader())
-                        while (RD.Read())
+                        cmd.CommandText = command;
+                        cmd.CommandType = CommandType.Text;
+                        using (SQLiteDataReader reader = cmd.ExecuteReader())
+                        while (reader.Read())
                         {
                             KitDevice kd = new KitDevice();
-                            kd.ID = RD["id"].ToString();
-                            kd.KitID = RD["kit_id"].ToString();
-                            kd.Manufacturer = RD["manufacturer"].ToString();
-                            kd.Model = RD["model"].ToString();
-                            kd.Quantity = RD["quantity"].ToString();
+                            kd.ID = reader["id"].ToString();
+                            kd.KitID = reader["kit_id"].ToString();
+                            kd.Manufacturer = reader["manufacturer"].ToString();
+                            kd.Model = reader["model"].ToString();
+                            kd.Quantity = reader["quantity"].ToString();
                             ret.Add(kd);
                         }
                     }
 
-                    CN.Close();
+                    con.Close();
                 }
 
                 return ret;
@@ -322,27 +322,27 @@ namespace ElmeDor
 
             try
             {
-                using (SQLiteConnection CN = new SQLiteConnection(connection))
+                using (SQLiteConnection con = new SQLiteConnection(connection))
                 {
-                    CN.Open();
+                    con.Open();
 
-                    using (SQLiteCommand CM = CN.CreateCommand())
+                    using (SQLiteCommand cmd = con.CreateCommand())
                     {
-                        CM.CommandText = command;
-                        CM.CommandType = CommandType.Text;
-                        using (SQLiteDataReader RD = CM.ExecuteReader())
-                        while (RD.Read())
+                        cmd.CommandText = command;
+                        cmd.CommandType = CommandType.Text;
+                        using (SQLiteDataReader reader = cmd.ExecuteReader())
+                        while (reader.Read())
                         {
                             KitAdditional ka = new KitAdditional();
-                            ka.ID = RD["id"].ToString();
-                            ka.KitID = RD["kit_id"].ToString();
-                            ka.Description = RD["description"].ToString();
-                            ka.Quantity = RD["quantity"].ToString();
+                            ka.ID = reader["id"].ToString();
+                            ka.KitID = reader["kit_id"].ToString();
+                            ka.Description = reader["description"].ToString();
+                            ka.Quantity = reader["quantity"].ToString();
                             ret.Add(ka);
                         }
                     }
 
-                    CN.Close();
+                    con.Close();
                 }
 
                 return ret;
