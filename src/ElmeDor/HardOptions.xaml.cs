@@ -182,9 +182,6 @@ namespace ElmeDor
             BTN_Add_To_Base.IsEnabled = false;
             BTN_Test_Block.IsEnabled = false;
 
-            BTN_Add_To_Base.IsEnabled = false;
-            BTN_Test_Block.IsEnabled = false;
-
             _addressOfBases = _addressOfBases_From_Outer;
             Database_local = Database;
             Table_local = Table;
