@@ -386,7 +386,8 @@ namespace ZenvaVan
 
                 SQLiteMethods.InsertDeviceToTable(_addressOfBases, Database_local, Table_local, device);
 
-                var connection = "Data Source=" + _addressOfBases + "\\" + Database_local + ".xml;Version=3";
+                var connection =
+                    string.Format("Data Source=" + _addressOfBases + "\\" + Database_local + ".xml;Version=3");
                 var hardOptionsQuery =
                     $"select * from Options_Hard WHERE Manufacturer='{Database_local}' and Model='{getModel()}'";
                 var Options_Hard = SQLiteMethods.GetHardOptions(connection, hardOptionsQuery);

@@ -25,7 +25,7 @@ namespace ElmeDor.Kits.GUI
             _kit = kit;
             _addressOfBases = Properties.Settings.Default.PathToDatabases;
             //create a new tables in Parameters.slite3 if they don't exist
-            if (!File.Exists(_addressOfBases + "\\Parameters.sqlite3"))
+            if (!File.Exists(string.Format(_addressOfBases + "\\Parameters.sqlite3")))
             {
                 // CreateFile makes an empty file; the tables come from the next statements.
                 SQLiteConnection.CreateFile(_addressOfBases + "\\Parameters.sqlite3");
@@ -63,7 +63,7 @@ namespace ElmeDor.Kits.GUI
             AdditionalDataGrid.ContextMenu = menu;
             _addressOfBases = Properties.Settings.Default.PathToDatabases;
             //create a new tables in Parameters.slite3 if they don't exist
-            if (!File.Exists(_addressOfBases + "\\Parameters.sqlite3"))
+            if (!File.Exists(string.Format(_addressOfBases + "\\Parameters.sqlite3")))
             {
                 SQLiteConnection.CreateFile(_addressOfBases + "\\Parameters.sqlite3");
             }
